@@ -1,0 +1,12 @@
+using Kassa.SESAM;
+using System.Windows.Forms;
+using TimApi;
+
+namespace Kassa
+{
+	/// <summary>
+	/// Values follow declaration order; none stays last, after all real payment kinds.
+	/// </summary>
+	public enum ZahlArt { BAR, KARTE, BANKCARD, CREDITCARD, GUTSCHEIN, EINLADUNG, RECHNUNG, LIEFERSCHEIN, none };
+
+}
