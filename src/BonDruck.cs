@@ -4,7 +4,6 @@ using Hobex.ECR.Terminal;
 using Hobex.ECR.Terminal.Services;
 using Hobex.ECR.Serializer;
 using Microsoft.Win32.SafeHandles;
-using RKSV.JWSCompact;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

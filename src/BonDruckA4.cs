@@ -1,4 +1,3 @@
-using Kassa.Enums;
 using QRCoder;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using AESCrypt.Core;
 using Hobex.ECR;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Kassa.Properties;
 using System.IO;
-using ZVT;
 
 namespace Kassa
 {

@@ -1,4 +1,3 @@
-using Kassa_V4;
 
 namespace Kassa
 {

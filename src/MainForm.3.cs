@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using TimApi;
 
 namespace Kassa {
   public partial class MainForm : Form {

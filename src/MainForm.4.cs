@@ -11,7 +11,6 @@ using System.Media;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using TimApi;
 using static Kassa.Bons;
 using static Kassa.MainForm;
 

@@ -4,12 +4,8 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using System.Diagnostics;
-using TimAbr;
-using Printer;
-using TSE;
 
 #if !_CHEFNOBILE && !_PRINTER && !_SERVERKASSA
-using ExternForms;
 #endif
 
 namespace Kassa

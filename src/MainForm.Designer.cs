@@ -34,27 +34,18 @@ namespace Kassa
         private Panel panelTischPlan;
         private Label labelPosition;
         private Label labelPaintPos;
-        public string Main_strPreisEbene;
-        public bool Main_bAktiv { get; set; }
-        public int Main_KellnerNr { get; set; }
         public bool Main_bBelegListe;
         public bool Main_bListeValid;
         public bool Main_bZiffMode;
         public bool Main_bTraining;
         public bool Main_bSplit;
-        public Bereich Main_bereich;
         public int Main_nPreisEbene;
         public PreisArt Main_PreisExklusiv;
         public StammBediener Main_Kellner;
-        public string Display { get { return (Display_Text); } }
-        public ListBox ListBox { get { return (lbBonListe); } }
         private Label lbClose;
         private Label tischplan_lbClose;
         public ExtScreen extScreen;
 
-        string Display_Text;
-        string Display_Text2left;
-        string Display_Text2right;
 
         #region Windows Form Designer generated code
 
@@ -577,7 +568,6 @@ namespace Kassa
 
 
         //-------------------------------------------------------
-        static Mutex AktionMutex = new Mutex();
         public bool TASTE_Backup(KEY.ID KeyID, int nValue)
         {
             if (!ListBoxClear(true))

@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using System.Xml.Serialization;
-using Zahlserver;
 using Hobex.ECR.Terminal;
 using System.Media;
-using TimApi;
 using Kassa.Properties;
 using System.Diagnostics;
 

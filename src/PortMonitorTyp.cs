@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using Shared;
-using TimApi;
 
 namespace Kassa
 {

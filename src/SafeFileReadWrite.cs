@@ -5,11 +5,9 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Collections.Generic;
-using TicketAG.Hobex.ECR.PC2011Core.GenPayTypes;
 
 namespace Kassa
 {
-	public delegate void LogSchank(SchankMsg msg, bool bClose=false);
 
 	public class SafeReadWrite {
 		public static LogFormat logDelegate;

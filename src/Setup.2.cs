@@ -1,5 +1,4 @@
 using System.Drawing;
-using Shared;
 
 namespace Kassa
 { // ######################################## Setup.cs ########################################

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 
 namespace Kassa
 {
-    public delegate void SetupHaveButtonSize(Rectangle butSollRect, bool bSizeH_R, bool bSizeH_L, bool bSizeV_U, bool bSizeV_O, int nDeltaLeft, int nDeltaTop);
     //------------------------------------------------------------------------------
     public partial class DlgSetup : Form
     {

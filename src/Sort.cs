@@ -1,5 +1,4 @@
 using Kassa.SESAM;
-using TimApi;
 
 namespace Kassa
 {

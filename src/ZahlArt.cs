@@ -1,6 +1,5 @@
 using Kassa.SESAM;
 using System.Windows.Forms;
-using TimApi;
 
 namespace Kassa
 {

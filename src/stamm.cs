@@ -5,8 +5,6 @@ using System.IO;
 using System.IO.Ports;
 using System.Windows.Forms;
 
-using K_Drucker;
-using Bon;
 
 namespace Kassa {
 public class StammSparte : IStamm, System.IComparable {
