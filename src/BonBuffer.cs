@@ -904,11 +904,7 @@ Add(new byte[] { 0x1b, 0x1d, (byte)'y', (byte)'P' });
 }
 public void AddQR(string str, int nQrSize)
 {
-if (dru.druTyp == DruTyp.ASCII)
-{
-Add(System.Text.Encoding.ASCII.GetBytes("\n" + str));
-return;
-} else if (bFile || (dru.druTyp == DruTyp.ANSI))
+if (bFile || (dru.druTyp == DruTyp.ANSI))
 {
 Add("\n" + str);
 return;
@@ -922,7 +918,6 @@ byte[] b = System.Text.Encoding.ASCII.GetBytes(str);
 str = System.Text.Encoding.ASCII.GetString(b, 0, b.Length);
 str = str.Replace("?", "");
 
-// This test can never be true, because ASCII printers already returned above.
 if ((dru.druTyp == DruTyp.ASCII) && (dru.QR_CodeESC))
 {
 AddQR_escpos(str, nQrSize);

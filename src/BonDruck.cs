@@ -1,8 +1,3 @@
-using Hobex.ECR;
-using Hobex.ECR.Datentypen;
-using Hobex.ECR.Terminal;
-using Hobex.ECR.Terminal.Services;
-using Hobex.ECR.Serializer;
 using Microsoft.Win32.SafeHandles;
 using System;
 using System.Collections.Concurrent;
@@ -379,7 +374,7 @@ namespace Kassa
             // A logo is printed only on printer types that support images, and only when the file
             // exists.
             if (bonBuff.dru.BonKopf && !string.IsNullOrEmpty(bonBuff.dru.strLogo))
-                if ((bonBuff.druTyp == DruTyp.ESCP24 || bonBuff.druTyp == DruTyp.THERMAL_LINE) && File.Exists(bonBuff.dru.strLogo))
+                if ((bonBuff.druTyp == DruTyp.ASCII || bonBuff.druTyp == DruTyp.THERMAL_LINE) && File.Exists(bonBuff.dru.strLogo))
                     bonBuff.AddImage(bonBuff.dru.strLogo);
 
             if (bonBuff.dru.BonKopf || bText)
@@ -3234,7 +3229,7 @@ namespace Kassa
 
             // Printers set to the file port also write to their own path, in addition to the
             // finance log below.
-            if (dru.RawPort == StammDrucker.RAWPORT.DATEI && nDru >= 0 && !string.IsNullOrEmpty(dru.FilePath))
+            if (dru.RawPort == StammDrucker.RAWPORT.DATEI && !string.IsNullOrEmpty(dru.FilePath))
             {
                 DruckFile(GenerateRawBon(tmp, dru, nDru, true), dru.FilePath, nDru  );
             }
@@ -3423,7 +3418,7 @@ namespace Kassa
                         Int32.TryParse(split[1].Trim(), out nPort);
                         IPEndPoint endPoint = new IPEndPoint(serverAddr, nPort);
 
-                        sock.SendTo(bonBuff.Bytes, endPoint);
+                        sock.SendTo(bonBuff.Bytes, (int)bonBuff.Length, SocketFlags.None, endPoint);
                     }
                 }
                 catch (Exception ex)
@@ -3446,7 +3441,7 @@ namespace Kassa
                         tcpClientSocket.Connect(serverAddr, nPort);
                         NetworkStream networkStream = tcpClientSocket.GetStream();
 
-                        networkStream.Write(bonBuff.Bytes, 0, bonBuff.Bytes.Length);
+                        networkStream.Write(bonBuff.Bytes, 0, (int)bonBuff.Length);
                         networkStream.Close();
                         tcpClientSocket.Close();
                     }

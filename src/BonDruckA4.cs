@@ -630,7 +630,7 @@ namespace Kassa {
         private float heightQR(float nNewLine, string strQR, int nQRSize) {
             QRCodeGenerator qrGenerator = new QRCodeGenerator();
             QRCoder.QRCode qrCode = new QRCoder.QRCode(qrGenerator.CreateQrCode(strQR, QRCodeGenerator.ECCLevel.M));
-            System.Drawing.Bitmap bmp = qrCode.GetGraphic(1);
+            System.Drawing.Bitmap bmp = qrCode.GetModuleBitmap();
 
             // The last digit of the size setting selects the scale: 0 counts as 2, then one is
             // subtracted. Each step adds a third of the 1-pixel-per-module width. Example: a
@@ -652,7 +652,7 @@ namespace Kassa {
 
             QRCodeGenerator qrGenerator = new QRCodeGenerator();
             QRCoder.QRCode qrCode = new QRCoder.QRCode(qrGenerator.CreateQrCode(strQR, QRCodeGenerator.ECCLevel.M));
-            System.Drawing.Bitmap bmp = qrCode.GetGraphic(1);
+            System.Drawing.Bitmap bmp = qrCode.GetModuleBitmap();
 
             // Same scale rule as heightQR. The two must stay identical, or the space reserved will
             // not match the drawn code.
@@ -1466,7 +1466,7 @@ namespace Kassa {
                                 // - 3000 + 1000 = 3000 returned.
                                 long sumOhneBar = 0;
                                 bel.ZahlArten.ForEach(z => {
-                                    if (z.zahlArt != ZahlArt.Bar) {
+                                    if (z.zahlArt != ZahlArt.BAR) {
                                         sumOhneBar += z.Betrag;
                                     }
                                 });
@@ -2271,7 +2271,7 @@ namespace Kassa {
                 foreach (ZahlArtItem item in tmpZahlArtList) {
                     param2.TopPos += PrintLine(
                         param2,
-                        item.zahlArt == ZahlArt.Bar ? BonParam.fontBig : BonParam.fontBold,
+                        item.zahlArt == ZahlArt.BAR ? BonParam.fontBig : BonParam.fontBold,
                         "   " + item.Text,
                         helper.Ziff2Komm(item.Betrag, ',') + E(BonParam.dru), 0.0f);
                 }

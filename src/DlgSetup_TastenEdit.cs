@@ -79,7 +79,7 @@ namespace Kassa
                 taste.Exist = helper.RW_chBool(bWrite, Taste_chExist, taste.Exist);
                 taste.Enable = helper.RW_chBool(bWrite, Taste_chEnable, taste.Enable);
 
-                taste.nFont = helper.RW_ctrlFont(bWrite, Taste_butSchrift, taste.nFont, Globals.StammDaten.getStammFont(taste.nFont), onlyFamilly: true);
+                taste.nFont = helper.RW_ctrlFont(bWrite, Taste_butSchrift, taste.nFont, Globals.StammDaten.getStammFont(taste.nFont));
                 taste.BackColor = helper.RW_ctrlColorBK(bWrite, Taste_butSchrift, taste.BackColor);
                 taste.ForeColor = helper.RW_ctrlColorFG(bWrite, Taste_butSchrift, taste.ForeColor);
                 taste.BorderColor = helper.RW_ctrlColorBorder(bWrite, Taste_butSchrift, taste.BorderColor);
@@ -310,7 +310,7 @@ namespace Kassa
             });
 
             TasteWriteToDlg(selTasten[0]);
-            SetupFertig(changeGlobals: false);
+            SetupFertig(false);
         }
 
         private void Taste_chNurChef_MouseDown(object sender, MouseEventArgs e)
@@ -431,7 +431,7 @@ namespace Kassa
             // TasteAendernTyp
             if (changeTyp == TasteAendernTyp.SCHRIFT)
             {
-                taste.nFont = helper.RW_ctrlFont(false, Taste_butSchrift, taste.nFont, onlyFamilly: true);
+                taste.nFont = helper.RW_ctrlFont(false, Taste_butSchrift, taste.nFont);
                 return;
             }
             // A deleted key is marked non-existing and disabled, and its ABRUNDUNG flag is set.

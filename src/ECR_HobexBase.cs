@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Xml.Serialization;
 using Hobex.ECR.Terminal;
-using Hobex.ECR.Terminal.Zvt;
 using Hobex.ECR.Terminal.Tecs;
 using Hobex.ECR.Terminal.Logger;
 
@@ -116,7 +115,7 @@ namespace Kassa
 		/// </summary>
 		public static bool ExistDll()
 		{
-			string dir = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
 			string dll = Path.Combine(dir, "Hobex.ECR.Terminal.dll");
 			bool ex = File.Exists(dll);
 
@@ -695,11 +694,11 @@ namespace Kassa
 		public static LogFormat getECR_Log(int nInd)
 		{
 			log ecrLog = new log();
-			string strPath = Path.GetDirectoryName(Globals.KassaLog.strLogFile) + "\\log\\HOBEXLog";
+			string strPath = Path.Combine(Path.GetDirectoryName(Globals.KassaLog.strLogFile), "log", "HOBEXLog");
 			if (!Directory.Exists(strPath))
 				Directory.CreateDirectory(strPath);
 
-			strPath += string.Format("\\{0}_ECR_{1}.log", DateTime.Now.ToString("yyyy-MM"), nInd + 1);
+			strPath = Path.Combine(strPath, string.Format("{0}_ECR_{1}.log", DateTime.Now.ToString("yyyy-MM"), nInd + 1));
 			ecrLog.strLogFile = strPath;
 			return new LogFormat(ecrLog.InfoFormat);
 		}

@@ -1,6 +1,5 @@
 using Hobex.ECR.Terminal.Logger;
 using Hobex.ECR.Terminal.Tecs;
-using Hobex.ECR.Terminal.Zvt;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -1,4 +1,3 @@
-using Hobex.ECR.Extensions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -9,11 +8,21 @@ namespace Kassa
 {
     /// <summary>
     /// Runs one worker thread that takes queued receipt batches in arrival order; Add only enqueues
-    /// and signals, so storing, signing and printing all happen on the worker.
+    /// and signals, so storing, signing and printing all happen on the worker. It works with the
+    /// master data and journal it was started with (Globals.StartAllThreads).
     /// </summary>
-    public class FileBonQueueThread
+    public class FileBonThread
     {
         public string MsgAusfall = "";
+
+        readonly FileStamm StammDaten;
+        readonly FileBon BonDaten;
+
+        public FileBonThread(FileStamm stammDaten, FileBon bonDaten)
+        {
+            StammDaten = stammDaten;
+            BonDaten = bonDaten;
+        }
 
         ConcurrentQueue<List<Bon>> BonQueue = new ConcurrentQueue<List<Bon>>();
 
@@ -108,7 +117,7 @@ namespace Kassa
                             bonArt = FileBon.BonArt.NoSumm;
                         }
 
-                        SignaturRet signaturRet = Globals.BonDaten.AddListe(bonListe, bonArt, false);
+                        SignaturRet signaturRet = BonDaten.AddListe(bonListe, bonArt, false);
                         if (!signaturRet.success)
                         {
                             MsgAusfall = "Fehler beim Eintragen des Bons:\n" + signaturRet.ShortMessage;
@@ -121,9 +130,9 @@ namespace Kassa
                         {
                             // der erste Bon starten, falls notwendig Ausfall, aber nur im Signierungsbenutzer-Drucker
                             Log("Ausfall der Signatureinheit" + signaturRet.ShortMessage);
-                            if (Globals.StammDaten.sysAusfallMeldung)
+                            if (StammDaten.sysAusfallMeldung)
                             {
-                                MsgAusfall = StammSignatur.AusfallMeldung(signaturRet.sig, Globals.StammDaten);
+                                MsgAusfall = StammSignatur.AusfallMeldung(signaturRet.sig, StammDaten);
                             }
                         }
                         else
@@ -153,7 +162,7 @@ namespace Kassa
                     }
                     catch (Exception e)
                     {
-                        Globals.KassaLog.FatalFormat("Exception FileBonQueueThread: {0}\n{1}", e.Message, e.StackTrace);
+                        Globals.KassaLog.FatalFormat("Exception FileBonThread: {0}\n{1}", e.Message, e.StackTrace);
                         BonQueue.TryDequeue(out List<Bon> item);
                     }
                 }

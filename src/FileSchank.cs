@@ -1173,7 +1173,7 @@ namespace Kassa
             neuBon.TSCHANK = true;
             neuBon.PreisEbene = nPE;
 
-            neuBon.bereich = new Bereich(nTisch > 0 ? BereichArt.Tisch : BereichArt.Keiner, nTisch, null);
+            neuBon.bereich = new Bereich(nTisch > 0 ? BereichArt.Tisch : BereichArt.BAR, nTisch, null);
             if (nTisch > 0)
             {
                 var bereich = Globals.StammDaten.getStammBereich(BereichArt.Tisch, false);

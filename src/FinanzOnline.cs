@@ -12,7 +12,8 @@ namespace Kassa
     {
         public enum ART { REGISTRIEREN, AUSSERBETRIEB, AUSFALL, WIEDERINBETRIEB, 
             KAS_REGISTRIEREN, KAS_AUSSERBETRIEB, KAS_AUSFALL, KAS_WIEDERINBETRIEB,
-            Startbeleg, Monatsbeleg, Jahresbeleg, Sammelbeleg, Kontrollbeleg, Schlussbeleg, undefined };
+            Startbeleg, Monatsbeleg, Jahresbeleg, Sammelbeleg, Kontrollbeleg, Schlussbeleg, undefined,
+            STATUS, KAS_STATUS };
 
         public FinanzOnline.ART art;
         public StammSignatur sig;

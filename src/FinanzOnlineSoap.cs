@@ -9,6 +9,12 @@ namespace Kassa
 
 		LogFormat logDelegate;
 
+		public const string DefaultURL = "https://finanzonline.bmf.gv.at:443/fonws/ws/sessionService";
+		/// <summary>
+		/// Service address, from the register data (DatenKassaFO.FO_URL).
+		/// </summary>
+		public string strURL = DefaultURL;
+
 		private void Log(string strFormat, params object [] args)
 		{
 			if ( logDelegate != null) logDelegate(strFormat, args);
@@ -16,7 +22,7 @@ namespace Kassa
 
 		public FinanzOnlineSoap( LogFormat _logWrite)
 		{
-			logDelegate = new LogFormat(_logWrite);
+			logDelegate = _logWrite;
 		}
 
 		private string Optional( string strTag, string strValue)
@@ -421,7 +427,7 @@ namespace Kassa
 
 		private HttpWebRequest CreateRequest() {
 			// Every request, session and rkdb alike, is posted to the same session endpoint.
-			HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://finanzonline.bmf.gv.at:443/fonws/ws/sessionService");
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(strURL);
 
 			request.Headers.Add("SOAP:Action");
 			request.ContentType = "text/xml;charset=\"utf-8\"";

@@ -74,13 +74,37 @@ namespace Kassa
             s.FO_cred.strDetail = "";
 
             FinanzOnlineSoap fo = new FinanzOnlineSoap(logDelegate);
+            if (s.KassaFO != null) fo.strURL = s.KassaFO.FO_URL;
             FinanzOnlineSoap.Result res = null;
 
             SendProgress("Sende " + FinanzOnline.strArt(s.art));
 
             try
             {
-                if (FinanzOnline.IsBeleg(s.art))
+                // Without a session the thread logs in first; a refused login ends the send.
+                if (String.IsNullOrEmpty(s.FO_cred.strSessionID))
+                {
+                    res = fo.Login(s.FO_cred);
+                    if (res.rc != "0" || res.id.Length == 0)
+                    {
+                        s.FO_cred.strRC = res.rc;
+                        s.FO_cred.strMsg = res.msg;
+                        SendFertig(false, "FinanzOnline Login: " + res.msg);
+                        return;
+                    }
+                    s.FO_cred.strSessionID = res.id;
+                    res = null;
+                }
+
+                if (s.art == FinanzOnline.ART.STATUS)
+                {
+                    res = fo.Status_SE(s.FO_cred, s.sig.strSerial);
+                }
+                else if (s.art == FinanzOnline.ART.KAS_STATUS)
+                {
+                    res = fo.Status_Kasse(s.FO_cred, s.KassaFO.KassenID);
+                }
+                else if (FinanzOnline.IsBeleg(s.art))
                 {
                     res = fo.BelegCheck(s.FO_cred, s.KassaFO.KundenInfo, s.strParam);
                 }
@@ -167,8 +191,8 @@ namespace Kassa
                 s.FO_cred.strSessionID = "";
             }
             // Only RC "0" counts as success; its message is replaced by a fixed text, and the log
-            // below still shows the service's own message.
-            if (s.FO_cred.strRC == "0")
+            // below still shows the service's own message. A status query keeps its result.
+            if (s.FO_cred.strRC == "0" && s.art != FinanzOnline.ART.STATUS && s.art != FinanzOnline.ART.KAS_STATUS)
             {
                 s.FO_cred.strMsg = "Übertragung OK";
             }

@@ -547,11 +547,11 @@ namespace Kassa {
 			int n = 3;
 
 			int nlen = FileHelper.dword(raw, ref n);
-			Encoding.UTF8.GetString(raw, n, nlen);
+			Message = Encoding.UTF8.GetString(raw, n, nlen);
 			n += nlen;
 
 			int nlenFile = FileHelper.dword(raw, ref n);
-			Encoding.UTF8.GetString(raw, n, nlenFile);
+			strFile = Encoding.UTF8.GetString(raw, n, nlenFile);
 			n += nlenFile;
 
 			if ( bon == null )

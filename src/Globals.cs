@@ -1,4 +1,3 @@
-using Hobex.ECR;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -466,12 +465,11 @@ namespace Kassa
 
       /// <summary>
       /// Each check lists every edition above it, so higher editions include lower features.
-      /// Disabled still counts as Basic.
       /// </summary>
       public static bool IsBasic()
       {
          return
-            VersionEnable == SESAMKEY.KasEnable.Disabled ||
+            VersionEnable == SESAMKEY.KasEnable.Basic ||
             VersionEnable == SESAMKEY.KasEnable.Plus ||
             VersionEnable == SESAMKEY.KasEnable.Gastro ||
             VersionEnable == SESAMKEY.KasEnable.Komplett ||

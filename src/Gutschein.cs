@@ -59,7 +59,7 @@ namespace Kassa
             }
         }
 
-        public static void Write(BonListe bonListe, bool bStorno )
+        public static void Write(BonListe bonListe, bool bStorno = false)
         {
             List<StammZahlArt> zarts = Globals.StammDaten.getIStammDaten("ZahlArt").Cast<StammZahlArt>().ToList();
 

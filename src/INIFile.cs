@@ -19,7 +19,7 @@ namespace Kassa
         /// </summary>
         public static string getFileName()
         {
-            string file = Process.GetCurrentProcess().MainModule.FileName;
+            string file = System.Windows.Forms.Application.ExecutablePath;
             // Only a match after position 0 counts; a name that starts with ".vshost" is left as
             // it is.
             int debugPos = file.IndexOf(".vshost");

@@ -84,7 +84,7 @@ namespace Kassa
             ECR_RETURN,
             FKT_ENABLE,
             RUN_CMD,
-            LAST_BELEG 
+            LAST_BELEG, ITEM
         }
 
         public static string strID(ID KeyID)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Hobex.ECR.Terminal;
 
 namespace Kassa
 {
@@ -133,7 +132,7 @@ namespace Kassa
                     s = helper.strBetween(get, "/", helper.BETWEEN.Right);
                     // The amount is read with two decimal places into a long, so "12,34" gives
                     // 1234.
-                    helper.tryZiff2Komm(s, out nBarUmsatze, helper.Komma.Zwei);
+                    helper.tryZiff2Komm(s, out nBarUmsatze, 2);
                     
                     var g = helper.strBetween(DisplayR, "<>", helper.BETWEEN.Outside).Trim();
                     // The text outside the angle brackets picks the payment type by name; if it is
@@ -158,7 +157,7 @@ namespace Kassa
                 }
                 else
                 {
-                    helper.tryZiff2Komm(DisplayR, out nBarUmsatze, helper.Komma.Zwei);
+                    helper.tryZiff2Komm(DisplayR, out nBarUmsatze, 2);
                 }
             }
 
@@ -879,7 +878,7 @@ namespace Kassa
 
                 // Kitchen and order slips are printed before the area is cleared, unless the
                 // payment type turns them off.
-                DruckBons(BonList, za.KEIN_KUECHENBON);
+                DruckBons(BonList, za.KEIN_KUECHENBON, true);
                                 
                 var ls = new BonListe(Globals.OffeneBons.getByBereichNum(FileBon.BereichStatus.List, bereich), false, true);
 

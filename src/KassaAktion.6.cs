@@ -108,7 +108,7 @@ namespace Kassa
 
             // Without a forced default, only an area of type NONE with number 0 falls back to the
             // waiter's own number as Kel; the log then tags the area "Default: ".
-            if (bForceDefault || bereich.art == BereichArt.NONE)
+            if (bForceDefault || bereich.art == BereichArt.BAR)
             {
                 if (bereich.nNum == 0)
                 {
@@ -190,7 +190,7 @@ namespace Kassa
                         bBereichSchliessen = true;
                         // A closing sign-off books as house or cash payment, so no tip is asked
                         // for.
-                        KeyID = stammKellner.KB_HAUS ? KEY.ID.BZ_Haus : KEY.ID.BAR;		// keine Trinkgeld
+                        KeyID = stammKellner.KB_HAUS ? KEY.ID.HAUS : KEY.ID.BAR;		// keine Trinkgeld
                         Globals.AktivLog.Write(logPlatz, VK, strLogAktion, logTaste, BedNum, bereich.Name,
                             null, "", "Beleg Abschluss aus Bediener Zuordnung", "", "", "");
                     }
@@ -563,7 +563,7 @@ namespace Kassa
             taste.Value = nValue;
             // Saves the key section straight away so the assignment stays after a restart; the
             // register and the handheld keep separate layouts.
-            Globals.StammDaten.Save(taste.Section(bIsMobile ? LayoutFilter.mobile : LayoutFilter.kasse));
+            Globals.StammDaten.Save(taste.Section(bIsMobile ? LayoutFilter.mobile : LayoutFilter.local));
         }
 
         // hier muss über das "BEDIENER" entschieden werden
@@ -573,7 +573,7 @@ namespace Kassa
             // only in the section of its own type, so a key with the same index in the other
             // section still counts as a duplicate.
             StammTaste taste = new StammTaste(0, true);
-            ProgListElement pListel = Globals.StammDaten.getProgListElement(taste.Section(bIsMobile ? LayoutFilter.mobile : LayoutFilter.kasse));
+            ProgListElement pListel = Globals.StammDaten.getProgListElement(taste.Section(bIsMobile ? LayoutFilter.mobile : LayoutFilter.local));
             if (pListel != null)
                 foreach (IStamm stamm in pListel.Daten)
                 {
@@ -583,7 +583,7 @@ namespace Kassa
                 }
 
             taste = new StammTaste(0, false);
-            pListel = Globals.StammDaten.getProgListElement(taste.Section(bIsMobile ? LayoutFilter.mobile : LayoutFilter.kasse));
+            pListel = Globals.StammDaten.getProgListElement(taste.Section(bIsMobile ? LayoutFilter.mobile : LayoutFilter.local));
             if (pListel != null)
                 foreach (IStamm stamm in pListel.Daten)
                 {

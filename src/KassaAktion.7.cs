@@ -16,7 +16,7 @@ namespace Kassa
 		/// hier wird aufDruck bzw. Kel oder anhand von Taste festgestellt,
 		/// welcher Bereich aufgerufen bzw. weitergepflegt wird.
 		/// </summary>
-		public bool Taste_Bereich(bool bFromTaste, int nMode)
+		public bool Taste_Bereich(bool bFromTaste, int nMode = 0)
 		{
 			bool bIsInit = false;
 			bool bBestehendeBonsHaben = true; // hier wird unterschieden, ob Nummer gültig ensteht oder nur zur Übernahme dient
@@ -127,7 +127,7 @@ namespace Kassa
                     string text = stamm.Text.Replace('?', ' ').Replace("  ", " ");
                     if(stamm.TEXT_UEBERNAHME)
                     {
-                        text = Stamm.BereichName((BereichArt)stamm.Mode);
+                        text = Stamm.BereichName((BereichArt)stamm.Mode, false);
                     }
                     bereichNew = new Bereich((BereichArt)stamm.Mode, number, $"{text} {number}");
                     // With input "12*3" the part before the star is the area number and the part
@@ -170,7 +170,7 @@ namespace Kassa
                             // before the current area and its list are cleared.
                             if(!darfBediener(listneu.liste,kellner,bereichNew.art))
                             {
-                                ExitBereich(stamm,"Nicht erlaubt");
+                                ExitBereich(stamm,"Nicht erlaubt", kellner);
                                 Globals.AktivLog.Write(logPlatz, VK, label, log1, BedNum, bereich.Name, null,"", logDisp,DisplayR);
                                 return false;
                             }

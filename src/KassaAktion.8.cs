@@ -170,7 +170,7 @@ namespace Kassa
                 nPreisEbene = bediener.PreisEbene;
                 // Level 0 shows nothing; level n shows "Pr. n+1", so level 1 appears as "Pr. 2".
                 strPreisEbene = bediener.PreisEbene > 0 ? "Pr. " + (bediener.PreisEbene + 1) : "";
-                preisArtExklusiv = bediener.KB_PREIS_EXKLUSIV ? PreisArt.bedienerexclusiv : PreisArt.bediener;
+                preisArtExklusiv = bediener.KB_PREIS_EXKLUSIV ? PreisArt.fixexclusiv : PreisArt.fixiert;
 
                 // A fixed level is never overridden by the schedule.
                 if (bediener.KB_PREISEBENE_FIX)
@@ -185,7 +185,7 @@ namespace Kassa
             }
             nPreisEbene = sch.PreisEbene;
             strPreisEbene = sch.Display;
-            preisArtExklusiv = sch.Exklusiv ? PreisArt.preisexclusiv : PreisArt.normal;
+            preisArtExklusiv = sch.Exklusiv ? PreisArt.exclusiv : PreisArt.normal;
             // Returns the schedule only when it set the level; every other path returns null.
             return sch;
 
@@ -749,7 +749,7 @@ namespace Kassa
                     strBetrag = strBetrag = helper.Ziff2Komm(wBetrag, ',');
                 }
 
-                this.WriteSofortStorno(bSofort ? "direkt" : "      ", (wBon.THAUS_RC ? "HAUS " : "") + (wBon.TRAIN_RC ? "TRA" : ""),
+                WriteSofortStorno(bSofort ? "direkt" : "      ", (wBon.THAUS_RC ? "HAUS " : "") + (wBon.TRAIN_RC ? "TRA" : ""),
                     BedNum, wBon.BonDatum, wBon.BedienerBon, wBon.bereich.Name, wBon.Plu,
                     wBon.Sparte, wBon.Display, strStk0, strBetrag);
 
@@ -828,6 +828,7 @@ namespace Kassa
             Adresse = 8,
             ECR = 9,
             PluWahl = 10,
+            StornoBeleg = 11,
 
         }
         public enum StornoResult

@@ -230,7 +230,7 @@ namespace Kassa
             if (this.KeyID == KEY.ID.VAR_BEDIENER)
                 return this.Taste_VarBediener();
             // A negative KeyNum on an area key calls the handler with false.
-            if (this.KeyID == KEY.ID.BEREICH || this.KeyID == KEY.ID.FIX_BEREICH || this.KeyID == KEY.ID.ABSCHLUSS)
+            if (this.KeyID == KEY.ID.BEREICH || this.KeyID == KEY.ID.FIX_BEREICH || this.KeyID == KEY.ID.ABSCHLUSS || this.KeyID == KEY.ID.SEL_BEREICH)
                 return this.Taste_Bereich(this.KeyNum >= 0);
             if (this.KeyID == KEY.ID.LADE)
                 return this.Taste_Lade();
@@ -246,6 +246,8 @@ namespace Kassa
                 return this.Taste_PreisEbene();
             if (this.KeyID == KEY.ID.DRUCK_LISTE)
                 return this.Taste_DruckListe();
+            if (this.KeyID == KEY.ID.ZWISCHEN)
+                return this.Taste_ZwSumme();
             this.DisplayR = "undef. Aktion: " + Enum.GetName(typeof (KEY.ID), (object) this.KeyID);
             return false;
         }
@@ -316,7 +318,7 @@ namespace Kassa
             if (this.bereich == null)
                 this.bereich = new Bereich();
             this.ClearDisplay("");
-            StammBediener bediener = this.TestBediener(nBediener, ref this.DisplayR);
+            StammBediener bediener = TestBediener(nBediener, ref this.DisplayR);
             if (!bBonFile)
             {
                 if (StammBediener.IsNullOrEmpty(bediener) && nBediener > 0)
@@ -475,7 +477,7 @@ namespace Kassa
         public static StammTaste getStammTaste(int nKeyNum, int nBedNum, bool bIsZiff, bool bMobile, ref string strDisplayR)
         {
             StammTaste stamm = new StammTaste(0, bIsZiff);
-            ProgListElement element = Globals.StammDaten.getProgListElement(stamm.Section(bMobile ? LayoutFilter.Mobile : LayoutFilter.Local));
+            ProgListElement element = Globals.StammDaten.getProgListElement(stamm.Section(bMobile ? LayoutFilter.mobile : LayoutFilter.local));
             if (element != null)
             {
                 foreach (IStamm istamm in element.Daten)

@@ -5,5 +5,5 @@ namespace Kassa
 	/// </summary>
 	public enum CHECKSIG { kein, vorhanden, registriert }
 	public enum FO_STATUS { KEIN, REGISTRIERT, AUSFALL, WIEDERINBETRIEB, AUSSERBETRIEB }
-	public enum CODIERUNG { Base64, Base64URL, Base32 };
+	public enum CODIERUNG { Base64, Base64URL, Base32, OHNE_CHECKSUMME, V2, V2_PUR, Reg };
 }

@@ -3,13 +3,6 @@ using System.Windows.Forms;
 using Kassa;
 using System.Net.NetworkInformation;
 
-using Hobex.ECR.Terminal.Utils;
-using Hobex.ECR.Terminal.Core;
-using Hobex.ECR.Terminal.Security;
-using Hobex.ECR.Terminal.Transport;
-using Hobex.ECR.Terminal.Connection;
-using Hobex.ECR.Terminal.Transport.Exceptions;
-using Hobex.ECR.Wrapper.Exceptions;
 using Hobex.ECR.Terminal.Logger;
 
 namespace Kassa

@@ -915,14 +915,15 @@ namespace Kassa
       if (!File.Exists(strFile))
         strFile = Path.Combine(Globals.ActualStammPath, "kassa.gif");
       if (!File.Exists(strFile))
-        strFile = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), "kassa.png");
+        strFile = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "kassa.png");
       if (!File.Exists(strFile))
-        strFile = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), "kassa.gif");
+        strFile = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "kassa.gif");
       if (File.Exists(strFile))
       {
         Bitmap bitmap = new Bitmap(strFile);
         panelInaktiv.BackgroundImage = (Image)bitmap;
       }
+      Main_Info_lbVersion.Text = "Version: " + Application.ProductVersion + " - " + Globals.strSerial;
     }
 
     protected override void WndProc(ref Message m)

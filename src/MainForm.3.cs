@@ -1,4 +1,3 @@
-using Hobex.ECR;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -230,9 +229,9 @@ namespace Kassa {
       bon = (Bon)lbBonListe.SelectedItem;
       // An open-ticket entry selects its area instead of settling the ticket.
       if (bon.TOFFEN_RC) { FunktionsTaste(KEY.ID.SEL_BEREICH, 0, (int)bon.bereich.art, null, bon.bereich); return; }
-      KEY.ID k = KEY.ID.BONABRL_1;
-      // Waiters with KB_STOR use the cash book key instead of the settle key.
-      if (Main_Kellner != null) { if (Main_Kellner.KB_STOR) { k = KEY.ID.KASSABUCH_1; } }
+      KEY.ID k = KEY.ID.BAR;
+      // Waiters with KB_STOR use the storno key instead of the pay key.
+      if (Main_Kellner != null) { if (Main_Kellner.KB_STOR) { k = KEY.ID.STORNO; } }
       FunktionsTaste(k, 0, 0, null, null);
     }
 

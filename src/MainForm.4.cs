@@ -1,4 +1,3 @@
-using Hobex.ECR.PosData.Dto.LocalPos.Communication.Interface.Datastructure;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -11,7 +10,6 @@ using System.Media;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using static Kassa.Bons;
 using static Kassa.MainForm;
 
 namespace Kassa
@@ -621,7 +619,7 @@ namespace Kassa
                 if (SetupDlgIsVisible())
                 {
                     PlayFix();
-                    SetupDlg.SetupHaveButton(new Taste(theBut), (ModifierKeys & Keys.Control) == Keys.Control, false );
+                    SetupDlg.SetupHaveButton(new Taste(theBut, false), (ModifierKeys & Keys.Control) == Keys.Control, false );
                 }
                 else if(taste==null && IsPluPreisDialog())
                 {

@@ -234,7 +234,7 @@ namespace Kassa
         {
             e.Handled = false;
 
-            if (Vergleich.AddHours(-2) > DateTime.Now)
+            if (Vergleich > DateTime.Now.AddHours(2))
             {
                 Globals.KassaLog.Fatal(String.Format("Zeitsprung: SystemZeit Fehler \nAktuell = {0:yyyy-MM-dd HH:mm:ss}\nVergleich = {1:yyyy-MM-dd HH:mm:ss}",
                                                     DateTime.Now, Vergleich));
@@ -409,7 +409,7 @@ namespace Kassa
 
         void Taste_Click(StammTaste taste)
         {
-            if (Vergleich.AddHours(-2) > DateTime.Now)
+            if (Vergleich > DateTime.Now.AddHours(2))
             {
                 Globals.KassaLog.Fatal(String.Format("Zeitsprung: SystemZeit Fehler \nAktuell = {0:yyyy-MM-dd HH:mm:ss}\nLast = {1:yyyy-MM-dd HH:mm:ss}",
                                                     DateTime.Now, Vergleich));

@@ -315,8 +315,8 @@ namespace Kassa
 				}
 			}
 			DisplayWrite("", true, "", true);
-			// The staff closing only opens the settlement panel here and returns.
-			if (Mode == TagMonatAbre.ABR.Kel)
+			// The switch mode only opens the settlement panel here and returns.
+			if (Mode == TagMonatAbre.ABR.Wechsel)
 			{
 				// wechsle in das Abschluss Panel
 				DisplayWrite("Abrechnung", true, "", true);

@@ -12,8 +12,6 @@ namespace Kassa
     using System.Xml.Serialization;
     using System.Linq;
 
-    using TimApi;
-    using Hobex.ECR.Terminal;
 
     public partial class MainForm : Form
     {
@@ -598,7 +596,7 @@ namespace Kassa
                 }
                 else
                 {
-                    string Basis = System.IO.Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+                    string Basis = System.IO.Path.GetDirectoryName(Application.ExecutablePath);
                     string strZipCmd = System.IO.Path.Combine(Basis, "ZipBackup.cmd");
                     string strZipEXE = System.IO.Path.Combine(Basis, "7za.exe");
                     if (System.IO.File.Exists(strZipCmd)

@@ -423,7 +423,7 @@ namespace Kassa
             {
                 // When running under the Visual Studio host process, the ".vshost" part is cut out
                 // so the working directory is the program's own folder.
-                string dir = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+                string dir = Application.ExecutablePath;
                 int vsi = dir.IndexOf(".vshost");
                 if (vsi > 0)
                 {
@@ -896,7 +896,7 @@ namespace Kassa
                 DisplayWrite(sErr, true, "", true);
                 return;
             }
-            if (arg.artikelArt != Bon.ArtikelArt.Artikel)
+            if (arg.artikelArt != ArtikelArt.PLU)
             {
                 return;
             }
@@ -947,7 +947,7 @@ namespace Kassa
             Main_strPreisEbene = schedule.Display;
             // Main_PreisExklusiv is only set when a schedule applies. The early returns leave its
             // earlier value unchanged.
-            Main_PreisExklusiv = schedule.Exklusiv ? PreisArt.PreisErsatz : PreisArt.none;
+            Main_PreisExklusiv = schedule.Exklusiv ? PreisArt.exclusiv : PreisArt.normal;
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using System.Xml.Serialization;
-using Hobex.ECR.Terminal;
 using System.Media;
 using Kassa.Properties;
 using System.Diagnostics;
@@ -505,7 +504,7 @@ namespace Kassa
                 // TastenText
                 if (this.SetupDlgIsVisible())
                 {
-                    if (this.SetupDlg.lastSelect == SetupLastSelect.Tasten)
+                    if (this.SetupDlg.lastSelect == DlgSetup.LastSelect.Taste)
                     {
                         // The second argument tells number block keys (no page) apart from page
                         // keys with the same index.

@@ -10,9 +10,10 @@ namespace Kassa
 		public const int HWND_BROADCAST = 0xffff;
 		/// <summary>
 		/// Registered by name, so every process asking for "WM_SHOWME" gets the same message id and
-		/// a second start can reach the running one.
+		/// a second start can reach the running one. Without user32 (Mono on Linux) it is -1, a
+		/// message id that never arrives.
 		/// </summary>
-		public static readonly int WM_SHOWME = RegisterWindowMessage ("WM_SHOWME");
+		public static readonly int WM_SHOWME = Environment.OSVersion.Platform == PlatformID.Win32NT ? RegisterWindowMessage ("WM_SHOWME") : -1;
 
 		[DllImport ("user32")]
 		public static extern bool PostMessage (IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam);

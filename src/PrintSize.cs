@@ -3,5 +3,5 @@ namespace Kassa
 	/// <summary>
 	/// Values follow declaration order; schmal is 0 and therefore the default.
 	/// </summary>
-	internal enum PrintSize { schmal, mittel, lang };
+	internal enum PrintSize { schmal, mittel, lang, kurz = schmal };
 }

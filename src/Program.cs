@@ -33,7 +33,7 @@ namespace Kassa
 
 			AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Application_UIException); // Für restliche Exceptions im Haupt-Thread
 
-			string strExe = Process.GetCurrentProcess().MainModule.FileName;
+			string strExe = Application.ExecutablePath;
 			// When run under the Visual Studio host, the path is mapped back to the real exe so
 			// the .PC, .log and log folder names match.
 			int nVsHost = strExe.IndexOf(".vshost");
@@ -153,7 +153,7 @@ namespace Kassa
 						}
 						Globals.KassaLog.write(log.level.FATAL, "Stamm Pfad existiert nicht: " + Globals.iniVar.StammPath);
 						// With a missing local StammPath, the exe folder is searched instead.
-						Stamm.SearchDirectory(new DirectoryInfo(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName)), strFiles);
+						Stamm.SearchDirectory(new DirectoryInfo(Path.GetDirectoryName(Application.ExecutablePath)), strFiles);
 					}
 
 					// With no .prg found, Mandant and ActualStammPath keep their previous values.
@@ -192,7 +192,7 @@ namespace Kassa
 					}
 					SplashScreen.ShowLoadText("Lade Programmierung:\n"+Path.Combine(Globals.ActualStammPath, Globals.Mandant) + ".prg");
 
-					string strLog = string.Format(strLogStart, Application.ProductVersion.ToString(), Process.GetCurrentProcess().MainModule.FileName) + Environment.NewLine;
+					string strLog = string.Format(strLogStart, Application.ProductVersion.ToString(), Application.ExecutablePath) + Environment.NewLine;
 
 
 
@@ -290,7 +290,7 @@ namespace Kassa
 					}
 					// Bon receives the key only after the expiry check passes.
 					Bon.AES_KEY = Globals.AES_KEY;
-					Globals.AktivLog.Write("Start", "", string.Format(strLogStart, Application.ProductVersion.ToString(), Process.GetCurrentProcess().MainModule.FileName), "Mandant:" + Globals.Mandant);
+					Globals.AktivLog.Write("Start", "", string.Format(strLogStart, Application.ProductVersion.ToString(), Application.ExecutablePath), "Mandant:" + Globals.Mandant);
 					// Blocks until the main window closes; the mutex is released only afterwards.
 					Application.Run(new MainForm() { TopMost = true });
 					mutex.ReleaseMutex();

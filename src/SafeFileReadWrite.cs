@@ -143,7 +143,7 @@ namespace Kassa
 		/// With nEnde non-zero, only the last nEnde bytes are read, and the first non-empty line is
 		/// dropped because the seek may land mid-line. Empty lines are always skipped.
 		/// </summary>
-		public static List<string> ReadLines(StreamReader reader, int nEnde)
+		public static List<string> ReadLines(StreamReader reader, int nEnde = 0)
 		{
 			List<string> rc = new List<string>();
 			if (nEnde != 0 && reader.BaseStream.Length > nEnde)

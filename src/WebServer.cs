@@ -637,7 +637,7 @@ namespace Kassa
                         if (kel.PreisEbene != 0 && !kel.KB_PREISEBENE_FIX)
                         {
                             nPreisEbene = kel.PreisEbene;
-                            preisArt = kel.KB_PREIS_EXKLUSIV ? PreisArt.fixexclusiv : PreisArt.fix;
+                            preisArt = kel.KB_PREIS_EXKLUSIV ? PreisArt.fixexclusiv : PreisArt.fixiert;
                         }
                     }
                     if (nPreisEbene == 0 && !bHausKellner)

@@ -72,7 +72,7 @@ namespace Kassa
         /// </summary>
         public static bool ExistDll()
         {
-            return System.IO.File.Exists(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName), "TimApi.dll"));
+            return System.IO.File.Exists(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TimApi.dll"));
         }
 
         /// <summary>
@@ -172,11 +172,9 @@ namespace Kassa
             // and finishes, and the CommitAsync branch there is not used.
             settings.AutoCommit = true;
             settings.IntegratorId = "YOUR-INTEGRATOR-ID";
-            settings.LogDir = ".\\log\\TimLOG";
-            // LogDir is relative to the working directory, while the folder is created beside the
-            // executable; the two paths only match when the program starts from its own folder.
-            string s = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
-            s += "\\log\\TimLOG";
+            // The TimApi log folder lies beside the executable.
+            string s = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", "TimLOG");
+            settings.LogDir = s;
             if (!Directory.Exists(s)) Directory.CreateDirectory(s);
 
             // Empty or zero master-data values leave the library defaults in place.

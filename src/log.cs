@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Hobex.ECR.Terminal.Logger;
 
 namespace Kassa
 {
@@ -41,7 +42,7 @@ namespace Kassa
         public log()
         {
             // dafault Name = Assembly/Compile-Path + Assembly-Name + .log
-            string mod = Process.GetCurrentProcess().MainModule.FileName;
+            string mod = System.Windows.Forms.Application.ExecutablePath;
             int debugPos = mod.IndexOf(".vshost");
             if (debugPos > 0)
             {

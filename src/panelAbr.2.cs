@@ -133,7 +133,7 @@ namespace Kassa
                 long o = b.BetragGesamt;
                 // When a payment type is chosen, n is the part paid that way and o stays the full
                 // total; a differing full total is then shown after it in brackets.
-                long n = (int)za == 0 ? o : b.BetragZahlArt(za);
+                long n = za == ZahlArt.none ? o : b.BetragZahlArt(za);
                 string s = helper.Ziff2Komm(n, ',');
                 // Report rows in a non-aggregated sort show their amount in brackets, which sets
                 // them apart from single receipts.
@@ -213,10 +213,10 @@ namespace Kassa
 
                     // Area name has priority over "Beleg n"; with neither, the first word of Info
                     // is shown in the same column.
-                    if (b.bereich.art != bereich._art.none || !b.bereich.IsEmpty || b.TSTOR_RC)
+                    if (b.bereich.art != BereichArt.BAR || !b.bereich.IsEmpty || b.TSTOR_RC)
                     {
                         string sT = b.BelegNummer > 0 ? String.Format("Beleg {0}", b.BelegNummer) : "";
-                        if(b.bereich.art != bereich._art.none)
+                        if(b.bereich.art != BereichArt.BAR)
                             sT = b.bereich.Name;
                         if(!String.IsNullOrEmpty(sT))
                             e.Graphics.DrawString(sT, e.Font, brush, fPosX + abrPos[3], e.Bounds.Top + 1);
@@ -515,7 +515,7 @@ namespace Kassa
                 {
                     FormatString s = lb.Items[e.Index] as FormatString;
                     // Left-aligned format strings start at the text indent, the others at une.
-                    s.nOff = s.align == FormatString.Align.Left ? nPos : (int)une;
+                    s.nOff = s.align == System.Windows.Forms.VisualStyles.HorizontalAlign.Left ? nPos : (int)une;
                     s.Draw(e, brush);
                     return;
                 }

@@ -315,7 +315,7 @@ namespace Kassa
                 // The stock report depends on the stock mode. With no stock it is refused; with
                 // consumption stock the detail list is used in stock mode; otherwise the full
                 // stock list is shown.
-                if (Globals.IsLager() == LagerArt.keines)
+                if (Globals.IsLager() == LagerArt.kein)
                 {
                     MyMessageBox.Show(this, "Lager nicht erlaubt", MessageBoxButtons.OK, false, null, null);
                     return;
@@ -363,6 +363,12 @@ namespace Kassa
             bEdit = false;
             Abr_lstTage_Select();
         }
+        private void Abr_lbTage_Click(object sender, EventArgs e)
+        {
+            // Reads the day list of the chosen months again, for receipts booked meanwhile.
+            Abr_ReFillTage(null);
+            Abr_lstTage_Select();
+        }
         private void Abr_FillList_Tage(bool bReload = true)
         {
             abrBon_TagBons = abrBon_TagBons ?? new List<Bon>();
@@ -399,7 +405,7 @@ namespace Kassa
             Abr_lstTage.Items.AddRange(abrBon_TagBons.ToArray());
             Abr_lstTage.Invalidate();
         }
-        private void Abr_chFilterTyp_Click(object sender, EventArgs e)
+        private void Abr_rbTyp_CheckedChanged(object sender, EventArgs e)
         {
             if (bEdit)
                 return;
@@ -470,9 +476,91 @@ namespace Kassa
                 return;
             }
             int nr = 0;
-            int.TryParse(Abr_cbPLUFilter.SelectedItem.ToString().Substring(0, 4), out nr);
+            int.TryParse(Abr_cbPLUFilter.SelectedItem.ToString().Substring(0, 5).Trim(), out nr);
             Abr_edPLUFilter.Text = nr.ToString();
             bEdit = false;
+        }
+
+        private void Abr_butFilter_Click(object sender, EventArgs e)
+        {
+            // "Filter" opens and closes the filter panel; its "Anwenden" reloads the current view
+            // with the filter and closes the panel unless it is pinned.
+            if (sender == Abr_butFilter)
+            {
+                panelFilter.Visible = !panelFilter.Visible;
+                panelFilter.BringToFront();
+                return;
+            }
+            Globals.AktivLog.Write("", "", "Abr. Taste Filter anwenden", "");
+            Abr_rbTyp_CheckedChanged(sender, e);
+            setFilterButColor();
+            if (!bPinned)
+                panelFilter.Visible = false;
+        }
+
+        private void Filt_butKeinFilter_Click(object sender, EventArgs e)
+        {
+            Globals.AktivLog.Write("", "", "Abr. Taste Kein Filter", "");
+            bEdit = true;
+            abrFilter.Init();
+            foreach (ComboBox cb in new ComboBox[] { Abr_cbSparteFilter, Abr_cbKelFilter, Abr_cbPLUFilter, Abr_cbTypBar })
+                if (cb.Items.Count > 0)
+                    cb.SelectedIndex = 0;
+            foreach (TextBox ed in new TextBox[] { Abr_edPLUFilter, Abr_edVerkaufStelle, Abr_edTextFilter, Abr_edZeitVon, Abr_edZeitBis, Abr_edDatumVon, Abr_edDatumBis })
+                ed.Text = "";
+            FilterToDialog();
+            bEdit = false;
+            Abr_rbTyp_CheckedChanged(sender, e);
+            setFilterButColor();
+        }
+
+        private void Abr_butResetSparte_Click(object sender, EventArgs e)
+        {
+            if (Abr_cbSparteFilter.Items.Count > 0)
+                Abr_cbSparteFilter.SelectedIndex = 0;
+        }
+
+        private void Abr_butResetBediener_Click(object sender, EventArgs e)
+        {
+            if (Abr_cbKelFilter.Items.Count > 0)
+                Abr_cbKelFilter.SelectedIndex = 0;
+        }
+
+        private void Abr_butResetPLU_Click(object sender, EventArgs e)
+        {
+            // The PLU number field follows through Abr_cbPLUFilter_SelectedIndexChanged.
+            if (Abr_cbPLUFilter.Items.Count > 0)
+                Abr_cbPLUFilter.SelectedIndex = 0;
+        }
+
+        private void Filt_butFix_Click(object sender, EventArgs e)
+        {
+            bPinned = !bPinned;
+            Filt_butFix.Image = bPinned ? pinRot : pinGrau;
+        }
+
+        private void panelFilter_MouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left)
+                MouseFilt = e.Location;
+        }
+
+        private void panelFilter_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left)
+                return;
+            panelFilter.Left += e.X - MouseFilt.X;
+            panelFilter.Top += e.Y - MouseFilt.Y;
+        }
+
+        private void butKeyboard_Click(object sender, EventArgs e)
+        {
+            OnScreenKeyboard.Toggle();
+        }
+
+        private void setFilterButColor()
+        {
+            Abr_butFilter.BackColor = abrFilter.IsFilter() ? Color.LightCoral : Color.LightGreen;
         }
         #endregion Filter
         #endregion
@@ -825,7 +913,7 @@ namespace Kassa
         #endregion Lager
         private void Abr_butLager_Click(object sender, EventArgs e)
         {
-            if (Globals.IsLager() == LagerArt.keines)
+            if (Globals.IsLager() == LagerArt.kein)
             {
                 return;
             }

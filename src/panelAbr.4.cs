@@ -3,7 +3,9 @@ namespace Kassa
     using System;
     using System.Collections.Generic;
     using System.Drawing;
+    using System.IO;
     using System.Linq;
+    using System.Text;
     using System.Windows.Forms;
 
     public partial class panelAbr : UserControl
@@ -581,6 +583,115 @@ namespace Kassa
         private bool Abr_butXML_Ena()
         {
             return (((this.abrTyp == AbrTyp.SPARTE) || (this.abrTyp == AbrTyp.BONLIST)) || (this.abrTyp == AbrTyp.DETAIL)) || (this.abrTyp == AbrTyp.LAGER);
+        }
+
+        /// <summary>
+        /// Writes the current view to the export folder: the department report as XML
+        /// (BonDruckXML.SpartenAbr2XML), each chosen receipt of the receipt list as receipt XML
+        /// (BonDruckXML.GenerateBonXML), the detail and stock lists as CSV. The file name starts
+        /// with the period.
+        /// </summary>
+        private void Abr_butXML_Click(object sender, EventArgs e)
+        {
+            Globals.AktivLog.Write("", "", "Abr. Taste Export", "", null, "", null, "", "", "", "", "");
+            string strZeitraum = this.GetAbrZeitraum(true).Replace(" ", "");
+            bool bNetto = Globals.StammDaten.sysNetto;
+            StringBuilder sb = new StringBuilder();
+            if (this.abrTyp == AbrTyp.SPARTE && this.abrSparte != null)
+            {
+                this.Abr_Export(strZeitraum + "_Sparte.xml", BonDruckXML.SpartenAbr2XML(new BonListe(this.abrSparte), this.GetAbrZeitraum(false), string.Format("{0:dd.MM.yyyy HH:mm}", DateTime.Now), 0));
+            }
+            else if (this.abrTyp == AbrTyp.BONLIST)
+            {
+                StammDrucker dru = Globals.StammDaten.getStammDrucker(Globals.StammDaten.AbrechnungDrucker - 1, false);
+                foreach (Bon sel in this.Abr_lstAnzeige.SelectedItems.OfType<Bon>().Where(b => b.ZeileArt != Bon.Zeile.Filter).ToList())
+                {
+                    List<Bon> bonList = this.Abr_ReadBon(sel);
+                    if (dru == null || bonList.Count == 0)
+                        continue;
+                    if (!this.Abr_Export(string.Format("{0:yyyyMMdd}_{1}_Bon.xml", sel.BelegDatumUhrzeit, sel.strBelegNum.Trim()), BonDruckXML.GenerateBonXML(new BonListe(bonList), dru)))
+                        break;
+                }
+            }
+            else if (this.abrTyp == AbrTyp.DETAIL || (this.abrTyp == AbrTyp.LAGER && Globals.IsLager() == LagerArt.verbrauch))
+            {
+                sb.AppendLine("PLU-Nr;Sparte;Name;Stück;Preis;Summe;Preisebene;Info");
+                foreach (DetailItem d in this.Abr_lstAnzeige.Items.OfType<DetailItem>().Where(d => d.typ != DetailItem.Typ.Filter && d.typ != DetailItem.Typ.Head))
+                {
+                    sb.AppendLine(string.Format("{0};{1};{2};{3};{4};{5};P{6};{7}", d.PluNummer, d.SpaNummer + 1, d.Name.Replace("/@", " "), d.strStk, d.strEPreis(bNetto), d.strBetrag(bNetto), d.PreisEbene + 1,
+                        ((d.TRAINING ? "Training " : "") + (d.STORNO ? "Storno " : "") + (d.HAUS ? "Haus " : "")).Trim()));
+                }
+                this.Abr_Export(strZeitraum + (this.abrTyp == AbrTyp.DETAIL ? "_Detail.csv" : "_Lager.csv"), sb.ToString());
+            }
+            else if (this.abrTyp == AbrTyp.LAGER)
+            {
+                sb.AppendLine(LagerItem.strCsvListHead);
+                foreach (LagerItem l in this.Abr_lstAnzeige.Items.OfType<LagerItem>().Where(l => l.typ == LagerItem.Typ.Zeile))
+                    sb.AppendLine(l.toCSVList());
+                this.Abr_Export(strZeitraum + "_Lager.csv", sb.ToString());
+            }
+        }
+
+        /// <summary>
+        /// DEP export (RKSV) of the signed receipts of the shown period on its own thread; the
+        /// progress shows in ExportLbProgress, the result in a message.
+        /// </summary>
+        private void Abr_butExport_Click(object sender, EventArgs e)
+        {
+            Globals.AktivLog.Write("", "", "Abr. Taste DEP Export", "", null, "", null, "", "", "", "", "");
+            if (this.exp != null && this.exp.IsAlive)
+                return;
+            // The period comes as "yyyyMMdd" (days) or "yyyyMM" (months), a range as "von - bis".
+            string[] sss = this.GetAbrZeitraum(true).Split(new string[] { " - " }, StringSplitOptions.RemoveEmptyEntries);
+            DateTime von, bis;
+            if (sss.Length == 0
+                || !DateTime.TryParseExact(sss[0].Trim(), sss[0].Trim().Length == 8 ? "yyyyMMdd" : "yyyyMM", null, System.Globalization.DateTimeStyles.None, out von)
+                || !DateTime.TryParseExact(sss[sss.Length - 1].Trim(), sss[sss.Length - 1].Trim().Length == 8 ? "yyyyMMdd" : "yyyyMM", null, System.Globalization.DateTimeStyles.None, out bis))
+            {
+                MyMessageBox.Show(this, "Kein Zeitraum gewählt");
+                return;
+            }
+            bis = sss[sss.Length - 1].Trim().Length == 8 ? bis.AddDays(1).AddSeconds(-1) : bis.AddMonths(1).AddSeconds(-1);
+            this.flags = ExportFlags.Keine;
+            this.exp = new ExportDEP_Thread(Globals.StammDaten.KassenID, von, bis, this.flags);
+            this.exp.logDelegate = Globals.KassaLog.InfoFormat;
+            this.exp.Progress += (s, arg) => this.BeginInvoke((Action)(() => this.ExportLbProgress.Text = arg.strMeldung));
+            this.exp.Fertig += (s, arg) => this.BeginInvoke((Action)(() =>
+            {
+                this.ExportLbProgress.Visible = false;
+                this.Abr_butExport.Enabled = true;
+                MyMessageBox.Show(this, arg.strMeldung, MessageBoxButtons.OK, !arg.bOK);
+            }));
+            this.ExportLbProgress.Text = string.Format("DEP Export {0:dd.MM.yyyy} - {1:dd.MM.yyyy}", von, bis);
+            this.ExportLbProgress.Visible = true;
+            this.Abr_butExport.Enabled = false;
+            this.exp.Start();
+        }
+
+        /// <summary>
+        /// Writes one export file into StammDaten.ImportExportPfadLang; an existing file is only
+        /// replaced after asking. Returns false when nothing was written.
+        /// </summary>
+        private bool Abr_Export(string strName, string strText)
+        {
+            string strFile = Path.Combine(Globals.StammDaten.ImportExportPfadLang, strName);
+            try
+            {
+                if (!Directory.Exists(Globals.StammDaten.ImportExportPfadLang))
+                    Directory.CreateDirectory(Globals.StammDaten.ImportExportPfadLang);
+                if (File.Exists(strFile) && MyMessageBox.Show(this, "Die Export Datei: " + strName + " existiert bereits", MessageBoxButtons.OKCancel, false, "Export") != DialogResult.OK)
+                    return false;
+                File.WriteAllText(strFile, strText, Encoding.UTF8);
+            }
+            catch (Exception ex)
+            {
+                Globals.KassaLog.ErrorFormat("Abr_Export {0}: {1}", strFile, ex.Message);
+                MyMessageBox.Show(this, "Export Fehler:\n" + ex.Message, MessageBoxButtons.OK, true);
+                return false;
+            }
+            Globals.KassaLog.InfoFormat("Abr_Export {0}", strFile);
+            MyMessageBox.Show(this, "Export: " + strFile);
+            return true;
         }
     }
 }

@@ -1,4 +1,3 @@
-using Hobex.ECR.Terminal;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -197,7 +196,7 @@ namespace Kassa
             if (Abr_lstTage.Bottom > Abr_panFooter.Top - 10) Abr_lstTage.Height = Abr_panFooter.Top - 10 - Abr_lstTage.Top;
             if (Abr_lstAnzeige.Bottom > Abr_panFooter.Top - 10) Abr_lstAnzeige.Height = Abr_panFooter.Top - 10 - Abr_lstAnzeige.Top;
 
-            Abr_butLager.Visible = Globals.IsLager() ? true : false;
+            Abr_butLager.Visible = Globals.IsLager() != LagerArt.kein;
         }
 
         private void panelAbrechnung_VisibleChanged(object sender, EventArgs e)
@@ -466,6 +465,68 @@ namespace Kassa
             Abr_lstTage.SelectedIndex = -1;
             Abr_ReFillTage(null);
             Abr_lstTage_Select();
+        }
+
+        private void Abr_butFertig_Click(object sender, EventArgs e)
+        {
+            Globals.AktivLog.Write("", "", "Abr. Taste Fertig", "");
+            (Parent as MainForm)?.switchBack();
+        }
+
+        /// <summary>
+        /// Shows the chosen receipt of the receipt list in dlgEinzelBon. A void there goes back to
+        /// the sales screen, which gets the receipt through StornoBelegHandler.
+        /// </summary>
+        private void Abr_butShowBon_Click(object sender, EventArgs e)
+        {
+            Bon sel = Abr_lstAnzeige.SelectedItem as Bon;
+            if (abrTyp != AbrTyp.BONLIST || sel == null || sel.ZeileArt == Bon.Zeile.Filter)
+                return;
+            Globals.AktivLog.Write("", "", "Abr. Taste Bon Zeigen", sel.strBelegNum);
+            List<Bon> bonList = Abr_ReadBon(sel);
+            if (bonList.Count == 0)
+                return;
+            dlgEinzelBon dlg = new dlgEinzelBon(Globals.bonDruck, Globals.BonDaten);
+            dlg.bonListe = new BonListe(bonList);
+            dlg.bStornoErlaubt = bIsKassa && !sel.bonArtAbr;
+            dlg.StornoBelegHandler += (s, arg) =>
+            {
+                (Parent as MainForm)?.switchBack();
+                StornoBelegHandler?.Invoke(this, arg);
+            };
+            dlg.ShowDialog(this);
+        }
+
+        /// <summary>
+        /// All lines of the receipt that a row of the receipt list stands for, from the month file
+        /// of its date or else from the other chosen months.
+        /// </summary>
+        List<Bon> Abr_ReadBon(Bon sel)
+        {
+            List<Bon> bonList = new List<Bon>();
+            AbrFilter filter = new AbrFilter();
+            filter.abrTyp = AbrTyp.EINZELBON;
+            filter.Beleg = sel.BelegNummer > 0 ? sel.BelegNummer : sel.ReNummer;
+            string strMonat = String.Format("{0:yyyy_MM_}", sel.BelegDatumUhrzeit);
+            foreach (string strFile in abrFileNames.OrderBy(f => Path.GetFileName(f).StartsWith(strMonat) ? 0 : 1))
+            {
+                if (File.Exists(strFile))
+                    FileBon.readBonFile(strFile, ref bonList, filter);
+                if (bonList.Count > 0)
+                    break;
+            }
+            return bonList;
+        }
+
+        private void Abr_lstAnzeige_MouseDoubleClick(object sender, MouseEventArgs e)
+        {
+            Abr_butShowBon_Click(sender, e);
+        }
+
+        private void Abr_lstAnzeige_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            if (e.KeyChar == (char)Keys.Enter)
+                Abr_butShowBon_Click(sender, e);
         }
 
         void SetLabelPosition(Control ctrl, float szPos, bool bLinks = false)

@@ -7,6 +7,12 @@ using System.Windows.Forms;
 
 
 namespace Kassa {
+/// <summary>
+/// Bit positions of StammSparte.Flags; SP_BON and SP_DR1..SP_DR10 sit on the bits of the SESAM
+/// SPADEF flags (0x00200000..0x80000000), the printer mask of the receipt line.
+/// </summary>
+public enum SP_index { SP_ENA, SP_KEINE_RKSV, SP_KEINE_RKSV2, SP_BETRAG_NEG, SP_Frei, SP_Nummern, SP_AutoNum, SP_Export, SP_NETTO, SP_NAME_GROSS, SP_BON = 21, SP_DR1 = 22, SP_DR2, SP_DR3, SP_DR4, SP_DR5, SP_DR6, SP_DR7, SP_DR8, SP_DR9, SP_DR10 }
+
 public class StammSparte : IStamm, System.IComparable {
     public enum BarTyp {
         BAR,

@@ -15,7 +15,7 @@ dotnet build tests/Kassa.Tests.csproj -nologo -v q -c Debug
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 out=tests/bin/Debug/net48
 rc=0
-xvfb-run -a mono "$runner" "$out/Kassa.Tests.dll" -noshadow -xml "$out/result.xml" || rc=$?
+xvfb-run -a mono "$runner" "$out/Kassa.Tests.dll" -noshadow -parallel none -xml "$out/result.xml" || rc=$?
 python3 - "$out/result.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET
 a = ET.parse(sys.argv[1]).getroot().find('assembly')

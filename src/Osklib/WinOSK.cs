@@ -77,5 +77,10 @@ namespace Osklib.Interop
 internal static class Useful
 {
 	[DllImport("shell32.dll", EntryPoint = "IsUserAnAdmin", SetLastError = false)]
-	public static extern bool IsUserAnAdministrator();
+	static extern bool IsUserAnAdmin();
+
+	/// <summary>
+	/// Where shell32 does not exist (Mono on Linux) the user counts as no administrator.
+	/// </summary>
+	public static bool IsUserAnAdministrator() { try { return IsUserAnAdmin(); } catch (DllNotFoundException) { return false; } }
 }

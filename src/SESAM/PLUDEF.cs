@@ -255,7 +255,8 @@ namespace Kassa.SESAM
             plu.PL_DR10 = ((flag & PL_DR10) != 0);
 
             plu.nWarenGruppe = this.wargrp;
-            plu.nSparte = this.sparte;
+            // The register counts departments from 1, nSparte is the 0-based department index.
+            plu.nSparte = this.sparte - 1;
             plu.Display = Name.Trim();
             plu.nPreis1 = this.p1;
             plu.nPreis2 = this.p2;

@@ -1,0 +1,150 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace Kassa.Tests
+{
+	/// <summary>
+	/// Card payment through each driver against the terminal stand-in stubs/ecr_terminal.py on
+	/// loopback (it approves up to 1000,00 and declines above), and the receipt parsing.
+	/// </summary>
+	public class EcrTests : IDisposable
+	{
+		readonly Process terminal;
+		readonly int nPort;
+
+		public EcrTests()
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			nPort = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			while (dir != null && !File.Exists(Path.Combine(dir, "stubs", "ecr_terminal.py")))
+				dir = Path.GetDirectoryName(dir);
+			terminal = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}\" --port {1} --delay 0", Path.Combine(dir, "stubs", "ecr_terminal.py"), nPort))
+			{ UseShellExecute = false, RedirectStandardOutput = true });
+			terminal.StandardOutput.ReadLine();   // "ecr_terminal on …": listening
+
+			Globals.StammDaten = new FileStamm();
+		}
+
+		public void Dispose()
+		{
+			terminal.Kill();
+			terminal.WaitForExit();
+		}
+
+		ECR_EventArgs Pay(StammECR.ECRTyp typ, long nBetrag, out IECR ecr, out string strBeleg)
+		{
+			StammECR stamm = Globals.StammDaten.getStammECR(0, true);
+			stamm.Exist = true;
+			stamm.ecrTyp = typ;
+			stamm.strIP = "127.0.0.1";
+			stamm.nPort = nPort;
+			stamm.strTID = "T1";
+
+			ECR_EventArgs fertig = null;
+			string beleg = "";
+			ManualResetEvent done = new ManualResetEvent(false);
+			EventHandler<ECR_EventArgs> evFertig = (s, e) => { fertig = e; done.Set(); };
+			EventHandler<ECR_EventArgs> evBeleg = (s, e) => beleg += e.strText;
+			if (typ == StammECR.ECRTyp.HOBEX_TECS)
+				ecr = new ECR_HobexTECS(0, null, null, evFertig, evBeleg);
+			else if (typ == StammECR.ECRTyp.HOBEX_ZVT)
+				ecr = new ECR_HobexZVT(0, null, null, evFertig, evBeleg);
+			else
+				ecr = new ECR_Six(0, null, null, evFertig, evBeleg);
+
+			Assert.True(ecr.PurchaseAsync(nBetrag));
+			Assert.True(done.WaitOne(20000));
+			strBeleg = beleg;
+			return fertig;
+		}
+
+		[Theory]
+		[InlineData(StammECR.ECRTyp.HOBEX_TECS)]
+		[InlineData(StammECR.ECRTyp.HOBEX_ZVT)]
+		[InlineData(StammECR.ECRTyp.SIX)]
+		public void Zahlung_liefert_Belegnummer_TxId_und_Kundenbeleg(StammECR.ECRTyp typ)
+		{
+			ECR_EventArgs e = Pay(typ, 1250, out IECR ecr, out string strBeleg);
+
+			Assert.Equal(ZvtResultCode.OK, e.Result);
+			Assert.Equal("000001", ecr.strReceiptNo);
+			Assert.EndsWith("-000001-00001250", ecr.strTransactionID);
+			Assert.Contains("EUR 12,50", strBeleg);
+			Assert.False(ecr.isInProgress);
+		}
+
+		[Theory]
+		[InlineData(StammECR.ECRTyp.HOBEX_TECS)]
+		[InlineData(StammECR.ECRTyp.HOBEX_ZVT)]
+		[InlineData(StammECR.ECRTyp.SIX)]
+		public void Abgelehnter_Betrag_meldet_den_Text_des_Terminals(StammECR.ECRTyp typ)
+		{
+			ECR_EventArgs e = Pay(typ, 200000, out IECR ecr, out string strBeleg);
+
+			Assert.Equal(ZvtResultCode.Error, e.Result);
+			Assert.Contains("Limit überschritten", e.strText);
+			Assert.True(string.IsNullOrEmpty(ecr.strTransactionID));
+		}
+	}
+
+	/// <summary>
+	/// Terminal receipts: ZVT printer result with TLV lines, and the protocol form of receipt lines.
+	/// </summary>
+	public class EcrBelegTests
+	{
+		[Fact]
+		public void Druckerbeleg_des_Terminals_wird_aus_TLV_Zeilen_gelesen()
+		{
+			// 06 D1 len | 06 len { 1F07 01 02 (cardholder) | 25 len { 07 "Zeile 1" | 07 "Betrag" } }
+			byte[] z1 = { 0x07, 0x07, (byte)'Z', (byte)'e', (byte)'i', (byte)'l', (byte)'e', (byte)' ', (byte)'1' };
+			byte[] z2 = { 0x07, 0x06, (byte)'B', (byte)'e', (byte)'t', (byte)'r', (byte)'a', (byte)'g' };
+			byte[] tlv = new byte[4 + 2 + z1.Length + z2.Length];
+			int n = 0;
+			foreach (byte b in new byte[] { 0x1F, 0x07, 0x01, 0x02, 0x25, (byte)(z1.Length + z2.Length) }) tlv[n++] = b;
+			z1.CopyTo(tlv, n); n += z1.Length;
+			z2.CopyTo(tlv, n);
+			byte[] buffer = new byte[3 + 3 + tlv.Length];
+			buffer[0] = 0x06; buffer[1] = 0xD1; buffer[2] = (byte)(3 + tlv.Length);
+			buffer[3] = 0x06; buffer[4] = 0x81; buffer[5] = (byte)tlv.Length;   // BER length in long form
+			tlv.CopyTo(buffer, 6);
+
+			ZVT_PrinterResult res = new ZVT_PrinterResult(buffer, 0);
+
+			Assert.Equal(ZvtResultCode.CardHolder, res.BelegType);
+			Assert.Equal("Zeile 1\nBetrag", res.Beleg());
+		}
+
+		[Fact]
+		public void TLV_Element_mit_zweibytigem_Tag_und_Laenge_0x82()
+		{
+			byte[] buffer = { 0x00, 0x1F, 0x37, 0x82, 0x00, 0x02, 0x82, 0x01, 0xFF };
+			TLV_Data t = new TLV_Data();
+
+			Assert.Equal(7, t.parse(buffer, 1));
+			Assert.Equal("1F37", t.tag.strTag);
+			Assert.Equal(0x82, t.getByte(0));
+			Assert.Equal(2, t.data.Count);
+		}
+
+		[Fact]
+		public void Tagesabschluss_Zeilen_werden_zweispaltig_und_zentriert_gelesen()
+		{
+			Assert.False(ECR_Base.splitProt(ECR_Base.stringProt("Summe          EUR 22,40\r"), out string d1, out string v1));
+			Assert.Equal("Summe", d1);
+			Assert.Equal("EUR 22,40", v1);
+			Assert.True(ECR_Base.splitProt(ECR_Base.stringProt("      Tagesabschluss"), out string d2, out string v2));
+			Assert.Equal("Tagesabschluss", d2);
+			Assert.False(ECR_Base.splitProt("  Beleg-Nr.  000001", out string d3, out string v3));
+			Assert.Equal("  Beleg-Nr.  000001", d3);
+		}
+	}
+}

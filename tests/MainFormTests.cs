@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Kassa.Tests
+{
+	/// <summary>
+	/// Program start and main window: the start under Mono, the demo licence, the activity log, the
+	/// backup and the key dispatch of the main window on the example client (data/).
+	/// </summary>
+	public class MainFormTests : IDisposable
+	{
+		readonly string strTemp = Path.Combine(Path.GetTempPath(), "KassaMainForm_" + Guid.NewGuid().ToString("N"));
+
+		public MainFormTests()
+		{
+			Directory.CreateDirectory(strTemp);
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(strTemp, true); } catch (IOException) { }
+		}
+
+		[Fact]
+		public void Start_ohne_user32_laesst_die_Nachrichtenkennung_ungenutzt()
+		{
+			// The static initializer ran user32 on Mono before Program.Main's first line.
+			int n = NativeMethods.WM_SHOWME;
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				Assert.Equal(-1, n);
+		}
+
+		[Fact]
+		public void ReadKey_nimmt_keine_Key_Datei_an_und_startet_im_Demo_Mode()
+		{
+			string strKey = Path.Combine(strTemp, "kassa.key");
+			File.WriteAllBytes(strKey, Enumerable.Range(0, 256).Select(i => (byte)i).ToArray());
+
+			Assert.False(Globals.ReadKey(strKey));
+			Assert.True(Globals.Demo);
+			Assert.False(Globals.IsKeyExpired);
+			Assert.Equal(SESAMKEY.KasEnable.Komplett, Globals.VersionEnable);
+			Assert.Equal("", Globals.AES_KEY);
+			Assert.False(Globals.ReadKey(Path.Combine(strTemp, "fehlt.key")));
+		}
+
+		[Fact]
+		public void AktivLog_schreibt_eine_CSV_Zeile_je_Aktion_nur_wenn_eingeschaltet()
+		{
+			string strFile = Path.Combine(strTemp, "Prot.log");
+			logProt prot = new logProt() { strFile = strFile };
+			bool bAktiv = Globals.iniVar.ActivLog;
+			try
+			{
+				Globals.iniVar.ActivLog = false;
+				prot.Write("Main", "", "Aus");
+				Assert.False(File.Exists(strFile));
+
+				Globals.iniVar.ActivLog = true;
+				prot.Write("Main", "++V1", "Taste", "a;b\nc", 5, "Tisch 1");
+			}
+			finally
+			{
+				Globals.iniVar.ActivLog = bAktiv;
+			}
+			string[] lines = File.ReadAllLines(strFile);
+			Assert.Equal(2, lines.Length);
+			Assert.Equal(lines[0].Count(c => c == ';'), lines[1].Count(c => c == ';'));
+			Assert.Contains("Main; ;", lines[1]);
+			Assert.Contains(";++V1;Taste;a,b c;5;Tisch 1;", lines[1]);
+		}
+
+		[Fact]
+		public void Datensicherung_kopiert_den_Stammordner_ohne_den_Sicherungsordner_darin()
+		{
+			File.WriteAllText(Path.Combine(strTemp, "kassa.prg"), "[PLU]");
+			Directory.CreateDirectory(Path.Combine(strTemp, "lfd"));
+			File.WriteAllText(Path.Combine(strTemp, "lfd", "kassa.tbl"), "x");
+			string strStamm = Globals.ActualStammPath;
+			try
+			{
+				Globals.ActualStammPath = strTemp;
+				Assert.True(DatenSicherung.CheckBackupPath(null, "BAK_TAG", false, out string strZiel));
+				Assert.Equal(Path.Combine(strTemp, "BAK_TAG"), strZiel);
+
+				Assert.Equal(2, DatenSicherung.BackupAll(strTemp, strZiel));
+				// A second backup finds the first one inside the source and leaves it out.
+				Assert.Equal(2, DatenSicherung.BackupAll(strTemp, strZiel));
+				Assert.True(File.Exists(Path.Combine(strZiel, "lfd", "kassa.tbl")));
+				Assert.False(Directory.Exists(Path.Combine(strZiel, "BAK_TAG")));
+			}
+			finally
+			{
+				Globals.ActualStammPath = strStamm;
+			}
+		}
+
+		/// <summary>
+		/// The example client from data/, copied so that the test writes nothing into the checkout.
+		/// </summary>
+		string BeispielMandant()
+		{
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			while (dir != null && !File.Exists(Path.Combine(dir, "data", "kassa.prg")))
+				dir = Path.GetDirectoryName(dir);
+			Assert.NotNull(dir);
+			string strStamm = Path.Combine(strTemp, "data");
+			Directory.CreateDirectory(strStamm);
+			File.Copy(Path.Combine(dir, "data", "kassa.prg"), Path.Combine(strStamm, "kassa.prg"));
+			return strStamm;
+		}
+
+		[Fact]
+		public void FunktionsTaste_baut_die_Eingabe_und_fuehrt_Tasten_aus()
+		{
+			Globals.ActualStammPath = BeispielMandant();
+			Globals.Mandant = "kassa";
+			MainForm form = new MainForm();
+			try
+			{
+				// ZIFF values are the digit minus one, so the "0" key carries -1.
+				Assert.True(form.FunktionsTaste(KEY.ID.ZIFF, 0, 0, null));
+				form.FunktionsTaste(KEY.ID.ZIFF, -1, 0, null);
+				form.FunktionsTaste(KEY.ID.COMMA, 0, 0, null);
+				form.FunktionsTaste(KEY.ID.ZIFF, 4, 0, null);
+				Assert.Equal("10,5", form.Display);
+				Assert.True(form.FunktionsTaste(KEY.ID.BS, 0, 0, null));
+				form.FunktionsTaste(KEY.ID.ZIFF, 9, 0, null);
+				Assert.Equal("10,a", form.Display);
+				form.DisplayWrite("", true);
+				Assert.False(form.FunktionsTaste(KEY.ID.BS, 0, 0, null));
+
+				// A till key runs its KassaAktion handler: the article key books one line.
+				StammTaste taste = Globals.StammDaten.getStammTaste(0, false, false);
+				Assert.True(form.FunktionsTaste(taste.KeyID, taste.Value, taste.Mode, taste));
+				Assert.Single(form.ListBox.Items.Cast<object>());
+				Assert.True(form.FunktionsTaste(KEY.ID.UP, 0, 0, null));
+				Assert.Equal(0, form.ListBox.SelectedIndex);
+			}
+			finally
+			{
+				FileWatcher.StopWatcher();
+				Globals.StopAllThreads();
+				form.Dispose();
+			}
+		}
+	}
+}
