@@ -55,8 +55,8 @@ namespace Kassa
 		}
 
 		/// <summary>
-		/// One tax block in the list: a head row with the title, the rates, and a sum row when
-		/// there is more than one rate. Nothing when the block is empty.
+		/// One tax block in the list: the title, a head row, the rates, and a sum row when there is
+		/// more than one rate. Nothing when the block is empty.
 		/// </summary>
 		public static void DruckSteuer(ListBox lb, SteuerItemList steList, string strUeb)
 		{
@@ -64,7 +64,8 @@ namespace Kassa
 				return;
 			long netto = 0, steuer = 0, brutto = 0;
 			lb.Items.Add("");
-			lb.Items.Add(new SteuerItem(strUeb, "MWST", "Netto", "Steuer", "Brutto") { bHeader = true });
+			lb.Items.Add(new FormatString(strUeb, true, null, HorizontalAlign.Left));
+			lb.Items.Add(new SteuerItem("", "MWST", "Netto", "Steuer", "Brutto") { bHeader = true });
 			foreach (SteuerItem s in steList)
 			{
 				lb.Items.Add(s);

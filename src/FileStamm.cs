@@ -124,7 +124,7 @@ public class FileStamm {
     }
 
     #region Datei
-    string MobileFileName { get { return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(FileName)), Path.GetFileNameWithoutExtension(FileName) + "_Mobile.prg"); } }
+    string MobileFileName { get { return string.IsNullOrEmpty(FileName) ? "" : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(FileName)), Path.GetFileNameWithoutExtension(FileName) + "_Mobile.prg"); } }
 
     static string[] Sections(string strGruppe) {
         switch(strGruppe ?? "") {

@@ -38,8 +38,17 @@ namespace Kassa
             {
                 watchPrg.EnableRaisingEvents = false;
                 watchPrg.Changed -= watchPrg_Changed;
+                watchPrg.Renamed -= watchPrg_Changed;
                 watchPrg.Dispose();
                 watchPrg = null;
+            }
+            if (watchMobile is object)
+            {
+                watchMobile.EnableRaisingEvents = false;
+                watchMobile.Changed -= watchPrg_Changed;
+                watchMobile.Renamed -= watchPrg_Changed;
+                watchMobile.Dispose();
+                watchMobile = null;
             }
             if (watchTbl is object)
             {
@@ -71,6 +80,9 @@ namespace Kassa
                 }
                 watchPrg = new FileSystemWatcher(Path.GetDirectoryName(strStamm), Path.GetFileName(strStamm));
                 watchPrg.Changed += watchPrg_Changed;
+                // FileStamm.Save writes a temporary file and replaces the master file with it,
+                // which Mono (inotify) reports as Renamed only, not as Changed.
+                watchPrg.Renamed += watchPrg_Changed;
                 watchPrg.Error += watchPrg_Error;
                 watchPrg.EnableRaisingEvents = true;
                 // The mobile file sits next to the master file: for "Kasse.prg" this watches
@@ -78,6 +90,7 @@ namespace Kassa
                 // "_Mobile.prg" suffix.
                 watchMobile = new FileSystemWatcher(Path.GetDirectoryName(strStamm), Path.GetFileNameWithoutExtension(strStamm) + "_Mobile.prg");
                 watchMobile.Changed += watchPrg_Changed;
+                watchMobile.Renamed += watchPrg_Changed;
                 watchMobile.Error += watchMobile_Error;
                 watchMobile.EnableRaisingEvents = true;
             }
@@ -179,6 +192,7 @@ namespace Kassa
                     {
                         watchPrg = new FileSystemWatcher(Path.GetDirectoryName(Globals.StammDaten.FileName), Path.GetFileName(Globals.StammDaten.FileName));
                         watchPrg.Changed += watchPrg_Changed;
+                        watchPrg.Renamed += watchPrg_Changed;
                         watchPrg.Error += watchPrg_Error;
                         watchPrg.EnableRaisingEvents = true;
                     }
@@ -216,6 +230,7 @@ namespace Kassa
                     {
                         watchMobile = new FileSystemWatcher(Path.GetDirectoryName(Globals.StammDaten.FileName), Path.GetFileNameWithoutExtension(Globals.StammDaten.FileName) + "_Mobile.prg");
                         watchMobile.Changed += watchPrg_Changed;
+                        watchMobile.Renamed += watchPrg_Changed;
                         watchMobile.Error += watchMobile_Error;
                         watchMobile.EnableRaisingEvents = true;
                     }

@@ -535,9 +535,9 @@ namespace Kassa
                 }
 
 
-                // With no quantity entered, the article's default quantity is used. If that is
-                // zero too, the fallback is 1, or 1000 in thousandths mode.
-                if (!bZiffMode || pFreiaddnPreis)
+                // With no quantity entered (also a price label), the article's default quantity is
+                // used. If that is zero too, the fallback is 1, or 1000 in thousandths mode.
+                if (!bZiffMode || pFreiaddnPreis || Stk == 0)
                 {
                     // keine Menge eingegeben
                     if (Stk == 0)

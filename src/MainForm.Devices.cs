@@ -15,9 +15,10 @@ namespace Kassa
 		public dlgPortMonitor PortMonitor { get; private set; }
 
 		/// <summary>
-		/// A scanned barcode sells its article through the article key, as if its number had been
-		/// typed: a known barcode by its PLU number, a scale code as the code itself, which
-		/// Taste_Artikel decodes (Waage.FromBarcode). Runs on the UI thread.
+		/// A scanned barcode sells its article as if its number had been typed and the article key
+		/// pressed: a known barcode by its article number, a scale code as the code itself, which
+		/// Taste_Artikel decodes (Waage.FromBarcode). No key is behind it (FillAktion leaves
+		/// KeyNum at -1), so Taste_Artikel runs without a key. Runs on the UI thread.
 		/// </summary>
 		public void OnPluScanner(object sender, HaveBarcodeEventArgs e)
 		{
@@ -37,10 +38,10 @@ namespace Kassa
 
 			KassaAktion K = FillAktion();
 			K.KeyID = KEY.ID.ARTIKEL;
-			// PLU numbers are 1-based, the scanner reports the 0-based index.
-			K.DisplayR = e.bWaage ? e.strWert : (e.nPlu + 1).ToString();
+			// The scanner reports the article's 0-based index; the till books by article number.
+			K.DisplayR = e.bWaage ? e.strWert : Globals.StammDaten.getStammPLU(e.nPlu, false, false).Value.ToString();
 			K.bZiffMode = true;
-			K.Taste_Artikel(true);
+			K.Taste_Artikel(false);
 			FillFromAktion(K);
 		}
 

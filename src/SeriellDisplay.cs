@@ -66,12 +66,25 @@ namespace Kassa
 
 		/// <summary>
 		/// Left text and right-aligned value on one line, e.g. "Cola" and "3,50" on 20 columns
-		/// gives "Cola            3,50".
+		/// gives "Cola            3,50". As on the operator's display a tab separates the two
+		/// parts: "Summe:\t3,50" alone gives "Summe:          3,50".
 		/// </summary>
 		public void WriteLine(int nLine, string strLeft, string strRight)
 		{
 			strLeft = strLeft ?? "";
 			strRight = strRight ?? "";
+			int nTab = strRight.Length == 0 ? strLeft.IndexOf('\t') : -1;
+			if (nTab >= 0)
+			{
+				strRight = strLeft.Substring(nTab + 1);
+				strLeft = strLeft.Substring(0, nTab);
+			}
+			nTab = strRight.IndexOf('\t');
+			if (nTab >= 0)
+			{
+				strLeft = (strLeft + " " + strRight.Substring(0, nTab)).Trim();
+				strRight = strRight.Substring(nTab + 1);
+			}
 			int nFrei = stamm.Spalten - strLeft.Length - strRight.Length;
 			if (nFrei < 1)
 				WriteLine(nLine, strLeft.Substring(0, Math.Max(0, Math.Min(strLeft.Length, stamm.Spalten - strRight.Length - 1))) + " " + strRight);

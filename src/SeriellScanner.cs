@@ -145,7 +145,7 @@ namespace Kassa
                     com.Dispose();
                     com = null;
                 }
-				PortMonAdd(PortMonitorTyp.Schloss, "Fehler: OpenComPort(" + Scanner.ComPort + "," + Scanner.Baud.ToString() + "," + Scanner.parity.ToString() + ",8,2) " + e.Message);
+				PortMonAdd(PortMonitorTyp.Scanner, "Fehler: OpenComPort(" + Scanner.ComPort + "," + Scanner.Baud.ToString() + "," + Scanner.parity.ToString() + ",8,2) " + e.Message);
 				// The error is written to the log only once for each run of failures.
 				// bComOpenError is cleared again after the next successful open.
 				if(!bComOpenError)
@@ -321,7 +321,7 @@ namespace Kassa
                                             }
                                             else
                                             {
-												StammPLU plu = Globals.StammDaten.getStammPLU(nPlu -1);
+												StammPLU plu = Globals.StammDaten.getStammPLU(nPlu -1, false, false);
 												PortMonAdd(PortMonitorTyp.Scanner, strMon + string.Format("Waage: PLU: {0:000}, {1}, Preis: {2}, Gewicht: {3}, {4}", nPlu, (plu == null ? "" : plu.Display), helper.Ziff2Komm(nPreis), helper.Ziff3Komm(nGewicht), strBarcode));
 											}
 											HavePluBarcode(nScanner, true, 0, strBarcode);
@@ -364,7 +364,7 @@ namespace Kassa
 					catch (Exception ex)
 					{
 						// Any read error closes the port. The next pass opens it again.
-						PortMonAdd(PortMonitorTyp.Schloss, ex.Message);
+						PortMonAdd(PortMonitorTyp.Scanner, ex.Message);
                         Globals.KassaLog.write(log.level.INFO, "Serieller Scanner {0} Fehler: {1}", nScanner, ex.Message);
 						if (ComPort != null)
 						{

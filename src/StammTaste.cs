@@ -237,9 +237,9 @@ public class StammSeite : StammBase {
 /// </summary>
 public class StammFont : StammBase {
     /// <summary>
-    /// Fonts with a fixed meaning.
+    /// Fonts with a fixed meaning: NORMAL is font 0.
     /// </summary>
-    public enum Key { NORMAL, KLEIN, GROSS }
+    public enum Key { NORMAL }
 
     public const string strSection = "Font";
     public const string strSectionMobile = "FontMobile";

@@ -132,8 +132,8 @@ namespace Kassa
 
         private string fromRawUrl(string rawUrl)
         {
-            string dir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
-            string htmlDir = Path.Combine(dir, "html" + Path.DirectorySeparatorChar).ToLower();
+            string dir = Path.GetDirectoryName(Application.ExecutablePath);
+            string htmlDir = Path.Combine(dir, "html" + Path.DirectorySeparatorChar);
             if (!Directory.Exists(htmlDir))
             {
                 string stammDir = Globals.ActualStammPath;
@@ -239,21 +239,21 @@ namespace Kassa
                    "\"URL\":\"" + strUrl + "\"," +
                    "\"Datei\":\"" + strPath + "\"," +
                    "\"Version\":\"Die Kassa " + Application.ProductVersion + "\"," +
-                   "\"Kassa\":\"" + Process.GetCurrentProcess().MainModule.FileName + "\"}").Replace("\\", @"\\");
+                   "\"Kassa\":\"" + Application.ExecutablePath + "\"}").Replace("\\", @"\\");
         }
 
         private static string DefaultResult(string strUrl)
         {
             return String.Format("<html><body>{0} die URL: {1} wurde nicht gefunden</br><h1>Die Kassa</h1></br>" +
                 "Version: {2}</br>" +
-                "Datei: {3}</body></html>", DateTime.Now, strUrl, Application.ProductVersion, Process.GetCurrentProcess().MainModule.FileName);
+                "Datei: {3}</body></html>", DateTime.Now, strUrl, Application.ProductVersion, Application.ExecutablePath);
         }
 
         private static string DefaultErr(string strIP)
         {
             return String.Format("<html><body>{0} das Endger&auml;t ist nicht angemeldet: {1}</br><h1>Die Kassa</h1></br>" +
                 "Version: {2}</br>" +
-                "Datei: {3}</body></html>", DateTime.Now, strIP, Application.ProductVersion, Process.GetCurrentProcess().MainModule.FileName);
+                "Datei: {3}</body></html>", DateTime.Now, strIP, Application.ProductVersion, Application.ExecutablePath);
         }
 
         static StammMobile getMobileFromIP(string strIP, int index, out string strErr)
@@ -397,7 +397,7 @@ namespace Kassa
 
         private static string strHTML(string rawUrl, StammMobile mob)
         {
-            string dir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            string dir = Path.GetDirectoryName(Application.ExecutablePath);
             string htmlDir = Path.Combine(dir, "html" + Path.DirectorySeparatorChar);
             if (!Directory.Exists(htmlDir))
             {
@@ -552,7 +552,7 @@ namespace Kassa
             }
             else if (filename.StartsWith("Version", StringComparison.InvariantCultureIgnoreCase))
             {
-                DateTime dt = File.GetLastWriteTime(Process.GetCurrentProcess().MainModule.FileName);
+                DateTime dt = File.GetLastWriteTime(Application.ExecutablePath);
                 string date = dt.ToString("dd.MM.yyyy HH:mm");
                 return "{\r\n" + helper.JSON_KeyValue("request", "Version", ',') +
                                 helper.JSON_KeyValue("name", Application.ProductName, ',') +

@@ -22,7 +22,13 @@ namespace Kassa
 		const int MAXZEILEN = 1000;
 		static readonly List<PortMonEventArgs> listTraffic = new List<PortMonEventArgs>();
 		static readonly List<string> listZeilen = new List<string>();
-		static event EventHandler evNeu;
+		/// <summary>
+		/// Counts the lines ever added; an open monitor refreshes on its timer when it changed, so
+		/// a device that reports hundreds of lines a second does not flood the UI thread.
+		/// </summary>
+		static long nZeilen;
+		long nGezeigt = -1;
+		Timer timerNeu;
 
 		ComboBox cbFilter;
 		ListBox lbTraffic;
@@ -31,7 +37,7 @@ namespace Kassa
 		Button btnSchliessen;
 
 		/// <summary>
-		/// Keeps one reported line (any thread); an open monitor shows it at once.
+		/// Keeps one reported line (any thread); an open monitor shows it within a quarter second.
 		/// </summary>
 		public static void Add(PortMonEventArgs e)
 		{
@@ -44,8 +50,8 @@ namespace Kassa
 					listTraffic.RemoveAt(0);
 					listZeilen.RemoveAt(0);
 				}
+				nZeilen++;
 			}
-			evNeu?.Invoke(null, EventArgs.Empty);
 		}
 
 		public dlgPortMonitor()
@@ -71,8 +77,10 @@ namespace Kassa
 			lbCredits = new ListBox { Location = new Point(8, 376), Size = new Size(624, 96), Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, Font = new Font(FontFamily.GenericMonospace, 9f) };
 			Controls.AddRange(new Control[] { cbFilter, btnLoeschen, btnSchliessen, lbTraffic, lbCredits });
 
-			evNeu += dlgPortMonitor_evNeu;
-			FormClosed += (s, e) => evNeu -= dlgPortMonitor_evNeu;
+			timerNeu = new Timer { Interval = 250 };
+			timerNeu.Tick += (s, e) => { if (nGezeigt != System.Threading.Interlocked.Read(ref nZeilen)) FillList(); };
+			timerNeu.Start();
+			FormClosed += (s, e) => timerNeu.Dispose();
 			FillList();
 			zeigeKaffeCredits();
 		}
@@ -88,18 +96,12 @@ namespace Kassa
 				cbFilter.SelectedItem = typ;
 		}
 
-		void dlgPortMonitor_evNeu(object sender, EventArgs e)
-		{
-			if (IsDisposed || !IsHandleCreated)
-				return;
-			BeginInvoke(new Action(FillList));
-		}
-
 		void FillList()
 		{
 			List<string> zeilen;
 			lock (listTraffic)
 			{
+				nGezeigt = nZeilen;
 				zeilen = listZeilen.Where((z, i) => cbFilter.SelectedIndex <= 0 || listTraffic[i].typ.Equals(cbFilter.SelectedItem)).ToList();
 			}
 			lbTraffic.BeginUpdate();

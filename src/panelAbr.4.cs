@@ -354,7 +354,12 @@ namespace Kassa
             // The notice setting is chosen separately for the daily and the monthly closing.
             StammSystem hinweis = Globals.StammDaten.getStammSystem(!bMonat ? StammSystem.Key.AbrUKHinweisTag : StammSystem.Key.AbrUKHinweisMonat, false);
             TagMonatAbre.ABR abrTyp = bMonat ? TagMonatAbre.ABR.Monat : TagMonatAbre.ABR.Tag;
-            return TagMonatAbre.Abrechnen(abrTyp, new AbrParam(hinweis, true));
+            if (!TagMonatAbre.Abrechnen(abrTyp, new AbrParam(hinweis, true)))
+                return false;
+            // The closing receipt is new in the journal, so the lists are read again.
+            this.Abr_ReFillTage(null);
+            this.Abr_lstTage_Select();
+            return true;
         }
 
         private void Abr_butTagAbschluss_Click(object sender, EventArgs e)

@@ -94,6 +94,8 @@ namespace Kassa	{
 			SeiteAdd(new panelProgStamm(StammDrucker.strSection,"Drucker"));
 			SeiteAdd(new panelProgStamm(StammSchank.strSection,"Schank"));
 			SeiteAdd(new panelProgStamm("Mobile","Mobile Geräte"));
+			SeiteAdd(new panelProgFinanzOnline());
+			SeiteAdd(new panelProgStamm(StammSignatur.strSection,"Signaturkarten"));
 			SeiteAdd(new panelSystemLocal());
 		}
 		void SeiteAdd(panelProgBase seite)

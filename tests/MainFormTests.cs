@@ -115,6 +115,7 @@ namespace Kassa.Tests
 		[Fact]
 		public void FunktionsTaste_baut_die_Eingabe_und_fuehrt_Tasten_aus()
 		{
+			string strStamm = Globals.ActualStammPath;
 			Globals.ActualStammPath = BeispielMandant();
 			Globals.Mandant = "kassa";
 			MainForm form = new MainForm();
@@ -144,6 +145,7 @@ namespace Kassa.Tests
 				FileWatcher.StopWatcher();
 				Globals.StopAllThreads();
 				form.Dispose();
+				Globals.ActualStammPath = strStamm;
 			}
 		}
 	}

@@ -34,7 +34,6 @@ namespace Kassa.Tests
 		FileStamm Laden()
 		{
 			FileStamm st = new FileStamm() { FileName = prg };
-			Globals.StammDaten = st;
 			st.Init();
 			st.Load(StammSystem.strSectionLocal);
 			st.Load("");

@@ -1,0 +1,346 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Kassa.Tests
+{
+	/// <summary>
+	/// The till jobs of KassaAktion on a copy of the example client data/kassa.prg (articles 1 Kaffee
+	/// 2,80, 2 Cola 3,20, 3 Schnitzel 12,50, 4 Suppe 4,50; waiters 1 Anna PIN 1111, 2 Bernd; payment
+	/// types Bar, Karte). Each key runs as MainForm.FunktionsTaste runs it: the till state goes into a
+	/// KassaAktion (FillAktion), DoAktion, the dialog answers, and the state comes back (FillFromAktion).
+	/// </summary>
+	[Collection("Globals")]
+	public class TillTests : IDisposable
+	{
+		readonly string dir = Path.Combine(Path.GetTempPath(), "till_" + Guid.NewGuid().ToString("N"));
+		readonly Kasse kasse = new Kasse();
+
+		public TillTests()
+		{
+			string root = AppDomain.CurrentDomain.BaseDirectory;
+			while (root != null && !File.Exists(Path.Combine(root, "data", "kassa.prg")))
+				root = Path.GetDirectoryName(root);
+			Directory.CreateDirectory(dir);
+			File.Copy(Path.Combine(root, "data", "kassa.prg"), Path.Combine(dir, "kassa.prg"));
+			Globals.Mandant = "kassa";
+			Globals.ActualStammPath = dir + Path.DirectorySeparatorChar;
+			Globals.iniVar.LfdPath = Path.Combine(dir, "lfd") + Path.DirectorySeparatorChar;
+			Globals.iniVar.FinanzPath = Path.Combine(dir, "Finanz") + Path.DirectorySeparatorChar;
+			Globals.AbrMachineName = "";
+			Globals.LoadStamm(Path.Combine(dir, "kassa.prg"), false);
+			Globals.bonDruck = new BonDruck();
+		}
+
+		public void Dispose()
+		{
+			Globals.bonDruck.RequestStop();
+			if (Environment.GetEnvironmentVariable("KEEP") == null) try { Directory.Delete(dir, true); } catch (Exception) { }
+		}
+
+		/// <summary>
+		/// The till state the main window keeps between two keys, and its FunktionsTaste.
+		/// </summary>
+		sealed class Kasse
+		{
+			public BonListe Liste = new BonListe();
+			public int SelIndex = -1;
+			public Bereich bereich = new Bereich();
+			public int BedNum;
+			public bool bTraining, bSplit, bListeValid, bBelegListe;
+			public int nPreisEbene;
+			public string strPreisEbene = "";
+			public PreisArt preisArt = PreisArt.normal;
+			public string Display = "", Display2L = "", Display2R = "";
+			public KassaAktion akt;
+
+			/// <summary>
+			/// Runs key nTaste of the key kind id (bZiff: of the digit block) after eingabe was typed;
+			/// antwort answers each dialog the handler asks for (false: cancelled).
+			/// </summary>
+			public bool Taste(KEY.ID id, int nTaste, string eingabe = "", Func<KassaAktion, bool> antwort = null, bool bZiff = false)
+			{
+				akt = new KassaAktion()
+				{
+					LogonOK = "", bAktiv = true, KeyID = id, KeyNum = nTaste, KeyIsZiff = bZiff, bTraining = bTraining, bSplit = bSplit,
+					nPreisEbene = nPreisEbene, strPreisEbene = strPreisEbene, preisArtExklusiv = preisArt, BedNum = BedNum, VK = "++V0",
+					bereich = new Bereich(bereich), bZiffMode = eingabe.Length > 0, DisplayR = eingabe.Length > 0 ? eingabe : Display,
+					bakDisplay = Display, Display2L = Display2L, Display2R = Display2R, MsgBox = "", bIsBelegListe = bBelegListe,
+					bIsListeValid = bListeValid, SelIndex = SelIndex, BonList = new BonListe(Liste.Items, false, false),
+					dlgArt = KassaAktion.DialogArt.none, strDlgResult = "", strECR_TxId = "", strDlgMerchant = "", bDlgReturn = true,
+					strTemp = "", StoResult = KassaAktion.StornoResult.Cancel
+				};
+				bool bRet = akt.DoAktion();
+				for (int n = 0; !bRet && akt.dlgArt != KassaAktion.DialogArt.none && antwort != null && n < 10; n++)
+				{
+					if (!antwort(akt))
+						break;
+					bRet = akt.DoAktion();
+				}
+				Display = akt.DisplayR;
+				Display2L = akt.Display2L;
+				Display2R = akt.Display2R;
+				bTraining = akt.bTraining;
+				bSplit = akt.bSplit;
+				nPreisEbene = akt.nPreisEbene;
+				strPreisEbene = akt.strPreisEbene;
+				preisArt = akt.preisArtExklusiv;
+				BedNum = akt.BedNum;
+				bereich.Copy(akt.bereich);
+				bBelegListe = akt.bIsBelegListe;
+				bListeValid = akt.bIsListeValid;
+				Liste = new BonListe(akt.BonList, false, false);
+				SelIndex = akt.SelIndex >= 0 && akt.SelIndex < Liste.Count ? akt.SelIndex : -1;
+				return bRet;
+			}
+		}
+
+		/// <summary>
+		/// A dialog answered with OK and the text s.
+		/// </summary>
+		static Func<KassaAktion, bool> Ok(string s)
+		{
+			return a => { a.DlgResult = DialogResult.OK; a.strDlgResult = s; return true; };
+		}
+
+		/// <summary>
+		/// Adds key n to the pages (bZiff: the digit block) of the loaded master data.
+		/// </summary>
+		static StammTaste NeueTaste(int n, KEY.ID id, int nValue = 0, int nMode = 0, bool bZiff = false)
+		{
+			StammTaste t = Globals.StammDaten.getStammTaste(n, bZiff, true);
+			t.KeyID = id;
+			t.Value = nValue;
+			t.Mode = nMode;
+			t.Exist = true;
+			t.Enable = true;
+			return t;
+		}
+
+		List<Bon> Journal()
+		{
+			List<Bon> l = new List<Bon>();
+			FileBon.readBonFile(Globals.BonDaten.getFileName(), ref l, null);
+			return l;
+		}
+
+		/// <summary>
+		/// The printer files (and print copies) below the client's folder once one holds the text,
+		/// "" after 15 s.
+		/// </summary>
+		string Druckdatei(string strText)
+		{
+			for (int i = 0; i < 150; i++)
+			{
+				string s = string.Concat(Directory.GetFiles(dir, "*BonDruck_*.txt", SearchOption.AllDirectories).Select(f => File.ReadAllText(f)));
+				if (s.Contains(strText))
+					return s;
+				Thread.Sleep(100);
+			}
+			return "";
+		}
+
+		/// <summary>
+		/// The end lines of the journal's receipts.
+		/// </summary>
+		List<Bon> Belegenden()
+		{
+			return Journal().FindAll(b => b.ZeileArt == Bon.Zeile.BonEnde);
+		}
+
+		/// <summary>
+		/// A scale label "2f AAAAA WWWWW" with its check digit.
+		/// </summary>
+		static string Waagecode(string s12)
+		{
+			return s12 + Barcode.CheckDigit(long.Parse(s12));
+		}
+
+		[Fact]
+		public void Artikel_per_Festtaste_gleiche_Zeilen_werden_zusammengefasst()
+		{
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 0));
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 1));
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 0, "2"));
+			Assert.Equal(new[] { "3 Kaffee 8,40", "1 Cola 3,20" }, kasse.Liste.Select(b => b.ToString()));
+			Assert.Equal("Summe:\t11,60", kasse.Display);
+		}
+	
+		[Fact]
+		public void Artikel_per_Nummer_mit_Menge_und_Auswahl_bei_mehreren_Treffern()
+		{
+			Assert.True(kasse.Taste(KEY.ID.ARTIKEL, 41, "3*2", null, true));
+			string strGefragt = null;
+			// "S" fits Schnitzel and Suppe: the article choice answers 4
+			Assert.True(kasse.Taste(KEY.ID.ARTIKEL, 41, "S", a => { strGefragt = a.strDlgResult; return Ok("4")(a); }, true));
+			Assert.Equal("S", strGefragt);
+			Assert.Equal(new[] { "3 Cola 9,60", "1 Suppe 4,50" }, kasse.Liste.Select(b => b.ToString()));
+		}
+
+		[Fact]
+		public void Artikel_per_Barcode_und_Waagenetikett()
+		{
+			Globals.StammDaten.getStammPLU(2).Barcode = "9001234567890";
+			Globals.StammDaten.getStammPLU(4).PL_STK3KOM = true;
+			Globals.StammDaten.getStammPLU(1).PL_FPR = true;
+			Assert.True(kasse.Taste(KEY.ID.ENTER, 32, "9001234567890", null, true));
+			// weight label: 500 g Suppe at 4,50 per kg
+			Assert.True(kasse.Taste(KEY.ID.ENTER, 32, Waagecode("200000400500"), null, true));
+			// price label: Kaffee for 4,10
+			Assert.True(kasse.Taste(KEY.ID.ENTER, 32, Waagecode("280000100410"), null, true));
+			Assert.Equal(new[] { "1 Cola 3,20", "0,500 Suppe 2,25", "1 Kaffee 4,10" }, kasse.Liste.Select(b => b.ToString()));
+			Assert.False(kasse.Taste(KEY.ID.ENTER, 32, "2800001004101", null, true));
+			Assert.StartsWith("ungültiger Barcode", kasse.Display);
+		}
+
+		[Fact]
+		public void Menge_und_freier_Preis()
+		{
+			Globals.StammDaten.getStammPLU(1).PL_FPR = true;
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 0, "2*1,50"));
+			// without a free price a decimal entry is a quantity
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 1, "1,5"));
+			Assert.False(kasse.Taste(KEY.ID.FIX_ARTIKEL, 1, "2*1,50"));
+			Assert.Equal("FreiPreis gesperrt", kasse.Display);
+			Assert.Equal(new[] { "2 Kaffee 3,00", "1,500 Cola 4,80" }, kasse.Liste.Select(b => b.ToString()));
+		}
+
+		[Fact]
+		public void Spartenverkauf_und_nummerierter_Gutschein()
+		{
+			// department key Getränke with an amount
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 10, "12"));
+			Bon spa = kasse.Liste.Single();
+			Assert.True(spa.TSPA_RC);
+			Assert.Equal(1200, spa.BetragGesamt);
+
+			// Speisen sells numbered vouchers: the number is asked for, then written at payment
+			StammSparte speisen = Globals.StammDaten.getStammSparte(1);
+			speisen.SP_Nummern = true;
+			speisen.SP_Export = true;
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 3, "", Ok("4711")));
+			Assert.Equal("Suppe <4711/4,50>", kasse.Liste[1].Text);
+			Assert.True(kasse.Taste(KEY.ID.BAR, 22));
+			string strGutschein = Directory.GetFiles(Path.Combine(Globals.LfdPath, "Gutschein")).Single();
+			Assert.Contains(";4,50;4711;Suppe", File.ReadAllText(strGutschein));
+		}
+
+		[Fact]
+		public void Beilage_und_Freitext_Storno_nimmt_die_Beilage_mit()
+		{
+			StammBeilage pommes = Globals.StammDaten.getStammBeilage(0, true);
+			pommes.Display = "Pommes";
+			pommes.Exist = true;
+			NeueTaste(15, KEY.ID.FIX_ARTIKEL, 0, (int)ArtikelArt.BEILAGE);
+			Globals.StammDaten.getStammPLU(3).PL_FREITXT = true;
+
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 2, "", Ok("Schnitzel gut durch")));
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 15));
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 1));
+			Assert.Equal(new[] { "1 Schnitzel gut durch 12,50", "1 Pommes 0,00", "1 Cola 3,20" }, kasse.Liste.Select(b => b.ToString()));
+			Assert.True(kasse.Liste[1].TBEI_RC);
+
+			// CLR on the article voids its side dish too and logs both
+			kasse.SelIndex = 0;
+			Assert.True(kasse.Taste(KEY.ID.CLR, 30));
+			Assert.Equal("1 Cola 3,20", kasse.Liste.Single().ToString());
+			Assert.Equal("Summe:	3,20", kasse.Display);
+			string[] prot = File.ReadAllLines(Directory.GetFiles(Globals.FinanzProt, "*_S.csv").Single());
+			Assert.Equal(3, prot.Length);
+			Assert.Contains("Pommes", prot[2]);
+		}
+
+		[Fact]
+		public void Zwischensumme_zweimal_hintereinander_nur_einmal()
+		{
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 1);
+			Assert.True(kasse.Taste(KEY.ID.ZWISCHEN, 4));
+			Assert.True(kasse.Taste(KEY.ID.ZWISCHEN, 4));
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			Assert.Equal("BonZeile BonZeile ZwSumme BonZeile", string.Join(" ", kasse.Liste.Select(b => b.ZeileArt)));
+			Assert.Equal(600, kasse.Liste[2].Umsatz);
+			Assert.Equal("Summe:	18,50", kasse.Display);
+		}
+
+		[Fact]
+		public void Preisebene_per_Taste_und_zurueck()
+		{
+			Globals.StammDaten.getStammPLU(1).nPreis2 = 250;
+			Assert.True(kasse.Taste(KEY.ID.PREIS, 33));
+			Assert.Equal(1, kasse.nPreisEbene);
+			// Cola has no second price: the level of the key is exclusive
+			Assert.False(kasse.Taste(KEY.ID.FIX_ARTIKEL, 1));
+			Assert.Equal("Preisebene 2 ungültig", kasse.Display);
+			// the level holds for the next article, then the waiter's level is back
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			Assert.Equal(new[] { "1 Kaffee 2,50", "1 Kaffee 2,80" }, kasse.Liste.Select(b => b.ToString()));
+			// the same key twice switches the level off again
+			kasse.Taste(KEY.ID.PREIS, 33);
+			Assert.True(kasse.Taste(KEY.ID.PREIS, 33));
+			Assert.Equal(0, kasse.nPreisEbene);
+			Assert.Equal(PreisArt.normal, kasse.preisArt);
+		}
+
+		[Fact]
+		public void Rabatt_auf_Bon_und_Zeile_zweiter_Druck_nimmt_ihn_weg()
+		{
+			NeueTaste(35, KEY.ID.RABATT, 4, 1);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 1);
+			Assert.True(kasse.Taste(KEY.ID.RABATT, 32));
+			Assert.Equal("10% Rabatt\t14,13", kasse.Display);
+			Assert.True(kasse.Taste(KEY.ID.RABATT, 32));
+			Assert.Equal("Summe:\t15,70", kasse.Display);
+
+			// 5 % on the selected line (Cola), then off again
+			kasse.SelIndex = 1;
+			Assert.True(kasse.Taste(KEY.ID.RABATT, 35));
+			Assert.Equal(304, kasse.Liste[1].BetragGesamt);
+			Assert.Equal("Summe:\t15,54", kasse.Display);
+			Assert.True(kasse.Taste(KEY.ID.RABATT, 35));
+			Assert.Equal(320, kasse.Liste[1].BetragGesamt);
+		}
+
+		[Fact]
+		public void Bar_mit_Rueckgeld_wird_nummeriert_gebucht_gedruckt_und_gelistet()
+		{
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			Assert.True(kasse.Taste(KEY.ID.BAR, 22, "20"));
+			Assert.Equal("Bar\t12,50", kasse.Display);
+			Assert.Equal("Gegeben: 20,00", kasse.Display2L);
+			Assert.Equal("Retour: 7,50", kasse.Display2R);
+			Assert.Empty(kasse.Liste);
+
+			List<Bon> journal = Journal();
+			Assert.Equal("BonZeile Gegeben ZahlArt BonEnde", string.Join(" ", journal.Select(b => b.ZeileArt)));
+			Assert.True(journal.All(b => b.BelegNummer == 1));
+			Assert.Equal(2000, journal[1].Umsatz);
+			Assert.Contains("Schnitzel", Druckdatei("Schnitzel"));
+
+			// the cash key (with its list flag) on an empty till shows the receipt list
+			Globals.StammDaten.getStammTaste(22).BEREICH_LISTE = true;
+			Assert.True(kasse.Taste(KEY.ID.BAR, 22));
+			Assert.True(kasse.bBelegListe);
+			Assert.Equal(1250, kasse.Liste.Single().BetragGesamt);
+		}
+
+		[Fact]
+		public void Teilzahlung_laesst_den_Rest_offen()
+		{
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			Assert.True(kasse.Taste(KEY.ID.BAR, 23, "5"));
+			Assert.Equal("Summe:\t7,50", kasse.Display);
+			Assert.Empty(Journal());
+			Assert.True(kasse.Taste(KEY.ID.BAR, 22));
+			Bon ende = Belegenden().Single();
+			Assert.Equal(1250, ende.Umsatz);
+			Assert.Equal(new[] { "KARTE 500", "BAR 750" }, Journal().FindAll(b => b.ZeileArt == Bon.Zeile.ZahlArt).Select(b => b.zahlArt + " " + b.Umsatz));
+		}
+	}
+}
