@@ -27,6 +27,10 @@ namespace Kassa
             // MarginL and MarginT instead.
             pd.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
             pd.DocumentName = pd.PrinterSettings.PrintFileName;
+            // Mono's printing draws text in points but lines and images in the page unit: the unit
+            // Point with the world scaled by 72/100 puts both where the layout's 1/100 inch puts them.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                pd.PrintPage += (s, e) => { e.Graphics.PageUnit = GraphicsUnit.Point; e.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0); };
             return pd;
         }
 

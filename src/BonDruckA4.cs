@@ -51,6 +51,11 @@ namespace Kassa {
             pd.DefaultPageSettings.Landscape = dru.Landscape;
             pd.DefaultPageSettings.Color = false; // Sw
             pd.DocumentName = pd.PrinterSettings.PrintFileName;
+            // Mono's printing draws text in points but lines and images in the page unit: the unit
+            // Point with the world scaled by 72/100 puts both where the layout's 1/100 inch puts them.
+            if (Environment.OSVersion.Platform == PlatformID.Unix) {
+                pd.PrintPage += (s, e) => { e.Graphics.PageUnit = GraphicsUnit.Point; e.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0); };
+            }
             return pd;
         }
         ////////////////////////////////////////////////////////////////

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Kassa
@@ -43,17 +44,22 @@ namespace Kassa
 
         /// <summary>
         /// Copies every file of strQuelle with its subfolders to strZiel, overwriting older copies;
-        /// the target folder itself is skipped when it lies inside the source. Returns the number of
-        /// files copied.
+        /// the target folder and the other backup folders (day, month, ZIP, OneDrive) are skipped
+        /// when they lie inside the source, so the backups do not copy one another. Returns the
+        /// number of files copied.
         /// </summary>
         public static int BackupAll(string strQuelle, string strZiel)
         {
             string quelle = Path.GetFullPath(strQuelle).TrimEnd(Path.DirectorySeparatorChar);
             string ziel = Path.GetFullPath(strZiel).TrimEnd(Path.DirectorySeparatorChar);
+            string[] ausgenommen = new[] { strZiel, Globals.iniVar.BackupPath, Globals.iniVar.BackupPathMon, Globals.iniVar.BackupPathZip, Globals.iniVar.BackupOneDrive }
+                .Where(p => !string.IsNullOrEmpty(p))
+                .Select(p => Path.GetFullPath(Path.IsPathRooted(p) ? p : Path.Combine(Globals.ActualStammPath, p)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)
+                .ToArray();
             int nAnzahl = 0;
             foreach (string strDatei in Directory.GetFiles(quelle, "*", SearchOption.AllDirectories))
             {
-                if (strDatei.StartsWith(ziel + Path.DirectorySeparatorChar))
+                if (ausgenommen.Any(a => strDatei.StartsWith(a)))
                     continue;
                 string strNeu = Path.Combine(ziel, strDatei.Substring(quelle.Length + 1));
                 try

@@ -83,7 +83,7 @@ namespace Kassa
                         if ( sz.SP_AutoNum && String.IsNullOrEmpty(helper.strBetween(helper.strBetween(b.Text, "<>", helper.BETWEEN.Inner), "/", helper.BETWEEN.Left)))
                         {
                             long lfdNum = FileBon.NeueBelegNummer(BereichArt.BAR, sz.Display, false);
-                            b.Text = helper.strBetween(b.Text, "<>", helper.BETWEEN.Inner) + String.Format(" <{0}/{1}>", lfdNum, helper.Ziff2Komm(b.BetragGesamt, ','));
+                            b.Text = helper.strBetween(b.Text, "<>", helper.BETWEEN.Left) + String.Format(" <{0}/{1}>", lfdNum, helper.Ziff2Komm(b.BetragGesamt, ','));
                         }
                     // Cancellations are stored as the negated amount with the Storno column set to
                     // "True".

@@ -351,9 +351,11 @@ namespace Kassa
                 }
 
                 // SplitFertig may change bereich, so the saved copy is restored and marked with an
-                // "s" suffix so the paid part is stored under its own area name.
+                // "s" suffix so the paid part is stored under its own area (number and name) and the
+                // rest stays on the area.
                 bereich = bOld;
                 bereich.nam = bereich.nam + "s";
+                bereich.num = bereich.num + "s";
                 
                 BonList.setNummer(bereich, true);
 

@@ -106,8 +106,8 @@ namespace Kassa
             bereich = stammKellner.getDefaultBereich(bForceDefault ? StammBediener.DefArt.defBereich : StammBediener.DefArt.auto);
             string strBereich = "";
 
-            // Without a forced default, only an area of type NONE with number 0 falls back to the
-            // waiter's own number as Kel; the log then tags the area "Default: ".
+            // Without a forced default, only a bar area with number 0 falls back to the waiter's
+            // own number as Kel; the log then tags the area "Default: ".
             if (bForceDefault || bereich.art == BereichArt.BAR)
             {
                 if (bereich.nNum == 0)

@@ -695,8 +695,8 @@ namespace Kassa
 			BonList.ForEach(delegate(Bon b)
 			{
                 // Address, info, customer and text lines are copied as they are; item lines count
-                // only if the item is enabled for stock receipts.
-                if (b.bonArt == Bon.BonArt.Rechnung || b.bonArt == Bon.BonArt.Lager)
+                // only if the item is enabled for stock receipts. Lines typed at the till are Bar.
+                if (b.bonArt == Bon.BonArt.Bar || b.bonArt == Bon.BonArt.Rechnung || b.bonArt == Bon.BonArt.Lager)
 				{
 					if (b.ZeileArt == Bon.Zeile.Adresse || b.ZeileArt == Bon.Zeile.Info || b.ZeileArt == Bon.Zeile.Kunde || b.ZeileArt == Bon.Zeile.Text)
 					{

@@ -46,13 +46,6 @@ namespace Kassa
 					case ABR.Monat:
 					case ABR.Kel:
 						return Abschluss(abr, par, filt);
-					case ABR.TagSpa:
-					case ABR.KelSpa:
-						filt.abrTyp = AbrTyp.SPARTE;
-						BonListe spa = Globals.BonDaten.SpartenAbr(filt, false, false, null);
-						spa.Insert(0, new Bon(Bon.BonArt.Tag, Bon.Zeile.Head, abr == ABR.TagSpa ? "Tag - Sparte" : "Bediener - Sparte", 0) { Bediener = filt.nBediener });
-						Globals.bonDruck.DruckListeSpa(spa.Bons);
-						return true;
 					case ABR.TagDet:
 					case ABR.KelDet:
 						return DruckDetail(filt, abr == ABR.TagDet ? "Tag - Detail" : "Bediener - Detail", false);
@@ -63,10 +56,8 @@ namespace Kassa
 						if (Globals.IsLager() == LagerArt.verbrauch)
 							return DruckDetail(filt, abr == ABR.TagLag ? "Tag - Lager" : "Bediener - Lager", true);
 						filt.abrTyp = AbrTyp.LAGER;
-						bool bFehler = false;
-						List<LagerItem> lager = FileBon.getLagerList(filt, ref bFehler);
-						if (bFehler)
-							return false;
+						bool rc = false;
+						List<LagerItem> lager = FileBon.getLagerList(filt, ref rc);
 						lager.Insert(0, new LagerItem() { typ = LagerItem.Typ.Head, Name = abr == ABR.TagLag ? "Tag - Lager" : "Bediener - Lager" });
 						Globals.bonDruck.DruckListeLager(lager);
 						return true;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Text;
-using System.Diagnostics;
 using System.Windows.Forms;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;

@@ -45,19 +45,22 @@ namespace Kassa
             this.edBon.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.edBon.BackColor = Color.White;
             this.edBon.Font = new Font(FontFamily.GenericMonospace, 11F);
+            this.edBon.Name = "edBon";
             this.edBon.Location = new Point(12, 12);
             this.edBon.Multiline = true;
             this.edBon.ReadOnly = true;
             this.edBon.ScrollBars = ScrollBars.Both;
-            this.edBon.Size = new Size(560, 520);
+            this.edBon.Size = new Size(680, 520);
             this.edBon.WordWrap = false;
             this.butDruck.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            this.butDruck.Name = "butDruck";
             this.butDruck.Location = new Point(12, 544);
             this.butDruck.Size = new Size(140, 44);
             this.butDruck.Text = "Drucken";
             this.butDruck.Click += new EventHandler(this.butDruck_Click);
             this.butStorno.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.butStorno.BackColor = Color.LightCoral;
+            this.butStorno.Name = "butStorno";
             this.butStorno.Location = new Point(172, 544);
             this.butStorno.Size = new Size(140, 44);
             this.butStorno.Text = "Storno";
@@ -66,12 +69,13 @@ namespace Kassa
             this.butFertig.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.butFertig.BackColor = Color.LightGreen;
             this.butFertig.DialogResult = DialogResult.OK;
-            this.butFertig.Location = new Point(432, 544);
+            this.butFertig.Name = "butFertig";
+            this.butFertig.Location = new Point(552, 544);
             this.butFertig.Size = new Size(140, 44);
             this.butFertig.Text = "Fertig";
             this.butFertig.UseVisualStyleBackColor = false;
             this.CancelButton = this.butFertig;
-            this.ClientSize = new Size(584, 600);
+            this.ClientSize = new Size(704, 600);
             this.Controls.Add(this.edBon);
             this.Controls.Add(this.butDruck);
             this.Controls.Add(this.butStorno);
@@ -79,6 +83,7 @@ namespace Kassa
             this.Font = new Font("Microsoft Sans Serif", 12F);
             this.MinimizeBox = false;
             this.StartPosition = FormStartPosition.CenterParent;
+            this.Name = "dlgEinzelBon";
             this.Text = "Beleg";
             this.Load += new EventHandler(this.dlgEinzelBon_Load);
             this.ResumeLayout(false);
@@ -119,7 +124,7 @@ namespace Kassa
             if (dru != null)
             {
                 BonDruck druck = new BonDruck();
-                using (BonBuffer buf = IsAbrechnung ? druck.GenerateRawSparte(bonListe, dru, true) : druck.GenerateRawBon(bonListe, dru, dru.Index, true))
+                using (BonBuffer buf = IsAbrechnung ? druck.GenerateRawSparte(bonListe, dru, true) : druck.GenerateRawBon(bonListe, dru, -1, true))
                 {
                     foreach (char c in Encoding.UTF8.GetString(buf.Bytes))
                     {

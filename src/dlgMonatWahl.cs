@@ -36,17 +36,20 @@ namespace Kassa
             this.butAbbruch = new Button();
             this.SuspendLayout();
             this.lstMonate.Font = new Font("Microsoft Sans Serif", 14.25F);
+            this.lstMonate.Name = "lstMonate";
             this.lstMonate.Location = new Point(12, 12);
             this.lstMonate.Size = new Size(300, 364);
             this.lstMonate.SelectionMode = SelectionMode.MultiExtended;
             this.lstMonate.DoubleClick += new EventHandler(this.butOK_Click);
             this.butOK.BackColor = Color.LightGreen;
+            this.butOK.Name = "butOK";
             this.butOK.Location = new Point(12, 388);
             this.butOK.Size = new Size(140, 44);
             this.butOK.Text = "OK";
             this.butOK.UseVisualStyleBackColor = false;
             this.butOK.Click += new EventHandler(this.butOK_Click);
             this.butAbbruch.DialogResult = DialogResult.Cancel;
+            this.butAbbruch.Name = "butAbbruch";
             this.butAbbruch.Location = new Point(172, 388);
             this.butAbbruch.Size = new Size(140, 44);
             this.butAbbruch.Text = "Abbruch";
@@ -61,6 +64,7 @@ namespace Kassa
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.StartPosition = FormStartPosition.CenterParent;
+            this.Name = "dlgMonatWahl";
             this.Text = "Zeitraum wählen";
             this.Load += new EventHandler(this.dlgMonatWahl_Load);
             this.ResumeLayout(false);

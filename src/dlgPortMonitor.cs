@@ -45,10 +45,13 @@ namespace Kassa
 			{
 				listTraffic.Add(e);
 				listZeilen.Add(string.Format("{0:HH:mm:ss.fff} {1} {2}: {3}", DateTime.Now, e.typ, e.Index + 1, e.str));
-				if (listTraffic.Count > MAXZEILEN)
+				// Each device keeps its last MAXZEILEN lines, so a lock polled many times a second
+				// does not push the scanner's lines out.
+				if (listTraffic.Count(t => t.typ == e.typ) > MAXZEILEN)
 				{
-					listTraffic.RemoveAt(0);
-					listZeilen.RemoveAt(0);
+					int i = listTraffic.FindIndex(t => t.typ == e.typ);
+					listTraffic.RemoveAt(i);
+					listZeilen.RemoveAt(i);
 				}
 				nZeilen++;
 			}
@@ -96,20 +99,22 @@ namespace Kassa
 				cbFilter.SelectedItem = typ;
 		}
 
+		/// <summary>
+		/// The newest line on top: Mono's ListBox shows nothing when a refilled list is scrolled to
+		/// its end.
+		/// </summary>
 		void FillList()
 		{
 			List<string> zeilen;
 			lock (listTraffic)
 			{
 				nGezeigt = nZeilen;
-				zeilen = listZeilen.Where((z, i) => cbFilter.SelectedIndex <= 0 || listTraffic[i].typ.Equals(cbFilter.SelectedItem)).ToList();
+				zeilen = listZeilen.Where((z, i) => cbFilter.SelectedIndex <= 0 || listTraffic[i].typ.Equals(cbFilter.SelectedItem)).Reverse().ToList();
 			}
 			lbTraffic.BeginUpdate();
 			lbTraffic.Items.Clear();
 			lbTraffic.Items.AddRange(zeilen.ToArray());
 			lbTraffic.EndUpdate();
-			if (lbTraffic.Items.Count > 0)
-				lbTraffic.TopIndex = lbTraffic.Items.Count - 1;
 		}
 
 		/// <summary>

@@ -611,7 +611,7 @@ namespace Kassa
                 StammDrucker dru = Globals.StammDaten.getStammDrucker(Globals.StammDaten.AbrechnungDrucker - 1, false);
                 foreach (Bon sel in this.Abr_lstAnzeige.SelectedItems.OfType<Bon>().Where(b => b.ZeileArt != Bon.Zeile.Filter).ToList())
                 {
-                    List<Bon> bonList = this.Abr_ReadBon(sel);
+                    List<Bon> bonList = Globals.BonDaten.getEinzelnenBon(sel);
                     if (dru == null || bonList.Count == 0)
                         continue;
                     if (!this.Abr_Export(string.Format("{0:yyyyMMdd}_{1}_Bon.xml", sel.BelegDatumUhrzeit, sel.strBelegNum.Trim()), BonDruckXML.GenerateBonXML(new BonListe(bonList), dru)))

@@ -483,7 +483,7 @@ namespace Kassa
             if (abrTyp != AbrTyp.BONLIST || sel == null || sel.ZeileArt == Bon.Zeile.Filter)
                 return;
             Globals.AktivLog.Write("", "", "Abr. Taste Bon Zeigen", sel.strBelegNum);
-            List<Bon> bonList = Abr_ReadBon(sel);
+            List<Bon> bonList = Globals.BonDaten.getEinzelnenBon(sel);
             if (bonList.Count == 0)
                 return;
             dlgEinzelBon dlg = new dlgEinzelBon(Globals.bonDruck, Globals.BonDaten);
@@ -495,27 +495,6 @@ namespace Kassa
                 StornoBelegHandler?.Invoke(this, arg);
             };
             dlg.ShowDialog(this);
-        }
-
-        /// <summary>
-        /// All lines of the receipt that a row of the receipt list stands for, from the month file
-        /// of its date or else from the other chosen months.
-        /// </summary>
-        List<Bon> Abr_ReadBon(Bon sel)
-        {
-            List<Bon> bonList = new List<Bon>();
-            AbrFilter filter = new AbrFilter();
-            filter.abrTyp = AbrTyp.EINZELBON;
-            filter.Beleg = sel.BelegNummer > 0 ? sel.BelegNummer : sel.ReNummer;
-            string strMonat = String.Format("{0:yyyy_MM_}", sel.BelegDatumUhrzeit);
-            foreach (string strFile in abrFileNames.OrderBy(f => Path.GetFileName(f).StartsWith(strMonat) ? 0 : 1))
-            {
-                if (File.Exists(strFile))
-                    FileBon.readBonFile(strFile, ref bonList, filter);
-                if (bonList.Count > 0)
-                    break;
-            }
-            return bonList;
         }
 
         private void Abr_lstAnzeige_MouseDoubleClick(object sender, MouseEventArgs e)

@@ -81,6 +81,7 @@ def main():
         if a.device == "display":
             print("display:", data.decode("cp437", "replace").replace("\f", "[CLR]").replace("\r\n", " | "), file=out, flush=True)
         elif a.device == "schloss":
+            time.sleep(0.005)  # about the time a poll and its answer take at 9600 baud
             for c in data:
                 if a.prot == "WMF" and c == ESC:
                     os.write(fd, "W{:03d}".format(a.kel).encode("ascii"))

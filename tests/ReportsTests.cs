@@ -254,6 +254,11 @@ namespace Kassa.Tests
 				Ctl<Button>(p, "Filt_butKeinFilter").PerformClick();
 				Assert.Equal("29,00", Summe(p));
 
+				// the PLU field follows the article chosen in the combo ("    3 Schnitzel")
+				Ctl<ComboBox>(p, "Abr_cbPLUFilter").SelectedIndex = 3;
+				Assert.Equal("3", Ctl<TextBox>(p, "Abr_edPLUFilter").Text);
+				Ctl<ComboBox>(p, "Abr_cbPLUFilter").SelectedIndex = 0;
+
 				// payment type BAR is the combo's entry 1 (ZahlArt 0), not "all"
 				Ctl<ComboBox>(p, "Abr_cbTypBar").SelectedIndex = 1;
 				Ctl<Button>(p, "Abr_butEinzelBons").PerformClick();
@@ -277,6 +282,70 @@ namespace Kassa.Tests
 				Bon zeile = Ctl<ListBox>(p, "Abr_lstAnzeige").Items.OfType<Bon>().Single();
 				Assert.True(zeile.bonArtTag);
 				Assert.Equal(2900, zeile.BetragGesamt);
+			});
+		}
+
+		[Fact]
+		public void Zeitraum_mit_zwei_Monaten()
+		{
+			DateTime vorMonat = DateTime.Now.AddMonths(-1);
+			File.Copy(Monat, Path.Combine(Globals.LfdPath, string.Format("{0:yyyy_MM_}{1}", vorMonat, Globals.BonDaten.FileNameEnd)));
+			Panel(p =>
+			{
+				System.Windows.Forms.Timer t = new System.Windows.Forms.Timer() { Interval = 300 };
+				t.Tick += (s, e) => Application.OpenForms.OfType<dlgMonatWahl>().ToList().ForEach(f =>
+				{
+					t.Stop();
+					ListBox lst = Ctl<ListBox>(f, "lstMonate");
+					lst.SetSelected(0, true);
+					lst.SetSelected(1, true);
+					f.BeginInvoke((Action)(() => Ctl<Button>(f, "butOK").PerformClick()));
+				});
+				t.Start();
+				Ctl<Button>(p, "Abr_butZeitraum").PerformClick();
+				t.Stop();
+
+				Assert.Equal(6, Ctl<ListBox>(p, "Abr_lstAnzeige").Items.OfType<Bon>().Count());
+				Assert.Equal("58,00", Summe(p));
+				Assert.Matches(@"Einzelbons: +\S+ \d{4} - \S+ \d{4}$", Ctl<Label>(p, "Abr_lbListHeader").Text);
+			});
+		}
+
+		[Fact]
+		public void Bon_zeigen_und_Storno_gibt_den_Beleg_an_die_Kasse()
+		{
+			Panel(p =>
+			{
+				BonListe storno = null;
+				string strBon = "";
+				p.StornoBelegHandler += (s, arg) => storno = arg.bonListe;
+				ListBox lst = Ctl<ListBox>(p, "Abr_lstAnzeige");
+				lst.SelectedIndex = lst.Items.Cast<object>().ToList().FindIndex(o => o is Bon b && b.BetragGesamt == 1700);
+				bool bGeklickt = false;
+				System.Windows.Forms.Timer t = new System.Windows.Forms.Timer() { Interval = 300 };
+				t.Tick += (s, e) =>
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+					{
+						if (f is dlgEinzelBon)
+						{
+							if (bGeklickt) continue;
+							bGeklickt = true;
+							strBon = Ctl<TextBox>(f, "edBon").Text;
+							// posted, so that this tick ends before the question opens
+							f.BeginInvoke((Action)(() => Ctl<Button>(f, "butStorno").PerformClick()));
+						}
+						else
+							f.DialogResult = DialogResult.OK;
+					}
+				};
+				t.Start();
+				Ctl<Button>(p, "Abr_butShowBon").PerformClick();
+				t.Stop();
+
+				Assert.Contains("Schnitzel", strBon);
+				Assert.NotNull(storno);
+				Assert.Equal(new[] { "Schnitzel", "Suppe" }, storno.Bons.Where(b => b.IsArtikel).Select(b => b.Text).ToArray());
 			});
 		}
 

@@ -11,7 +11,7 @@ namespace Kassa.Tests
 {
 	/// <summary>
 	/// Background services on a copy of the example client data/kassa.prg: the file watcher between
-	/// two tills on one shared folder and the mobile web server.
+	/// two tills on one shared folder, the backup and the mobile web server.
 	/// </summary>
 	[Collection("Globals")]
 	public class ServicesTests : IDisposable
@@ -95,6 +95,22 @@ namespace Kassa.Tests
 			offen.getByBereichNum(FileBon.BereichStatus.Replace, tisch, bestellung.Bons);
 
 			Assert.True(tische.Wait(5000), "kein Neuladen der Tische");
+		}
+
+		[Fact]
+		public void Tages_und_Monatssicherung_im_Stammordner_sichern_einander_nicht_mit()
+		{
+			// The default backup folders BAK_TAG and BAK_MON both lie in the master data folder.
+			Globals.iniVar.BackupPath = "BAK_TAG";
+			Globals.iniVar.BackupPathMon = "BAK_MON";
+			string strTag, strMon;
+			Assert.True(DatenSicherung.CheckBackupPath(null, Globals.iniVar.BackupPath, false, out strTag));
+			Assert.Equal(2, DatenSicherung.BackupAll(Globals.ActualStammPath, strTag));
+			Assert.True(DatenSicherung.CheckBackupPath(null, Globals.iniVar.BackupPathMon, false, out strMon));
+			Assert.Equal(2, DatenSicherung.BackupAll(Globals.ActualStammPath, strMon));
+			Assert.Equal(2, DatenSicherung.BackupAll(Globals.ActualStammPath, strTag));
+			Assert.True(File.Exists(Path.Combine(strTag, "kassa_Mobile.prg")));
+			Assert.False(Directory.Exists(Path.Combine(strTag, "BAK_MON")));
 		}
 
 		[Fact]

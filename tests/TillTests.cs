@@ -39,7 +39,7 @@ namespace Kassa.Tests
 		public void Dispose()
 		{
 			Globals.bonDruck.RequestStop();
-			if (Environment.GetEnvironmentVariable("KEEP") == null) try { Directory.Delete(dir, true); } catch (Exception) { }
+			try { Directory.Delete(dir, true); } catch (Exception) { }
 		}
 
 		/// <summary>
@@ -108,11 +108,11 @@ namespace Kassa.Tests
 		}
 
 		/// <summary>
-		/// Adds key n to the pages (bZiff: the digit block) of the loaded master data.
+		/// Adds key n to the pages of the loaded master data.
 		/// </summary>
-		static StammTaste NeueTaste(int n, KEY.ID id, int nValue = 0, int nMode = 0, bool bZiff = false)
+		static StammTaste NeueTaste(int n, KEY.ID id, int nValue = 0, int nMode = 0)
 		{
-			StammTaste t = Globals.StammDaten.getStammTaste(n, bZiff, true);
+			StammTaste t = Globals.StammDaten.getStammTaste(n, false, true);
 			t.KeyID = id;
 			t.Value = nValue;
 			t.Mode = nMode;
@@ -169,7 +169,7 @@ namespace Kassa.Tests
 			Assert.Equal(new[] { "3 Kaffee 8,40", "1 Cola 3,20" }, kasse.Liste.Select(b => b.ToString()));
 			Assert.Equal("Summe:\t11,60", kasse.Display);
 		}
-	
+
 		[Fact]
 		public void Artikel_per_Nummer_mit_Menge_und_Auswahl_bei_mehreren_Treffern()
 		{
@@ -325,6 +325,7 @@ namespace Kassa.Tests
 
 			// the cash key (with its list flag) on an empty till shows the receipt list
 			Globals.StammDaten.getStammTaste(22).BEREICH_LISTE = true;
+			Globals.StammDaten.sysBonliste = true;
 			Assert.True(kasse.Taste(KEY.ID.BAR, 22));
 			Assert.True(kasse.bBelegListe);
 			Assert.Equal(1250, kasse.Liste.Single().BetragGesamt);
@@ -341,6 +342,296 @@ namespace Kassa.Tests
 			Bon ende = Belegenden().Single();
 			Assert.Equal(1250, ende.Umsatz);
 			Assert.Equal(new[] { "KARTE 500", "BAR 750" }, Journal().FindAll(b => b.ZeileArt == Bon.Zeile.ZahlArt).Select(b => b.zahlArt + " " + b.Umsatz));
+		}
+	
+		static bool Ja(KassaAktion a)
+		{
+			a.dlgArt = KassaAktion.DialogArt.none;
+			a.StoResult = KassaAktion.StornoResult.StoYes;
+			return true;
+		}
+
+		[Fact]
+		public void Storno_des_offenen_Bons_erst_nach_Rueckfrage()
+		{
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			Assert.False(kasse.Taste(KEY.ID.STORNO, 31, "", a => false));
+			Assert.Equal(KassaAktion.DialogArt.StornoYesNo, kasse.akt.dlgArt);
+			Assert.Empty(Journal());
+			Assert.True(kasse.Taste(KEY.ID.STORNO, 31, "", Ja));
+			Assert.True(Journal().Where(b => b.IsArtikel || b.ZeileArt == Bon.Zeile.BonEnde).All(b => b.TSTOR_RC));
+			Assert.Equal(-1250, Belegenden().Single().Umsatz);
+		}
+
+		[Fact]
+		public void Storno_eines_gebuchten_Belegs_aus_der_Belegliste()
+		{
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			kasse.Taste(KEY.ID.BAR, 22);
+			Globals.StammDaten.getStammTaste(22).BEREICH_LISTE = true;
+			Globals.StammDaten.sysBonliste = true;
+			kasse.Taste(KEY.ID.BAR, 22);
+			kasse.SelIndex = 0;
+			Assert.False(kasse.Taste(KEY.ID.STORNO, 31));
+			Assert.Equal(KassaAktion.DialogArt.StornoBeleg, kasse.akt.dlgArt);
+
+			// the receipt dialog hands its sale lines back to the till (MainForm.OnStorno_ausDlg)
+			kasse.Liste = kasse.akt.StoList.FindAll(b => b.ZeileArt == Bon.Zeile.BonZeile);
+			kasse.Liste.ForEach(b => b.BelegNummer = 0);
+			kasse.bBelegListe = false;
+			kasse.bListeValid = true;
+			Assert.True(kasse.Taste(KEY.ID.STORNO, 31, "", Ja));
+			Assert.Equal(new long[] { 1250, -1250 }, Belegenden().Select(b => b.Umsatz));
+			Assert.Equal(2, Belegenden()[1].BelegNummer);
+		}
+
+		[Fact]
+		public void Karte_mit_Trinkgeld()
+		{
+			StammPLU tip = Globals.StammDaten.getStammPLU(4, true, false);
+			tip.Display = "Trinkgeld";
+			tip.Exist = true;
+			Globals.StammDaten.getStammZahlArt(1).TipPLU = 5;
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			Assert.True(kasse.Taste(KEY.ID.BAR, 23, "15"));
+			Assert.Equal("TIP: 2,50", kasse.Display2R);
+			List<Bon> journal = Journal();
+			Assert.Equal(250, journal.Single(b => b.Plu == 5).BetragGesamt);
+			Assert.Equal(ZahlArt.KARTE, Belegenden().Single().zahlArt);
+			Assert.Equal(1500, Belegenden().Single().Umsatz);
+		}
+
+		[Fact]
+		public void Rechnung_und_Lieferschein()
+		{
+			int n = 2;
+			foreach (ZahlArt za in new[] { ZahlArt.RECHNUNG, ZahlArt.LIEFERSCHEIN })
+			{
+				StammZahlArt z = Globals.StammDaten.getStammZahlArt(n, true);
+				z.zahlArt = za;
+				z.Display = za == ZahlArt.RECHNUNG ? "Rechnung" : "Lieferschein";
+				z.Exist = true;
+				NeueTaste(34 + n, KEY.ID.BAR, 0, n);
+				kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+				Assert.True(kasse.Taste(KEY.ID.BAR, 34 + n));
+				n++;
+			}
+			Assert.Equal(new[] { Bon.BonArt.Rechnung, Bon.BonArt.Lieferschein }, Belegenden().Select(b => b.bonArt).ToArray());
+			Assert.Equal(new long[] { 1, 2 }, Belegenden().Select(b => b.BelegNummer));
+			Assert.Contains("Belegkopie", Druckdatei("Belegkopie"));
+		}
+
+		[Fact]
+		public void Gutschein_als_Zahlung()
+		{
+			StammZahlArt gut = Globals.StammDaten.getStammZahlArt(4, true);
+			gut.zahlArt = ZahlArt.GUTSCHEIN;
+			gut.Display = "Gutschein";
+			gut.Exist = true;
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			Assert.True(kasse.Taste(KEY.ID.BAR, 22, "Gutschein<12/5,00>"));
+			Assert.Equal("Summe:\t7,50", kasse.Display);
+			Assert.True(kasse.Taste(KEY.ID.BAR, 22));
+			Bon zahlung = Journal().First(b => b.ZeileArt == Bon.Zeile.ZahlArt);
+			Assert.Equal(ZahlArt.GUTSCHEIN, zahlung.zahlArt);
+			Assert.Equal(500, zahlung.Umsatz);
+			string strGutschein = Directory.GetFiles(Path.Combine(Globals.LfdPath, "Gutschein")).Single();
+			Assert.Contains(";5,00;", File.ReadAllLines(strGutschein)[1]);
+		}
+
+		[Fact]
+		public void Haus_Bon_mit_eigener_Nummer()
+		{
+			NeueTaste(38, KEY.ID.HAUS);
+			kasse.Taste(KEY.ID.BEDIENER, 40, "1111", null, true);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			Assert.True(kasse.Taste(KEY.ID.HAUS, 38));
+			Assert.Equal("HAUS\t2,80", kasse.Display);
+			Bon ende = Belegenden().Single();
+			Assert.True(ende.THAUS_RC);
+			Assert.Equal(0, ende.BelegNummer);
+			Assert.Equal(1, ende.ReNummer);
+		}
+
+		[Fact]
+		public void Tisch_mit_Platz_parken_und_aus_der_Liste_wieder_aufrufen()
+		{
+			Assert.True(kasse.Taste(KEY.ID.BEREICH, 42, "12*3", null, true));
+			Assert.Equal("Tisch 12/3", kasse.bereich.Name);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 1);
+			Assert.True(kasse.Taste(KEY.ID.ABSCHLUSS, 24));
+			Assert.Empty(kasse.Liste);
+			List<Bon> offen = Globals.OffeneBons.getByBereichNum(FileBon.BereichStatus.List, new Bereich(BereichArt.Tisch, 12));
+			Assert.Equal(2, offen.Count);
+			Assert.True(offen.All(b => b.PL_NURSCHL && b.bereich.Platz == 3));
+
+			Assert.True(kasse.Taste(KEY.ID.FIX_BEREICH, 12));
+			Assert.Equal("Tisch 1", kasse.bereich.Name);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
+			kasse.Taste(KEY.ID.ABSCHLUSS, 24);
+
+			// the open-bill list, then a row of it opens its table (list click: SEL_BEREICH)
+			Globals.StammDaten.getStammTaste(34).BEREICH_LISTE = true;
+			Assert.True(kasse.Taste(KEY.ID.BEREICH, 34));
+			Assert.Equal(new[] { "Tisch 1", "Tisch 12" }, kasse.Liste.Select(b => b.bereich.Name.Split('/')[0]));
+			Assert.True(kasse.Liste.All(b => b.TOFFEN_RC));
+			kasse.bereich = new Bereich(kasse.Liste[1].bereich);
+			Assert.True(kasse.Taste(KEY.ID.SEL_BEREICH, -1));
+			Assert.Equal(new[] { "1 Kaffee 2,80", "1 Cola 3,20" }, kasse.Liste.Select(b => b.ToString()));
+			Assert.True(kasse.Taste(KEY.ID.BAR, 22));
+			Assert.Empty(Globals.OffeneBons.getByBereichNum(FileBon.BereichStatus.List, new Bereich(BereichArt.Tisch, 12)));
+			Assert.Single(Globals.OffeneBons.getByBereichNum(FileBon.BereichStatus.List, new Bereich(BereichArt.Tisch, 1)));
+		}
+
+		[Fact]
+		public void Split_zahlt_den_rechten_Teil_der_Rest_bleibt_am_Tisch()
+		{
+			NeueTaste(39, KEY.ID.SPLIT);
+			kasse.Taste(KEY.ID.BEREICH, 42, "5", null, true);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0, "2");
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 1);
+			kasse.Taste(KEY.ID.ABSCHLUSS, 24);
+			kasse.Taste(KEY.ID.BEREICH, 42, "5", null, true);
+			Assert.True(kasse.Taste(KEY.ID.SPLIT, 39));
+			Assert.True(kasse.bSplit);
+			Assert.Equal(new[] { "ALLES", "Kaffee", "Cola" }, kasse.Liste.Select(b => b.Text));
+			// the Cola goes to the right side (MainForm split view)
+			Splitbon cola = (Splitbon)kasse.Liste[2];
+			cola.Stk1 = 0;
+			cola.Stk2 = 1;
+			Assert.True(kasse.Taste(KEY.ID.BAR, 22));
+			Assert.Equal(320, Belegenden().Single().Umsatz);
+			Assert.Equal("2 Kaffee 5,60", Globals.OffeneBons.getByBereichNum(FileBon.BereichStatus.List, new Bereich(BereichArt.Tisch, 5)).Single().ToString());
+		}
+
+		[Fact]
+		public void Bediener_per_Nummer_Passwort_Festtaste_und_Pin()
+		{
+			Assert.True(kasse.Taste(KEY.ID.BEDIENER, 40, "2", null, true));
+			Assert.Equal(2, kasse.BedNum);
+			Assert.True(kasse.Taste(KEY.ID.BEDIENER, 40, "", null, true));
+			Assert.Equal(0, kasse.BedNum);
+			// Anna's PIN is her password
+			Assert.True(kasse.Taste(KEY.ID.BEDIENER, 40, "1111", null, true));
+			Assert.Equal(1, kasse.BedNum);
+			// her own fixed key logs her out; with the PIN flag the key wants the PIN typed first
+			Assert.True(kasse.Taste(KEY.ID.FIX_BEDIENER, 20));
+			Assert.Equal(0, kasse.BedNum);
+			Globals.StammDaten.getStammKellner(0).KB_PIN = true;
+			Assert.False(kasse.Taste(KEY.ID.FIX_BEDIENER, 20));
+			Assert.Equal("Pin?", kasse.Display);
+			Assert.True(kasse.Taste(KEY.ID.FIX_BEDIENER, 20, "1111"));
+			Assert.Equal(1, kasse.BedNum);
+			// her open bill waits on her bar until she is back
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			kasse.Taste(KEY.ID.FIX_BEDIENER, 20);
+			Assert.Empty(kasse.Liste);
+			kasse.Taste(KEY.ID.FIX_BEDIENER, 20, "1111");
+			Assert.Equal("1 Kaffee 2,80", kasse.Liste.Single().ToString());
+		}
+
+		[Fact]
+		public void Variable_Bedienertaste_merkt_sich_den_Bediener()
+		{
+			NeueTaste(16, KEY.ID.VAR_BEDIENER);
+			Assert.True(kasse.Taste(KEY.ID.VAR_BEDIENER, 16, "2"));
+			Assert.Equal(2, kasse.BedNum);
+			Assert.Contains("16;True;VAR_BEDIENER;2;", File.ReadAllText(Path.Combine(dir, "kassa.prg")));
+			// the key of the waiter logged in logs him out, the next press logs him in again
+			Assert.True(kasse.Taste(KEY.ID.VAR_BEDIENER, 16));
+			Assert.Equal(0, kasse.BedNum);
+			Assert.True(kasse.Taste(KEY.ID.VAR_BEDIENER, 16));
+			Assert.Equal(2, kasse.BedNum);
+		}
+
+		[Fact]
+		public void Training_kennzeichnet_den_gebuchten_Beleg()
+		{
+			kasse.bTraining = true;
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			kasse.Taste(KEY.ID.BAR, 22);
+			Assert.True(Journal().Where(b => b.IsArtikel || b.ZeileArt == Bon.Zeile.BonEnde).All(b => b.TRAIN_RC));
+			kasse.bTraining = false;
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			kasse.Taste(KEY.ID.BAR, 22);
+			Assert.False(Belegenden()[1].TRAIN_RC);
+		}
+
+		[Fact]
+		public void Nullbon_wird_signiert_gebucht_und_gedruckt()
+		{
+			NeueTaste(18, KEY.ID.NULLBON);
+			Assert.False(kasse.Taste(KEY.ID.NULLBON, 18));
+			Assert.Contains("nicht registriert", kasse.akt.MsgBox);
+
+			// RKSV on: register ID, AES key and the card of the signature card stand-in registered
+			string strAES = Bon.AES_KEY;
+			SCard.SignaturKarte.KeyFile = Path.Combine(dir, "karte.key");
+			SCard.SignaturKarte.Eingesteckt = true;
+			Globals.StammDaten.KassenID = "K" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			new DatenKassaFO(Globals.StammDaten, null).RKSV_Mode = true;
+			Bon.AES_KEY = Convert.ToBase64String(Enumerable.Range(1, 32).Select(i => (byte)i).ToArray());
+			try
+			{
+				StammSignatur sig = (StammSignatur)Globals.StammDaten.getIStammElement(StammSignatur.strSection, 0, true);
+				sig.strSerial = SignaturStatus.GetSignatur(CHECKSIG.vorhanden).reader.CardSerial;
+				sig.Exist = true;
+				Assert.True(kasse.Taste(KEY.ID.NULLBON, 18), kasse.akt.MsgBox);
+				Bon nullbon = Journal().Single();
+				Assert.Equal(Bon.BonArt.Null, nullbon.bonArt);
+				Assert.Equal(1, nullbon.BelegNummer);
+				Assert.NotEmpty(nullbon.Base64Signatur);
+				Assert.Contains("Null-Beleg", Druckdatei("Null-Beleg"));
+			}
+			finally
+			{
+				Bon.AES_KEY = strAES;
+			}
+		}
+
+		[Fact]
+		public void Lade_letzter_Beleg_und_Liste_drucken()
+		{
+			NeueTaste(17, KEY.ID.LADE);
+			NeueTaste(19, KEY.ID.LAST_BELEG);
+			NeueTaste(25, KEY.ID.DRUCK_LISTE);
+			Assert.True(kasse.Taste(KEY.ID.LADE, 17));
+			Assert.Equal("Lade öffnen", kasse.Display);
+
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 3);
+			kasse.Taste(KEY.ID.BAR, 22);
+			Assert.True(kasse.Taste(KEY.ID.LAST_BELEG, 19));
+			Assert.Contains("Belegkopie", Druckdatei("Belegkopie"));
+
+			Globals.StammDaten.getStammTaste(22).BEREICH_LISTE = true;
+			Globals.StammDaten.sysBonliste = true;
+			kasse.Taste(KEY.ID.BAR, 22);
+			Assert.True(kasse.Taste(KEY.ID.DRUCK_LISTE, 25));
+			Assert.Contains("Lade öffnen: 1", Druckdatei("Einzelbon Liste"));
+		}
+
+		[Fact]
+		public void Lagereingang_wird_ohne_Preis_gebucht()
+		{
+			Globals.nLager = 2;
+			try
+			{
+				Globals.StammDaten.LagerBelegAuto = true;
+				Globals.StammDaten.getStammPLU(2).PL_LAGER_EIN = true;
+				NeueTaste(26, KEY.ID.LAGER);
+				kasse.Taste(KEY.ID.FIX_ARTIKEL, 1, "24");
+				Assert.True(kasse.Taste(KEY.ID.LAGER, 26));
+				Bon lag = Journal().Single();
+				Assert.Equal(Bon.Zeile.LagEin, lag.ZeileArt);
+				Assert.Equal(24, lag.Stk);
+				Assert.Equal(0, lag.BetragGesamt);
+				Assert.Equal(1, lag.ReNummer);
+			}
+			finally
+			{
+				Globals.nLager = 0;
+			}
 		}
 	}
 }
