@@ -622,11 +622,24 @@ namespace Kassa
 				{
 					Bon r = Belegzeile(beleg);
 					if (!f.IsTag(r)) continue;
-					if (!r.bonArtAbr && !f.IsBon(r)) continue;
+					if (!r.bonArtAbr && !BelegPasst(f, beleg, r)) continue;
 					ret.Add(r);
 				}
 			}
 			return ret;
+		}
+
+		/// <summary>
+		/// A department, article, price-level or text filter asks for a line of the receipt that
+		/// passes; the other criteria are checked on the receipt row.
+		/// </summary>
+		static bool BelegPasst(AbrFilter f, List<Bon> beleg, Bon r)
+		{
+			if (f.Sparte < 0 && f.nPLU <= 0 && !f.bFiltPreis && f.strWildcard.Length == 0)
+				return f.IsBon(r);
+			if (f.zahlArt != ZahlArt.none && !BelegHatZahlArt(beleg, f.zahlArt))
+				return false;
+			return beleg.Any(b => b.IsArtikel && IsBonOhneZahlArt(f, b));
 		}
 
 		/// <summary>

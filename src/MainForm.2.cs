@@ -527,9 +527,9 @@ namespace Kassa
       dlgPortMonitor.ShowMonitor = new PortMonitorShow(PortMonitorShow);
 
       panelChef panChef = new panelChef();
-      panChef.CreateControl();
       panChef.Name = "panelChef";
       panChef.Parent = this;
+      panChef.CreateControl();
       panChef.Visible = false;
       this.Controls.Add(panChef);
       panelList.Add(panChef);
@@ -537,17 +537,17 @@ namespace Kassa
       panAbre.StornoBelegHandler += OnStorno_ausDlg;
       panAbre.pinGrau = Kassa.Properties.Resources.pinGrau32t;
       panAbre.pinRot = Kassa.Properties.Resources.pin32;
-      panAbre.CreateControl();
       panAbre.Name = "panelAbr";
       panAbre.Parent = this;
+      panAbre.CreateControl();
       panAbre.Visible = false;
       panAbre.Location = new Point(10, 10);
       this.Controls.Add(panAbre);
       panelList.Add(panAbre);
       panelProg panProg = new panelProg();
-      panProg.CreateControl();
       panProg.Name = "panelProg";
       panProg.Parent = this;
+      panProg.CreateControl();
       panProg.Visible = false;
 
       FileWatcher.sReloadFromStamm = ReLoad_from_Stamm;

@@ -906,11 +906,11 @@ namespace Kassa
             // typed in digit mode, for example "2*105".
             klassaEvent.DisplayR = string.Format("{0}*{1}", arg.nStk, arg.nPlu);
             klassaEvent.bZiffMode = true;
-            var dialogArt = klassaEvent.Taste_Artikel(true);
+            var dialogArt = klassaEvent.Taste_Artikel(false);
             // If booking stopped at a free-text dialog, the article is booked a second time.
             if (!dialogArt && klassaEvent.dlgArt == KassaAktion.DialogArt.FreiText)
             {
-                klassaEvent.Taste_Artikel(true);
+                klassaEvent.Taste_Artikel(false);
             }
             FillFromAktion(klassaEvent);
         }

@@ -7,7 +7,8 @@
     serial_device.py scanner /tmp/ttyScanDev CODE...        sends each barcode + CR (after --prefix)
     serial_device.py schloss /tmp/ttySchlDev --prot WMF --kel 42
                      answers the lock's poll (WMF: ESC, ADDIMAT: '1'/'9') or sends W042 (TBT) / the
-                     digits + CR (_0___) / the password + CR (POSIFLEX); ADDIMAT answers STX d1..d6 ETX XOR
+                     digits + CR (_0___) / the --dallas text as password + CR (POSIFLEX); ADDIMAT answers
+                     STX d1..d6 ETX XOR: the 6 bytes of --dallas for '1', the waiter number as d6 for '9'
     serial_device.py display /tmp/ttyDispDev                 prints what the customer display shows
     serial_device.py schank /tmp/ttySchankDev [--buche "P 012,2"]
                      acknowledges every frame STX payload ETX BCC the till sends (prints the payload) and
@@ -65,7 +66,7 @@ def main():
             print("scanner sent", code, file=out, flush=True)
             time.sleep(0.5)
     elif a.device == "schloss" and a.prot in ("TBT", "_0___", "POSIFLEX"):
-        msg = {"TBT": "W{:03d}".format(a.kel), "_0___": "{}\r".format(a.kel), "POSIFLEX": "{}\r".format(a.kel)}[a.prot]
+        msg = {"TBT": "W{:03d}".format(a.kel), "_0___": "{}\r".format(a.kel), "POSIFLEX": "{}\r".format(a.dallas)}[a.prot]
         os.write(fd, msg.encode("ascii"))
         print("schloss sent", repr(msg), file=out, flush=True)
     elif a.device == "schank":
@@ -86,7 +87,7 @@ def main():
                 if a.prot == "WMF" and c == ESC:
                     os.write(fd, "W{:03d}".format(a.kel).encode("ascii"))
                 elif a.prot == "ADDIMAT" and c in (ord("1"), ord("9")):
-                    d = bytes.fromhex(a.dallas)[:6] if c == ord("1") else "{:06d}".format(a.kel).encode("ascii")
+                    d = bytes.fromhex(a.dallas)[:6] if c == ord("1") else bytes([0, 0, 0, 0, 0, a.kel & 0xFF])
                     os.write(fd, bytes([STX]) + d + bytes([ETX, bcc(d) ^ ETX]))  # checksum: XOR of the 6 data bytes
         elif a.device == "schank":
             buf += data

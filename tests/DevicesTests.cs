@@ -60,7 +60,15 @@ namespace Kassa.Tests
 				for (int i = 0; i < 50 && !(File.Exists(Kasse) && File.Exists(strGeraet)); i++)
 					Thread.Sleep(100);
 				Geraet = new SerialPort(strGeraet, 9600) { ReadTimeout = 3000, Encoding = Encoding.GetEncoding(28591) };
-				Geraet.Open();
+				try
+				{
+					Geraet.Open();
+				}
+				catch (IOException e)
+				{
+					Dispose();
+					throw new IOException("Mono opens a pty only with LD_PRELOAD=ptyshim.so (tests/run.sh): " + e.Message, e);
+				}
 			}
 
 			public void Schreibe(string s)
@@ -88,7 +96,8 @@ namespace Kassa.Tests
 
 			public void Dispose()
 			{
-				Geraet.Close();
+				if (Geraet.IsOpen)
+					Geraet.Close();
 				try { socat.Kill(); } catch (InvalidOperationException) { }
 				socat.WaitForExit(2000);
 			}
@@ -295,7 +304,21 @@ namespace Kassa.Tests
 					Assert.True(gebucht.TryTake(out HavePluEventArgs e, 3000));
 					Assert.Equal(new[] { 4, 2 }, new[] { e.nPlu, e.nStk });
 					Assert.Equal(ArtikelArt.PLU, e.artikelArt);
-					Assert.False(gebucht.TryTake(out e, 300));
+					Assert.False(gebucht.TryTake(out HavePluEventArgs mehr, 300));
+					// ... and the main window books it (MainForm wires PluEmpfangen to OnBon_ausSchank).
+					MainForm form = new MainForm();
+					IntPtr h = form.Handle;
+					try
+					{
+						form.OnBon_ausSchank(prot, e);
+						Assert.Contains(form.ListBox.Items.OfType<Bon>(), b => b.Plu == 4 && b.Stk == 2);
+					}
+					finally
+					{
+						FileWatcher.StopWatcher();
+						Globals.StopAllThreads();
+						form.Dispose();
+					}
 
 					// The Schank log keeps what went out and what came in, which LSV2 decodes.
 					LSV2.Init();

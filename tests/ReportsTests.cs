@@ -267,6 +267,16 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Belegliste_mit_Sparten_oder_Artikelfilter_nimmt_die_Belege_mit_passender_Zeile()
+		{
+			AbrFilter f = new AbrFilter() { strMonate = new[] { Monat }, Sparte = 1 };
+			Assert.Single(FileBon.getBonlist(f));
+			f.Sparte = -1;
+			f.nPLU = 2;
+			Assert.Equal(2, FileBon.getBonlist(f).Count);
+		}
+
+		[Fact]
 		public void Tagesabschluss_im_Panel_landet_im_Journal_und_in_der_Druckdatei()
 		{
 			Panel(p =>
