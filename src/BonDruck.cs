@@ -2749,6 +2749,8 @@ namespace Kassa
 
                             if (dru.Exist && dru.Enable)
                             {
+                                // As the other report lists, the receipt list is written to a file too.
+                                DruckFile(GenerateRawBonListe(bonList, dru, true), (!string.IsNullOrEmpty(dru.FilePath) ? dru.FilePath : Globals.FinanzProt), dru.Index);
                                 if (dru.BonPrt)
                                 {
                                     BonBuffer bonBuff = GenerateRawBonListe(bonList, dru, false);

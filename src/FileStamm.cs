@@ -535,9 +535,11 @@ public class FileStamm {
         return getIStammDaten(StammEtikettElem.strSection).ToArray().OfType<StammEtikettElem>().Where(e => e.Exist && e.Enable && e.nEtikett == n).OrderBy(e => e.Index).ToList();
     }
     /// <summary>
-    /// The signature unit with this certificate serial number, or null.
+    /// The signature unit with this certificate serial number, or null; a receipt's serial in the
+    /// form "provider:serial" is matched by its part after ':'.
     /// </summary>
     public StammSignatur getStammSignatur(string strSerial) {
+        strSerial = strSerial?.Substring(strSerial.IndexOf(':') + 1);
         return getIStammDaten(StammSignatur.strSection).ToArray().OfType<StammSignatur>().FirstOrDefault(s => s.Exist && string.Compare(s.strSerial, strSerial, true) == 0);
     }
     /// <summary>

@@ -896,7 +896,7 @@ namespace Kassa
 			StammBediener k = null;
 			if (BedNum > 0)
 			{
-				k = Globals.StammDaten.getStammKellner(BedNum);
+				k = Globals.StammDaten.getStammKellner(BedNum, false, true);
 			}
 			
 			string strFile = Globals.BonDaten.MonatFileName(Globals.StammDaten.TagEnde, Globals.StammDaten.TagEnde24h, DateTime.Now);

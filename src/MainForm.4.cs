@@ -988,6 +988,8 @@ namespace Kassa
                 if (panel.Visible)
                 {
                     panel.Dock = DockStyle.Fill;
+                    // Mono lays out no children of an AutoSize form, so the new Dock is laid out here.
+                    LayoutEngine.Layout(this, new LayoutEventArgs(panel, "Dock"));
                     panel.BringToFront();
                     panelInaktiv.Visible = false;
                 }

@@ -142,7 +142,7 @@ public abstract class StammBase : IStamm, IComparable {
         public T Enum<T>(T def) where T : struct {
             string s = Next();
             T t;
-            if(s != null && System.Enum.TryParse(s.Trim(), true, out t) && System.Enum.IsDefined(typeof(T), t)) return t;
+            if(s != null && (System.Enum.TryParse(s.Trim(), out t) || System.Enum.TryParse(s.Trim(), true, out t)) && System.Enum.IsDefined(typeof(T), t)) return t;
             return def;
         }
         public int[] IntArr(int[] def) {

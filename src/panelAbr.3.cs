@@ -772,6 +772,8 @@ namespace Kassa
         private void Abr_switchToEinzelbon()
         {
             abrTyp = AbrTyp.BONLIST;
+            Abr_cbSparteFilter.Enabled = true;
+            Abr_cbPreisEbene.Enabled = true;
             SizeListBoxUeberschrift(Abr_panelListboxBons);
             Abr_panFooter.Visible = true;
             Abr_butShowBon.Enabled = (abrTyp == AbrTyp.BONLIST);

@@ -49,6 +49,7 @@ namespace Kassa
             this.bMonat = this.Abr_rbTagWahlAlle.Checked;
             this.SwitchTo(switchTo.Sparte, AbrTyp.SPARTE);
             this.FilterFromDialog();
+            this.abrFilter.abrTyp = AbrTyp.SPARTE;
 
             // config comes back true when the filter cannot be used on this list. In that case the
             // list is not shown and the earlier content stays.
@@ -404,6 +405,7 @@ namespace Kassa
             this.FilterTagMonat();
             this.SwitchTo(switchTo.Bediener, AbrTyp.BEDIENER);
             this.FilterFromDialog();
+            this.abrFilter.abrTyp = AbrTyp.BEDIENER;
             bool config = false;
             this.BedList = FileBon.getBedienerList(this.abrFilter, ref config);
             if (config)

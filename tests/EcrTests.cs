@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -93,6 +95,76 @@ namespace Kassa.Tests
 			Assert.Equal(ZvtResultCode.Error, e.Result);
 			Assert.Contains("Limit überschritten", e.strText);
 			Assert.True(string.IsNullOrEmpty(ecr.strTransactionID));
+		}
+
+		/// <summary>
+		/// The card key of the main window on a copy of the example client, its payment type 2
+		/// "Karte" set to terminal 1: FunktionsTaste runs Taste_Bar, the terminal dialog and Taste_Bar
+		/// again. A declined payment's dialog stays open until "Schließen" (pressed here by a timer).
+		/// </summary>
+		[Fact]
+		public void Kartentaste_bucht_mit_TxId_und_laesst_den_Bon_bei_Ablehnung_offen()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "ecr_" + Guid.NewGuid().ToString("N"));
+			string root = AppDomain.CurrentDomain.BaseDirectory;
+			while (root != null && !File.Exists(Path.Combine(root, "data", "kassa.prg")))
+				root = Path.GetDirectoryName(root);
+			Directory.CreateDirectory(dir);
+			File.Copy(Path.Combine(root, "data", "kassa.prg"), Path.Combine(dir, "kassa.prg"));
+			Globals.Mandant = "kassa";
+			Globals.ActualStammPath = dir + Path.DirectorySeparatorChar;
+			Globals.iniVar.LfdPath = Path.Combine(dir, "lfd") + Path.DirectorySeparatorChar;
+			Globals.iniVar.FinanzPath = Path.Combine(dir, "Finanz") + Path.DirectorySeparatorChar;
+
+			MainForm form = new MainForm();
+			System.Windows.Forms.Timer schliessen = new System.Windows.Forms.Timer { Interval = 100 };
+			schliessen.Tick += (s, e) =>
+			{
+				foreach (dlgECR dlg in System.Windows.Forms.Application.OpenForms.OfType<dlgECR>().ToList())
+					dlg.Controls.OfType<System.Windows.Forms.Button>().Where(b => b.Text == "Schließen").ToList().ForEach(b => b.PerformClick());
+			};
+			try
+			{
+				Globals.StammDaten.getStammZahlArt(1).ECR_TERMINAL = true;
+				StammECR stamm = Globals.StammDaten.getStammECR(0, true);
+				stamm.Exist = true;
+				stamm.ecrTyp = StammECR.ECRTyp.HOBEX_ZVT;
+				stamm.strIP = "127.0.0.1";
+				stamm.nPort = nPort;
+				StammTaste schnitzel = Globals.StammDaten.getStammTaste(2, false, false);
+				StammTaste karte = Globals.StammDaten.getStammTaste(23, false, false);
+				schliessen.Start();
+
+				form.FunktionsTaste(schnitzel.KeyID, schnitzel.Value, schnitzel.Mode, schnitzel);
+				Assert.True(form.FunktionsTaste(karte.KeyID, karte.Value, karte.Mode, karte));
+				List<Bon> journal = new List<Bon>();
+				FileBon.readBonFile(Globals.BonDaten.getFileName(), ref journal, null);
+				Bon txId = journal.Single(b => b.ZeileArt == Bon.Zeile.ECR_TxId);
+				Assert.EndsWith("-000001-00001250", txId.Text);
+				Assert.Equal(1250, txId.Umsatz);
+				Assert.Contains(journal, b => b.ZeileArt == Bon.Zeile.TextMono && b.Text.StartsWith("Beleg-Nr.") && b.Text.EndsWith("000001"));
+				Assert.Equal(ZahlArt.KARTE, journal.Single(b => b.ZeileArt == Bon.Zeile.BonEnde).zahlArt);
+
+				// 90 Schnitzel: 1125,00 is above the terminal's limit
+				form.FunktionsTaste(KEY.ID.ZIFF, 8, 0, null);
+				form.FunktionsTaste(KEY.ID.ZIFF, -1, 0, null);
+				form.FunktionsTaste(schnitzel.KeyID, schnitzel.Value, schnitzel.Mode, schnitzel);
+				Assert.False(form.FunktionsTaste(karte.KeyID, karte.Value, karte.Mode, karte));
+				Assert.Equal("limit überschritten", form.Display);
+				Assert.Single(form.ListBox.Items.Cast<object>());
+				journal.Clear();
+				FileBon.readBonFile(Globals.BonDaten.getFileName(), ref journal, null);
+				Assert.Single(journal.FindAll(b => b.ZeileArt == Bon.Zeile.BonEnde));
+			}
+			finally
+			{
+				schliessen.Dispose();
+				FileWatcher.StopWatcher();
+				Globals.StopAllThreads();
+				Globals.bonDruck.RequestStop();
+				form.Dispose();
+				try { Directory.Delete(dir, true); } catch (Exception) { }
+			}
 		}
 	}
 

@@ -113,6 +113,28 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void switchPanel_fuellt_das_AutoSize_Hauptfenster_mit_dem_Panel()
+		{
+			string strStamm = Globals.ActualStammPath;
+			Globals.ActualStammPath = BeispielMandant();
+			Globals.Mandant = "kassa";
+			MainForm form = new MainForm();
+			try
+			{
+				form.Show();
+				form.switchPanel("panelProg");
+				Assert.Equal(form.DisplayRectangle.Size, form.Controls["panelProg"].Size);
+			}
+			finally
+			{
+				FileWatcher.StopWatcher();
+				Globals.StopAllThreads();
+				form.Dispose();
+				Globals.ActualStammPath = strStamm;
+			}
+		}
+
+		[Fact]
 		public void FunktionsTaste_baut_die_Eingabe_und_fuehrt_Tasten_aus()
 		{
 			string strStamm = Globals.ActualStammPath;

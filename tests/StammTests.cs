@@ -48,7 +48,7 @@ namespace Kassa.Tests
 			Assert.Equal("Schnitzel", plu.Display);
 			Assert.Equal(1250, plu.getPreis(0));
 			Assert.Equal("Speisen", st.getStammSparte(plu.nSparte).Display);
-			Assert.Equal(4, st.getIStammDaten("PLU").Count(p => p.Exist));
+			Assert.Equal(7, st.getIStammDaten("PLU").Count(p => p.Exist));
 
 			plu.nPreis1 = 1390;
 			plu.Barcode = "9001234567890";
@@ -77,6 +77,7 @@ namespace Kassa.Tests
 			Assert.Equal("Kaffee", st.Taste_Text(st.getStammTaste(0, 0, 0, false), false, out bAktiv));
 			Assert.True(bAktiv);
 			Assert.True(st.getStammDrucker(st.SchlossDrucker - 1).Exist);
+			Assert.True(st.sysBonliste);
 		}
 
 		[Fact]
@@ -85,18 +86,18 @@ namespace Kassa.Tests
 			FileStamm st = Laden();
 			string csv = Path.Combine(dir, "PLU.csv");
 			// other column order, no Barcode column; one new article, one changed
-			File.WriteAllLines(csv, new[] { "Name;Preis1;Index;Sparte", "Bier;3,90;4;0", "Kaffee gross;3,40;0;0" }, System.Text.Encoding.UTF8);
+			File.WriteAllLines(csv, new[] { "Name;Preis1;Index;Sparte", "Bier;3,90;7;0", "Kaffee gross;3,40;0;0" }, System.Text.Encoding.UTF8);
 			st.getStammPLU(1).Barcode = "111";
 
 			int n = st.Import(csv, "PLU", StammPLU.strCsvHead, false);
 
 			Assert.Equal(2, n);
 			FileStamm neu = Laden();
-			Assert.Equal("Bier", neu.getStammPLU(5).Display);
-			Assert.Equal(390, neu.getStammPLU(5).getPreis(0));
+			Assert.Equal("Bier", neu.getStammPLU(8).Display);
+			Assert.Equal(390, neu.getStammPLU(8).getPreis(0));
 			Assert.Equal(340, neu.getStammPLU(1).getPreis(0));
 			Assert.Equal("111", neu.getStammPLU(1).Barcode);
-			Assert.Equal(5, neu.getIStammDaten("PLU").Count(p => p.Exist));
+			Assert.Equal(8, neu.getIStammDaten("PLU").Count(p => p.Exist));
 		}
 
 		[Fact]
