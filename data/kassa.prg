@@ -26,7 +26,7 @@ Index;Enable;Value;Name;Flags;SchlTyp;KelPreis;Dienst;TiLow;TiHigh;TiAkt;Dallas;
 
 [ZahlArt]
 Index;Enable;Value;Name;ZahlArt;Flags;BelegKreis;TipPLU;ZwSumme
-0;True;1;Bar;BAR;#0000000000000000;0;0;0
+0;True;1;BAR;BAR;#0000000000000000;0;0;0
 1;True;2;Karte;KARTE;#0000000000000000;0;7;0
 4;True;5;Gutschein;GUTSCHEIN;#0000000000000000;0;0;0
 6;True;7;Rechnung;RECHNUNG;#0000000000000000;0;0;0

@@ -69,7 +69,7 @@ namespace Kassa.Tests
 			Globals.LoadStamm(prg, false);
 
 			FileStamm st = Globals.StammDaten;
-			Assert.Equal("Bar", st.getStammZahlArt(ZahlArt.BAR).Display);
+			Assert.Equal("BAR", st.getStammZahlArt(ZahlArt.BAR).Display);
 			Assert.Equal("Karte", st.getStammZahlArt(ZahlArt.KARTE).Display);
 			Assert.Equal(2, st.getKellnerFromPassword("2222", false, true));
 			Assert.Equal("Tisch", st.getStammBereichName(BereichArt.Tisch));

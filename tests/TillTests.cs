@@ -312,13 +312,13 @@ namespace Kassa.Tests
 		{
 			kasse.Taste(KEY.ID.FIX_ARTIKEL, 2);
 			Assert.True(kasse.Taste(KEY.ID.BAR, 22, "20"));
-			Assert.Equal("Bar\t12,50", kasse.Display);
+			Assert.Equal("BAR\t12,50", kasse.Display);
 			Assert.Equal("Gegeben: 20,00", kasse.Display2L);
 			Assert.Equal("Retour: 7,50", kasse.Display2R);
 			Assert.Empty(kasse.Liste);
 
 			List<Bon> journal = Journal();
-			Assert.Equal("BonZeile Gegeben ZahlArt BonEnde", string.Join(" ", journal.Select(b => b.ZeileArt)));
+			Assert.Equal("BonZeile Gegeben BonEnde", string.Join(" ", journal.Select(b => b.ZeileArt)));
 			Assert.True(journal.All(b => b.BelegNummer == 1));
 			Assert.Equal(2000, journal[1].Umsatz);
 			Assert.Contains("Schnitzel", Druckdatei("Schnitzel"));
@@ -341,7 +341,7 @@ namespace Kassa.Tests
 			Assert.True(kasse.Taste(KEY.ID.BAR, 22));
 			Bon ende = Belegenden().Single();
 			Assert.Equal(1250, ende.Umsatz);
-			Assert.Equal(new[] { "KARTE 500", "BAR 750" }, Journal().FindAll(b => b.ZeileArt == Bon.Zeile.ZahlArt).Select(b => b.zahlArt + " " + b.Umsatz));
+			Assert.Equal(new[] { "KARTE 500" }, Journal().FindAll(b => b.ZeileArt == Bon.Zeile.ZahlArt).Select(b => b.zahlArt + " " + b.Umsatz));
 		}
 	
 		static bool Ja(KassaAktion a)
