@@ -22,19 +22,11 @@ namespace Kassa.Tests
 		const byte STX = 2, ETX = 3, ACK = 6, NAK = 0x15;
 		const string EAN_COLA = "4006381333931";
 
-		readonly string dir = Path.Combine(Path.GetTempPath(), "devices_" + Guid.NewGuid().ToString("N"));
+		readonly string dir = Beispiel.Kopie("devices");
 
 		public DevicesTests()
 		{
-			string root = AppDomain.CurrentDomain.BaseDirectory;
-			while (root != null && !File.Exists(Path.Combine(root, "data", "kassa.prg")))
-				root = Path.GetDirectoryName(root);
-			Directory.CreateDirectory(dir);
-			File.Copy(Path.Combine(root, "data", "kassa.prg"), Path.Combine(dir, "kassa.prg"));
-			Globals.Mandant = "kassa";
-			Globals.ActualStammPath = dir + Path.DirectorySeparatorChar;
-			Globals.iniVar.LfdPath = Path.Combine(dir, "lfd") + Path.DirectorySeparatorChar;
-			Globals.iniVar.FinanzPath = Path.Combine(dir, "Finanz") + Path.DirectorySeparatorChar;
+			Beispiel.Mandant(dir);
 			Globals.LoadStamm(Path.Combine(dir, "kassa.prg"), false);
 		}
 

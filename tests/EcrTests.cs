@@ -105,16 +105,8 @@ namespace Kassa.Tests
 		[Fact]
 		public void Kartentaste_bucht_mit_TxId_und_laesst_den_Bon_bei_Ablehnung_offen()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "ecr_" + Guid.NewGuid().ToString("N"));
-			string root = AppDomain.CurrentDomain.BaseDirectory;
-			while (root != null && !File.Exists(Path.Combine(root, "data", "kassa.prg")))
-				root = Path.GetDirectoryName(root);
-			Directory.CreateDirectory(dir);
-			File.Copy(Path.Combine(root, "data", "kassa.prg"), Path.Combine(dir, "kassa.prg"));
-			Globals.Mandant = "kassa";
-			Globals.ActualStammPath = dir + Path.DirectorySeparatorChar;
-			Globals.iniVar.LfdPath = Path.Combine(dir, "lfd") + Path.DirectorySeparatorChar;
-			Globals.iniVar.FinanzPath = Path.Combine(dir, "Finanz") + Path.DirectorySeparatorChar;
+			string dir = Beispiel.Kopie("ecr");
+			Beispiel.Mandant(dir);
 
 			MainForm form = new MainForm();
 			System.Windows.Forms.Timer schliessen = new System.Windows.Forms.Timer { Interval = 100 };

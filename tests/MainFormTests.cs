@@ -97,26 +97,11 @@ namespace Kassa.Tests
 			}
 		}
 
-		/// <summary>
-		/// The example client from data/, copied so that the test writes nothing into the checkout.
-		/// </summary>
-		string BeispielMandant()
-		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			while (dir != null && !File.Exists(Path.Combine(dir, "data", "kassa.prg")))
-				dir = Path.GetDirectoryName(dir);
-			Assert.NotNull(dir);
-			string strStamm = Path.Combine(strTemp, "data");
-			Directory.CreateDirectory(strStamm);
-			File.Copy(Path.Combine(dir, "data", "kassa.prg"), Path.Combine(strStamm, "kassa.prg"));
-			return strStamm;
-		}
-
 		[Fact]
 		public void switchPanel_fuellt_das_AutoSize_Hauptfenster_mit_dem_Panel()
 		{
 			string strStamm = Globals.ActualStammPath;
-			Globals.ActualStammPath = BeispielMandant();
+			Globals.ActualStammPath = Beispiel.Kopie("main");
 			Globals.Mandant = "kassa";
 			MainForm form = new MainForm();
 			try
@@ -138,7 +123,7 @@ namespace Kassa.Tests
 		public void FunktionsTaste_baut_die_Eingabe_und_fuehrt_Tasten_aus()
 		{
 			string strStamm = Globals.ActualStammPath;
-			Globals.ActualStammPath = BeispielMandant();
+			Globals.ActualStammPath = Beispiel.Kopie("main");
 			Globals.Mandant = "kassa";
 			MainForm form = new MainForm();
 			try

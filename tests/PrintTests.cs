@@ -21,19 +21,11 @@ namespace Kassa.Tests
 	[Collection("Globals")]
 	public class PrintTests : IDisposable
 	{
-		readonly string dir = Path.Combine(Path.GetTempPath(), "print_" + Guid.NewGuid().ToString("N"));
+		readonly string dir = Beispiel.Kopie("print");
 
 		public PrintTests()
 		{
-			string root = AppDomain.CurrentDomain.BaseDirectory;
-			while (root != null && !File.Exists(Path.Combine(root, "data", "kassa.prg")))
-				root = Path.GetDirectoryName(root);
-			Directory.CreateDirectory(dir);
-			File.Copy(Path.Combine(root, "data", "kassa.prg"), Path.Combine(dir, "kassa.prg"));
-			Globals.Mandant = "kassa";
-			Globals.ActualStammPath = dir + Path.DirectorySeparatorChar;
-			Globals.iniVar.LfdPath = Path.Combine(dir, "lfd") + Path.DirectorySeparatorChar;
-			Globals.iniVar.FinanzPath = Path.Combine(dir, "Finanz") + Path.DirectorySeparatorChar;
+			Beispiel.Mandant(dir);
 			Globals.AbrMachineName = "";
 			Globals.LoadStamm(Path.Combine(dir, "kassa.prg"), false);
 			Globals.StammDaten.KassenID = "KASSE1";

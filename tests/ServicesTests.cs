@@ -16,17 +16,12 @@ namespace Kassa.Tests
 	[Collection("Globals")]
 	public class ServicesTests : IDisposable
 	{
-		readonly string dir = Path.Combine(Path.GetTempPath(), "svc_" + Guid.NewGuid().ToString("N"));
+		readonly string dir = Beispiel.Kopie("svc");
 		readonly string prg;
 
 		public ServicesTests()
 		{
-			string root = AppDomain.CurrentDomain.BaseDirectory;
-			while (root != null && !File.Exists(Path.Combine(root, "data", "kassa.prg")))
-				root = Path.GetDirectoryName(root);
-			Directory.CreateDirectory(dir);
 			prg = Path.Combine(dir, "kassa.prg");
-			File.Copy(Path.Combine(root, "data", "kassa.prg"), prg);
 			// A handheld on this machine's loopback address and its layout: one page with two
 			// articles and the cash key.
 			File.AppendAllText(prg, "\r\n[Mobile]\r\nIndex;Enable;Value;Name;IP;Bediener;Drucker\r\n0;True;1;Handy 1;127.0.0.1;0;0\r\n");
@@ -37,10 +32,7 @@ namespace Kassa.Tests
 				"0;True;FIX_ARTIKEL;0;0;0;FFF0E68C;FF000000;;1;1;0;0;#0100000000000000;FF696969\r\n" +
 				"1;True;FIX_ARTIKEL;1;0;0;FFF0E68C;FF000000;;1;1;0;0;#0100000000000000;FF696969\r\n" +
 				"2;True;BAR;0;0;0;FF90EE90;FF000000;Bar;1;1;0;0;#0000000000000000;FF696969\r\n");
-			Globals.Mandant = "kassa";
-			Globals.ActualStammPath = dir + Path.DirectorySeparatorChar;
-			Globals.iniVar.LfdPath = Path.Combine(dir, "lfd") + Path.DirectorySeparatorChar;
-			Globals.iniVar.FinanzPath = Path.Combine(dir, "Finanz") + Path.DirectorySeparatorChar;
+			Beispiel.Mandant(dir);
 			Globals.MachineNameTaste = "";
 		}
 

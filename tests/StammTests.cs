@@ -11,17 +11,12 @@ namespace Kassa.Tests
 	/// </summary>
 	public class StammTests : IDisposable
 	{
-		readonly string dir = Path.Combine(Path.GetTempPath(), "stammtest_" + Guid.NewGuid().ToString("N"));
+		readonly string dir = Beispiel.Kopie("stammtest");
 		readonly string prg;
 
 		public StammTests()
 		{
-			string root = AppDomain.CurrentDomain.BaseDirectory;
-			while (root != null && !File.Exists(Path.Combine(root, "data", "kassa.prg")))
-				root = Path.GetDirectoryName(root);
-			Directory.CreateDirectory(dir);
 			prg = Path.Combine(dir, "kassa.prg");
-			File.Copy(Path.Combine(root, "data", "kassa.prg"), prg);
 			Globals.MachineNameTaste = "";
 		}
 

@@ -17,20 +17,12 @@ namespace Kassa.Tests
 	[Collection("Globals")]
 	public class TillTests : IDisposable
 	{
-		readonly string dir = Path.Combine(Path.GetTempPath(), "till_" + Guid.NewGuid().ToString("N"));
+		readonly string dir = Beispiel.Kopie("till");
 		readonly Kasse kasse = new Kasse();
 
 		public TillTests()
 		{
-			string root = AppDomain.CurrentDomain.BaseDirectory;
-			while (root != null && !File.Exists(Path.Combine(root, "data", "kassa.prg")))
-				root = Path.GetDirectoryName(root);
-			Directory.CreateDirectory(dir);
-			File.Copy(Path.Combine(root, "data", "kassa.prg"), Path.Combine(dir, "kassa.prg"));
-			Globals.Mandant = "kassa";
-			Globals.ActualStammPath = dir + Path.DirectorySeparatorChar;
-			Globals.iniVar.LfdPath = Path.Combine(dir, "lfd") + Path.DirectorySeparatorChar;
-			Globals.iniVar.FinanzPath = Path.Combine(dir, "Finanz") + Path.DirectorySeparatorChar;
+			Beispiel.Mandant(dir);
 			Globals.AbrMachineName = "";
 			Globals.LoadStamm(Path.Combine(dir, "kassa.prg"), false);
 			Globals.bonDruck = new BonDruck();
