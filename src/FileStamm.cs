@@ -524,7 +524,6 @@ public class FileStamm {
     public StammECR getStammECR(int n, bool bCreate = false) { return get<StammECR>(StammECR.strSection, n, bCreate); }
     public StammSchank getStammSchank(int n, bool bCreate = false) { return get<StammSchank>(StammSchank.strSection, n, bCreate); }
     public StammSchloss getStammSchloss(int n, bool bCreate = false) { return get<StammSchloss>(StammSchloss.strSection, n, bCreate); }
-    public StammDisplay getStammDisplay(int n, bool bCreate = false) { return get<StammDisplay>(StammDisplay.strSection, n, bCreate); }
     public StammMobile getStammMobile(int n) { return get<StammMobile>(StammMobile.strSection, n, false); }
     public StammEtikett getStammEtikett(int n, bool bCreate = false) { return get<StammEtikett>(StammEtikett.strSection, n, bCreate); }
     public StammEKBerater getStammEKBerater(bool bCreate) { return get<StammEKBerater>(StammEKBerater.strSection, 0, bCreate); }

@@ -6,9 +6,9 @@ connection (protocol: see stubs/EcrLink.cs). It approves an amount up to --limit
 higher one ("Limit überschritten"); approved payments get a running receipt number and a transaction id
 made from the terminal id, the receipt number and the amount, and come with merchant and customer
 receipt lines. Reversals look the payment up by receipt number or transaction id; the end-of-day (BALANCE)
-lists and closes the batch.
+lists and closes the batch. With --password a logon that sends another password is refused.
 
-    python3 stubs/ecr_terminal.py --port 20007 [--limit 100000] [--delay 0.2]
+    python3 stubs/ecr_terminal.py --port 20007 [--limit 100000] [--delay 0.2] [--password PW]
 """
 import argparse
 import datetime
@@ -57,6 +57,11 @@ class Handler(socketserver.StreamRequestHandler):
         amount = int(kv.get("amount") or 0)
         ref = kv.get("ref", "")
         now = datetime.datetime.now().strftime("%d.%m.%Y %H:%M:%S")
+
+        if op == "LOGON" and args.password is not None and kv.get("pw", "") != args.password:
+            self.send("R", "55", "Passwort falsch")
+            self.send("E")
+            return
 
         if op in ("LOGON", "LOGOFF", "COMMIT", "STATUS", "DIAGNOSIS"):
             self.status("Bitte warten...")
@@ -132,6 +137,7 @@ def main():
     p.add_argument("--port", type=int, required=True)
     p.add_argument("--limit", type=int, default=100000, help="highest approved amount in cents")
     p.add_argument("--delay", type=float, default=0.2, help="seconds per display message")
+    p.add_argument("--password", help="the terminal password a logon must send (none: any)")
     args = p.parse_args()
     socketserver.ThreadingTCPServer.allow_reuse_address = True
     with socketserver.ThreadingTCPServer((args.host, args.port), Handler) as srv:

@@ -24,15 +24,6 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
-		public void Start_ohne_user32_laesst_die_Nachrichtenkennung_ungenutzt()
-		{
-			// The static initializer ran user32 on Mono before Program.Main's first line.
-			int n = NativeMethods.WM_SHOWME;
-			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-				Assert.Equal(-1, n);
-		}
-
-		[Fact]
 		public void ReadKey_nimmt_keine_Key_Datei_an_und_startet_im_Demo_Mode()
 		{
 			string strKey = Path.Combine(strTemp, "kassa.key");

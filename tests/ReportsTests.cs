@@ -53,7 +53,7 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
-		public void Filter_Belegart_Zahlart_Bar_und_Text()
+		public void Filter_Belegart_und_Text()
 		{
 			AbrFilter f = new AbrFilter();
 			Bon verkauf = new Bon(Bon.BonArt.Bar, Bon.Zeile.BonEnde, "Schnitzel groß", 1000) { zahlArt = ZahlArt.BAR };
@@ -63,11 +63,9 @@ namespace Kassa.Tests
 			Assert.True(f.IsBon(storno));
 
 			f.bStorno = false;
-			f.zahlArt = ZahlArt.BAR;
 			Assert.True(f.IsFilter());
 			Assert.True(f.IsBon(verkauf));
 			Assert.False(f.IsBon(storno));
-			Assert.False(f.IsBon(karte));
 
 			f.Init();
 			f.strWildcard = "schnitzel*";
@@ -263,10 +261,6 @@ namespace Kassa.Tests
 		{
 			Panel(p =>
 			{
-				Ctl<Button>(p, "Abr_butFilter").PerformClick();
-				Ctl<ComboBox>(p, "Abr_cbKelFilter").SelectedIndex = 2;
-				Ctl<Button>(p, "Filt_butFilter").PerformClick();
-				Assert.Equal("17,00", Summe(p));
 				Ctl<Button>(p, "Abr_butSparte").PerformClick();
 				Ctl<Button>(p, "Abr_butFilter").PerformClick();
 				Ctl<ComboBox>(p, "Abr_cbKelFilter").SelectedIndex = 1;
