@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
@@ -122,10 +122,9 @@ namespace Kassa
                         if (strLine.Contains("["))
                         {
                             write = false;
-                            // This is the same loose substring match as in Exist, so "Kasse" also
-                            // replaces a section "[Kasse2]". Every matching header gets a full
-                            // copy of val.
-                            if (strLine.ToUpper().Contains(Section.ToUpper()))
+                            // The whole header must match, as in Read, so "Kasse" leaves a section
+                            // "[Kasse2]" alone.
+                            if (strLine.StartsWith("[" + Section + "]", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 write = true;
                                 // The header line is kept as it stands, and the new entries follow

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 
 namespace Kassa
@@ -475,10 +475,10 @@ namespace Kassa
             ClearDisplay("");
 
             // Selecting the waiter who is already signed in only refreshes the price level and the
-            // start page. stammKellner is still null here, so SetPreisebene is called with null.
+            // start page.
             if (BedNum == nBediener)
             {
-                SetPreisebene(stammKellner, false);
+                SetPreisebene(Globals.StammDaten.getStammKellner(nBediener, false, true), false);
                 bStartSeite = true;
                 nStartSeite = 0;
                 return true;

@@ -294,6 +294,7 @@ namespace Kassa
             // typed.
             int wValue = tischTaste.Value + 1;
             bool bFZ = false;
+            bool bOk = true;
             if (bZiffMode)
             {
                 // Combine Input
@@ -302,7 +303,7 @@ namespace Kassa
                     // Typed input with a separator is read with two decimals, as hundredths:
                     // "12,5" gives 1250. A whole number such as 1200 is reduced to 12; a fraction
                     // is kept in hundredths and flagged with bFZ.
-                    helper.tryZiff2Komm(DisplayR, out wValue, 2);
+                    bOk = helper.tryZiff2Komm(DisplayR, out wValue, 2);
                     // Max 2 Stellen DEZ
                     if ((wValue % 100) > 0)
                         bFZ = true;
@@ -310,9 +311,10 @@ namespace Kassa
                         wValue /= 100;
                 }
                 else
-                    Int32.TryParse(DisplayR, out wValue);
-                // This entry is written whenever digits were typed, whether or not parsing failed.
-                Globals.AktivLog.Write(logPlatz, VK, METH, log + " TryParse(" + DisplayR + ") Fehler",
+                    bOk = Int32.TryParse(DisplayR, out wValue);
+                // This entry is written only when the typed text is no number.
+                if (!bOk)
+                    Globals.AktivLog.Write(logPlatz, VK, METH, log + " TryParse(" + DisplayR + ") Fehler",
                     BedNum, bereich.Name, null, "", logDisp, "", "", "");
 
                 // Reset Input flag

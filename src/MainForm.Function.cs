@@ -201,12 +201,11 @@ namespace Kassa
                         Globals.KassaLog.ErrorFormat("FileStamm.Import " + sPath + " Section: LayoutZiff\n" + ex.Message);
                         MyMessageBox.Show(null, ex.Message, MessageBoxButtons.OK, false);
                     }
-                    // Each of these three imports overwrites the count, so the message reports
-                    // only the last section's records. The trailing false differs from the
+                    // The count adds up the three sections. The trailing false differs from the
                     // single-section imports above.
                     iRecordsImported = Globals.StammDaten.Import(sPath, StammSeite.strSection, "Index;Enable;Font;Zeilen;Spalten;BackColor;ForeColor;Text;TastOff;FreiPos;Fullscreen;Image;Flags", false);
-                    iRecordsImported = Globals.StammDaten.Import(sPath, StammTaste.strSectionZiff, "Index;Enable;KeyID;Value;Mode;Font;BackColor;ForeColor;Text;DoubleX;DoubleY;PosX;PosY;Flags;BorderColor", false);
-                    iRecordsImported = Globals.StammDaten.Import(sPath, StammTaste.strSection, "Index;Enable;KeyID;Value;Mode;Font;BackColor;ForeColor;Text;DoubleX;DoubleY;PosX;PosY;Flags;BorderColor", false);
+                    iRecordsImported += Globals.StammDaten.Import(sPath, StammTaste.strSectionZiff, "Index;Enable;KeyID;Value;Mode;Font;BackColor;ForeColor;Text;DoubleX;DoubleY;PosX;PosY;Flags;BorderColor", false);
+                    iRecordsImported += Globals.StammDaten.Import(sPath, StammTaste.strSection, "Index;Enable;KeyID;Value;Mode;Font;BackColor;ForeColor;Text;DoubleX;DoubleY;PosX;PosY;Flags;BorderColor", false);
                     ReLoad_from_Stamm(false);
                 }
                 else
@@ -215,10 +214,8 @@ namespace Kassa
                 }
 
                 // The processed file is kept as a timestamped copy and the original is deleted, so
-                // the same file is not picked up again. The "hh" format is a 12-hour clock, so
-                // morning and evening runs can produce the same name, and the copy then overwrites
-                // the earlier backup.
-                string newName = sPath + "." + DateTime.Now.ToString("yyyy-MM-dd hh-mm-ss");
+                // the same file is not picked up again.
+                string newName = sPath + "." + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
                 File.Copy(sPath, newName, true);
                 File.Delete(sPath);
                 Globals.KassaLog.InfoFormat(string.Format("Taste Import {0}: - {1} Datensätze importiert", sErr, iRecordsImported));

@@ -323,9 +323,10 @@ namespace Kassa
           // -------------------------    normales Schloss
           if (Schloss.Protokoll == StammSchloss.Prot._0___)
           {
-            // The return value is ignored, so after a timeout inp still holds the previous byte. A
-            // digit is only collected when inp holds a digit.
-            ComWaitRead(ComPort, ref inp);
+            // After a timeout nothing was read and the loop polls again. A digit is only
+            // collected when inp holds a digit.
+            if (!ComWaitRead(ComPort, ref inp))
+              continue;
             if (inp >= '0' && inp <= '9')
             {
               monitorStr += ((Char)inp).ToString();

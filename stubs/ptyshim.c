@@ -7,7 +7,7 @@
 #include <termios.h>
 /* Lets Mono's SerialPort open a pseudo-terminal: modem-line ioctls that a pty rejects are reported as done.
    Build: gcc -shared -fPIC -o ptyshim.so ptyshim.c -ldl ; run Mono with LD_PRELOAD=<path>/ptyshim.so.
-   Context: under Mono 6.8, SerialPort.Open() on a pty fails with "Inappropriate ioctl for device" (see devices.md §3). */
+   Under Mono 6.8, SerialPort.Open() on a pty otherwise fails with "Inappropriate ioctl for device" (it sets RTS/DTR). */
 int ioctl(int fd, unsigned long req, ...) {
     static int (*real)(int, unsigned long, ...) = 0;
     if (!real) real = (int (*)(int, unsigned long, ...))dlsym(RTLD_NEXT, "ioctl");

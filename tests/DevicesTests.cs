@@ -169,12 +169,14 @@ namespace Kassa.Tests
 
 		/// <summary>
 		/// The device answers each poll of the lock with the next answer ('|' separates them, the
-		/// last one repeats); without a poll it sends its first answer at once. An ADDIMAT answer
-		/// is STX, six data bytes, ETX and the XOR of the data: its first answer here carries
-		/// waiter 7 with a wrong checksum and must not log anyone in.
+		/// last one repeats); without a poll it sends its answers at once, 1.5 s apart (longer than
+		/// the lock's read timeout). An ADDIMAT answer is STX, six data bytes, ETX and the XOR of
+		/// the data: its first answer here carries waiter 7 with a wrong checksum and must not log
+		/// anyone in.
 		/// </summary>
 		[Theory]
 		[InlineData(StammSchloss.Prot._0___, false, "", "42\r", "42")]
+		[InlineData(StammSchloss.Prot._0___, false, "", "7|\r", "7")]
 		[InlineData(StammSchloss.Prot.WMF, false, "\x1b", "W042", "42")]
 		[InlineData(StammSchloss.Prot.ADDIMAT, false, "9", "\x02\0\0\0\0\0\x07\x03\x06|\x02\0\0\0\0\0\x2a\x03\x2a", "42")]
 		[InlineData(StammSchloss.Prot.ADDIMAT, true, "1", "\x02\x01\xab\0\0\0\x0f\x03\xa5", "01AB0000000F")]
@@ -200,7 +202,12 @@ namespace Kassa.Tests
 					string[] antworten = strAntworten.Split('|');
 					int n = 0;
 					if (strAbfrage == "")
-						pty.Schreibe(antworten[0]);
+						for (int i = 0; i < antworten.Length; i++)
+						{
+							if (i > 0)
+								System.Threading.Thread.Sleep(1500);
+							pty.Schreibe(antworten[i]);
+						}
 					HaveKelEventArgs kel = null;
 					while (kel == null && n < 20)
 					{

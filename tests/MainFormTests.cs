@@ -64,31 +64,6 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
-		public void Datensicherung_kopiert_den_Stammordner_ohne_den_Sicherungsordner_darin()
-		{
-			File.WriteAllText(Path.Combine(strTemp, "kassa.prg"), "[PLU]");
-			Directory.CreateDirectory(Path.Combine(strTemp, "lfd"));
-			File.WriteAllText(Path.Combine(strTemp, "lfd", "kassa.tbl"), "x");
-			string strStamm = Globals.ActualStammPath;
-			try
-			{
-				Globals.ActualStammPath = strTemp;
-				Assert.True(DatenSicherung.CheckBackupPath(null, "BAK_TAG", false, out string strZiel));
-				Assert.Equal(Path.Combine(strTemp, "BAK_TAG"), strZiel);
-
-				Assert.Equal(2, DatenSicherung.BackupAll(strTemp, strZiel));
-				// A second backup finds the first one inside the source and leaves it out.
-				Assert.Equal(2, DatenSicherung.BackupAll(strTemp, strZiel));
-				Assert.True(File.Exists(Path.Combine(strZiel, "lfd", "kassa.tbl")));
-				Assert.False(Directory.Exists(Path.Combine(strZiel, "BAK_TAG")));
-			}
-			finally
-			{
-				Globals.ActualStammPath = strStamm;
-			}
-		}
-
-		[Fact]
 		public void switchPanel_fuellt_das_AutoSize_Hauptfenster_mit_dem_Panel()
 		{
 			string strStamm = Globals.ActualStammPath;

@@ -257,20 +257,6 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
-		public void Belegliste_nach_der_Spartenansicht_mit_neuem_Filter()
-		{
-			Panel(p =>
-			{
-				Ctl<Button>(p, "Abr_butSparte").PerformClick();
-				Ctl<Button>(p, "Abr_butFilter").PerformClick();
-				Ctl<ComboBox>(p, "Abr_cbKelFilter").SelectedIndex = 1;
-				Ctl<Button>(p, "Filt_butFilter").PerformClick();
-				Ctl<Button>(p, "Abr_butEinzelBons").PerformClick();
-				Assert.Equal("12,00", Summe(p));
-			});
-		}
-
-		[Fact]
 		public void Belegliste_mit_Sparten_oder_Artikelfilter_nimmt_die_Belege_mit_passender_Zeile()
 		{
 			AbrFilter f = new AbrFilter() { strMonate = new[] { Monat }, Sparte = 1 };

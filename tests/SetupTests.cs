@@ -99,6 +99,16 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Ini_Speichern_fuer_KASSA1_laesst_KASSA10_stehen()
+		{
+			string strIni = Path.ChangeExtension(NeueDatei(), "ini");
+			File.WriteAllText(strIni, "[KASSA10]\nBackupPath = B10\n[KASSA1]\nBackupPath = B1\n");
+			IniFile.Save(strIni, "KASSA1", new Dictionary<string, string> { { "BackupPath", "NEU" } });
+			Assert.Equal("B10", IniFile.Read(strIni, "KASSA10", new Dictionary<string, string> { { "BackupPath", "" } })["BackupPath"]);
+			Assert.Equal("NEU", IniFile.Read(strIni, "KASSA1", new Dictionary<string, string> { { "BackupPath", "" } })["BackupPath"]);
+		}
+
+		[Fact]
 		public void Artikel_Export_wird_auf_der_Artikelseite_wieder_importiert()
 		{
 			string strFile = NeueDatei();

@@ -524,6 +524,17 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Bediener_mit_Preisebene_tippt_seine_Nummer_erneut_und_behaelt_sie()
+		{
+			Globals.StammDaten.getStammKellner(2, false, true).PreisEbene = 1;
+			Assert.True(kasse.Taste(KEY.ID.BEDIENER, 40, "2", null, true));
+			Assert.True(kasse.Taste(KEY.ID.BEDIENER, 40, "2", null, true));
+			Assert.Equal(1, kasse.nPreisEbene);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			Assert.Equal("1 Kaffee 2,50", kasse.Liste.Single().ToString());
+		}
+
+		[Fact]
 		public void Variable_Bedienertaste_merkt_sich_den_Bediener()
 		{
 			NeueTaste(16, KEY.ID.VAR_BEDIENER);
