@@ -44,6 +44,21 @@ Index;Enable;Value;Name;Flags
 [Drucker]
 Index;Enable;Value;Name;Flags;RawPort;DruTyp;DruFont;ComPort;Baud;Parity;StopBits;UDPPort;FilePath;CodePage;Breite;LineFeed;Papier;Extern;FontName;FontSize;MarginL;MarginT;MarginR;MarginB;HeadLine1;HeadLine2;FootLine1;FootLine2;FootLine3;QR_Font;QR_Size;QR_Size2;BarLimit;ECRLimit;Logo
 0;True;1;;#000011000101001011110000000000000000100010000000;DATEI;ANSI;LARGE;COM1;9600;None;One;;.\bon;0;40;5;0;0;Courier New;10;0;0;0;0;Gasthaus Beispiel;Hauptplatz 1;Danke für Ihren Besuch;;;QR;3;0;0;0;
+1;True;2;KassaA4;#000000000000000000000001000000000000000000000000;DATEI;ANSI;LARGE;COM1;9600;None;One;;;0;40;5;0;0;Courier New;10;0;0;0;0;;;;;;QR;3;0;0;0;
+
+[ECR]
+Index;Enable;Value;Name;Flags;Typ;IP;Port;TID;PW;DruCWidth;DruCardHolder;DruMWidth;DruMerchand;TIP_Plu
+0;True;1;Terminal 1;#0000000000000000;HOBEX_ZVT;127.0.0.1;20007;T1;;40;1;40;1;0
+
+[Etikett]
+Index;Enable;Value;Name;Drucker;TestPLU
+0;True;1;Artikel mit EAN;2;2
+
+[EtikettElem]
+Index;Enable;Value;Etikett;Art;Text;PosX;PosY;Width;Height;Font;FontSize;Rechts
+0;True;1;0;PLU_Name;;10;10;300;30;Arial;14;False
+1;True;2;0;PLU_Preis;;10;40;300;30;Arial;12;False
+2;True;3;0;PLU_Barcode;;10;70;226;80;Arial;10;False
 
 [System]
 Index;Key;Value;String;Flags;BackColor;ForeColor;Border;Font;Setup
@@ -97,6 +112,11 @@ Index;Enable;KeyID;Value;Mode;Font;BackColor;ForeColor;Text;DoubleX;DoubleY;PosX
 161;True;ZIFF;60;0;0;FFF5F5F5;FF000000;<;1;1;0;0;#0000000000000000;FF696969
 162;True;ZIFF;47;0;0;FFF5F5F5;FF000000;/;1;1;0;0;#0000000000000000;FF696969
 163;True;ZIFF;62;0;0;FFF5F5F5;FF000000;>;1;1;0;0;#0000000000000000;FF696969
+170;True;PROG;0;2;0;FFD3D3D3;FF000000;Preis-?Ansicht;1;1;0;0;#0000000000000000;FF696969
+171;True;PROG;0;3;0;FFD3D3D3;FF000000;Etikett-?Wahl;1;1;0;0;#0000000000000000;FF696969
+172;True;BACKUP;0;0;0;FFD3D3D3;FF000000;Sichern?Tag;1;1;0;0;#0000000000000000;FF696969
+173;True;BACKUP;0;1;0;FFD3D3D3;FF000000;Sichern?Monat;1;1;0;0;#0000000000000000;FF696969
+174;True;ABR;0;9;0;FFD3D3D3;FF000000;Terminal-?Abschluss;1;1;0;0;#0000000000000000;FF696969
 
 [Ziff]
 Index;Enable;KeyID;Value;Mode;Font;BackColor;ForeColor;Text;DoubleX;DoubleY;PosX;PosY;Flags;BorderColor
@@ -124,7 +144,7 @@ Index;Enable;KeyID;Value;Mode;Font;BackColor;ForeColor;Text;DoubleX;DoubleY;PosX
 [Seite]
 Index;Enable;Font;Zeilen;Spalten;BackColor;ForeColor;Text;TastOff;FreiPos;Fullscreen;Image;Flags
 0;True;0;4;5;FFF5F5F5;FF000000;Artikel;0;False;False;;#00000000
-1;True;0;5;5;FFF5F5F5;FF000000;Funktionen;120;False;False;;#00000000
+1;True;0;6;5;FFF5F5F5;FF000000;Funktionen;120;False;False;;#00000000
 
 [Font]
 Index;Enable;Name;Size;Style
@@ -141,3 +161,7 @@ Index;Enable;Name;Size;Style
 Index;Key;Value;String;Flags;BackColor;ForeColor;Border;Font;Setup
 20;SeiteAnz;2;;#00000000000000000000000000000000;FFFFFFFF;FF000000;FF000000;0;
 22;SeiteStart;1;;#00000000000000000000000000000000;FFFFFFFF;FF000000;FF000000;0;
+
+[KassaFinanz@KASSA1]
+Index;Key;Datum;Wert
+14;FO_URL;;http://127.0.0.1:20008/fonws/ws/sessionService

@@ -3,7 +3,9 @@
 // unit, status queries, receipt check). An HttpListener on 127.0.0.1 answers the SOAP requests of
 // FinanzOnlineSoap from what it is sent: it hands out session ids, refuses a wrong PIN and an
 // unknown session, keeps the registrations and reports them back by status query. Point
-// DatenKassaFO.FO_URL at URL to use it.
+// DatenKassaFO.FO_URL at URL to use it. A program of its own:
+//     mono FinanzOnlineServer.exe --port N [--tid TID12345 --benid BENID1 --pin PIN123]
+// listens on 127.0.0.1:N (the participant's credentials default to those shown).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +19,7 @@ namespace Kassa
 {
 	public class FinanzOnlineServer
 	{
+		enum FO_STATUS { KEIN, REGISTRIERT, AUSFALL, WIEDERINBETRIEB, AUSSERBETRIEB }
 		class Eintrag { public FO_STATUS status; public DateTime tsStatus; public DateTime tsRegistrierung; }
 
 		HttpListener listener;
@@ -33,10 +36,22 @@ namespace Kassa
 
 		public void AddTeilnehmer(string tid, string benid, string pin) { lock (lockDaten) teilnehmer[tid] = new[] { benid, pin }; }
 
-		/// <summary>Listens on a free loopback port.</summary>
-		public void Start()
+		static void Main(string[] args)
 		{
-			TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
+			FinanzOnlineServer server = new FinanzOnlineServer();
+			string[] a = { "--port", "0", "--tid", "TID12345", "--benid", "BENID1", "--pin", "PIN123" };
+			for (int i = 0; i + 1 < args.Length; i += 2)
+				a[Array.IndexOf(a, args[i]) + 1] = args[i + 1];
+			server.AddTeilnehmer(a[3], a[5], a[7]);
+			server.Start(int.Parse(a[1]));
+			Console.WriteLine("FinanzOnlineServer on " + server.URL);
+			Thread.Sleep(Timeout.Infinite);
+		}
+
+		/// <summary>Listens on the loopback port, 0 for a free one.</summary>
+		public void Start(int port = 0)
+		{
+			TcpListener tcp = new TcpListener(IPAddress.Loopback, port);
 			tcp.Start();
 			Port = ((IPEndPoint)tcp.LocalEndpoint).Port;
 			tcp.Stop();
@@ -163,7 +178,10 @@ namespace Kassa
 		{
 			Eintrag e;
 			bool bDa = tab.TryGetValue(key, out e);
-			if (key.Length == 0 || (status == FO_STATUS.REGISTRIERT ? bDa : !bDa))
+			if (key.Length == 0)
+				return Envelope("rkdbResponse", "https://finanzonline.bmf.gv.at/rkdb", "-2",
+					(was == "Kasse" ? "Kassenidentifikationsnummer" : "Zertifikatsseriennummer") + " fehlt", "");
+			if (status == FO_STATUS.REGISTRIERT ? bDa : !bDa)
 				return Envelope("rkdbResponse", "https://finanzonline.bmf.gv.at/rkdb", "-2",
 					was + " " + key + (bDa ? " ist bereits registriert" : " ist nicht registriert"), "");
 			if (!bDa) tab[key] = e = new Eintrag { tsRegistrierung = DateTime.Now };
