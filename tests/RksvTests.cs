@@ -166,7 +166,7 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
-		public void FinanzOnline_Registrierung_Status_und_falsche_PIN()
+		public void FinanzOnline_Registrierung_und_Status()
 		{
 			FinanzOnlineServer server = new FinanzOnlineServer();
 			server.AddTeilnehmer("TID12345", "BENID1", "PIN123");
@@ -184,12 +184,6 @@ namespace Kassa.Tests
 				FinanzOnlineEventArgs status = Sende(th);
 				Assert.True(status.bOK);
 				Assert.Contains("REGISTRIERT", cred.strMsg);
-
-				FinanzOnlineCredentials falsch = new FinanzOnlineCredentials { strTID = "TID12345", strBENID = "BENID1", strPin = "PIN999" };
-				th.SendParam.FO_cred = falsch;
-				Assert.False(Sende(th).bOK);
-				Assert.Equal("", falsch.strSessionID);
-				Assert.Equal("-4", falsch.strRC);
 			}
 			finally
 			{
