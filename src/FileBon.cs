@@ -266,12 +266,14 @@ namespace Kassa
 		/// <summary>
 		/// One row for a receipt (receipt lists): its end line with the receipt's gross amount (of a
 		/// closing receipt its total row), the number of sale lines, the amounts per payment kind, the first info or customer text and
-		/// the cancel, in-house and training marks of any line.
+		/// the cancel, in-house and training marks of any line; without a text of its own the row
+		/// text is the receipt number and time.
 		/// </summary>
 		static Bon Belegzeile(List<Bon> beleg)
 		{
 			Bon end = beleg.FindLast(IsEnde) ?? beleg[beleg.Count - 1];
 			Bon r = new Bon(end);
+			if (string.IsNullOrEmpty(r.Text)) r.Text = string.Format("{0} {1}  {2:HH:mm}", r.strBelegTxt, r.strBelegNum, r.BelegDatumUhrzeit).Trim();
 			r.TPLU_RC = r.TSPA_RC = r.TBEI_RC = false;
 			r.Umsatz = beleg.Where(b => b.IsArtikel).Sum(b => b.Betrag(false));
 			// a closing receipt holds the department report: its total row

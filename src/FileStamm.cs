@@ -601,6 +601,14 @@ public class FileStamm {
         return getIStammElement(TastenSection(bZiff), n, bCreate) as StammTaste;
     }
     /// <summary>
+    /// The first existing, enabled key of the pages, then of the digit block, that runs function
+    /// id (one of mode nMode before the others); null when the layout has none.
+    /// </summary>
+    public StammTaste getStammTaste(KEY.ID id, int nMode) {
+        return getIStammDaten(StammTaste.strSection).Concat(getIStammDaten(StammTaste.strSectionZiff)).OfType<StammTaste>()
+            .Where(t => t.Exist && t.Enable && t.KeyID == id).OrderBy(t => t.Mode != nMode).FirstOrDefault();
+    }
+    /// <summary>
     /// The key in column x, row y of page nSeite (-1 = digit block); rows hold 10 keys and a
     /// page's keys start at its TastOff.
     /// </summary>

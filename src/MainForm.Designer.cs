@@ -184,6 +184,9 @@ namespace Kassa
             // lbBonListe
             // 
             this.lbBonListe.BorderStyle = System.Windows.Forms.BorderStyle.None;
+            // Focus going to the ↕ button (no validation) leaves the list waiting for validation,
+            // and Mono then fails to take it out of its split panel (NullReferenceException).
+            this.lbBonListe.CausesValidation = false;
             this.lbBonListe.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawVariable;
             this.lbBonListe.Font = new System.Drawing.Font("Arial", 14.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.lbBonListe.FormattingEnabled = true;

@@ -18,7 +18,8 @@ namespace Kassa
 		/// A scanned barcode sells its article as if its number had been typed and the article key
 		/// pressed: a known barcode by its article number, a scale code as the code itself, which
 		/// Taste_Artikel decodes (Waage.FromBarcode). No key is behind it (FillAktion leaves
-		/// KeyNum at -1), so Taste_Artikel runs without a key. Runs on the UI thread.
+		/// KeyNum at -1), so Taste_Artikel runs without a key; the dialogs it asks for (free price,
+		/// free text) open as for a key. Runs on the UI thread.
 		/// </summary>
 		public void OnPluScanner(object sender, HaveBarcodeEventArgs e)
 		{
@@ -41,7 +42,7 @@ namespace Kassa
 			// The scanner reports the article's 0-based index; the till books by article number.
 			K.DisplayR = e.bWaage ? e.strWert : Globals.StammDaten.getStammPLU(e.nPlu, false, false).Value.ToString();
 			K.bZiffMode = true;
-			K.Taste_Artikel(false);
+			AktionMitDialogen(K, () => K.Taste_Artikel(false));
 			FillFromAktion(K);
 		}
 

@@ -17,6 +17,11 @@ namespace Kassa
         /// below releases it before leaving.
         /// </summary>
         private static Mutex mutex = new Mutex(true, "{83BCA359-DF3C-4781-A19C-F2E7B2CA6AD6}");
+        /// <summary>
+        /// The lock file beside the exe, locked while the program runs: under Mono the named mutex
+        /// holds within one process only, the lock across processes.
+        /// </summary>
+        private static FileStream sperre;
 		private static DateTime lastRestart = new System.DateTime(0);
         private const string strLogENDE = "---------------------------------  ENDE Kassa  ---------------------------";
 		private const string strLogStart= "---------------------------------  START Kassa Version: {0} - {1}  -------";
@@ -52,8 +57,8 @@ namespace Kassa
 			string strLog2 = Path.Combine(strLogDir,string.Format("{0:yyyy MM} ", DateTime.Now) + Path.GetFileNameWithoutExtension(strExe));
 			
 			strExe = Path.Combine(Path.GetDirectoryName(strExe), Path.GetFileNameWithoutExtension(strExe));
-			// Zero timeout: a second instance never waits, it broadcasts WM_SHOWME and ends.
-			if(mutex.WaitOne(TimeSpan.Zero, true))
+			// Zero timeout: a second instance never waits, it broadcasts WM_SHOWME (where user32 has it) and ends.
+			if(mutex.WaitOne(TimeSpan.Zero, true) && Sperren(strExe + ".lock"))
 			{
 				// One line in the .PC file sets the workstation name directly; several lines open
 				// a chooser, and cancelling it ends the program before anything else starts.
@@ -308,13 +313,22 @@ namespace Kassa
 				Globals.KassaLog.write(log.level.ALLWAYS, strLogENDE + Environment.NewLine + Environment.NewLine);
 				Globals.AktivLog.Write("", "", strLogENDE, Globals.Mandant);
 			}
-			else
+			else if (NativeMethods.WM_SHOWME != -1)
 				NativeMethods.PostMessage((IntPtr)NativeMethods.HWND_BROADCAST, NativeMethods.WM_SHOWME, IntPtr.Zero, IntPtr.Zero);
 		}
 
 		/// <summary>
-		/// Handles UI thread exceptions: the mutex is released before Restart so the new process
-		/// does not bounce off it as a second instance.
+		/// Locks the first byte of strFile; false when another process holds the lock.
+		/// </summary>
+		static bool Sperren(string strFile)
+		{
+			try { sperre = new FileStream(strFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite); sperre.Lock(0, 1); return true; }
+			catch (IOException) { return false; }
+		}
+
+		/// <summary>
+		/// Handles UI thread exceptions: the mutex and the lock are released before Restart so the
+		/// new process does not bounce off them as a second instance.
 		/// </summary>
 		static void Application_Exception(object sender, ThreadExceptionEventArgs e)
 		{
@@ -325,6 +339,7 @@ namespace Kassa
 				SplashScreen.CloseForm();
 
 			mutex.ReleaseMutex();
+			sperre?.Close();
 			if (System.Windows.Forms.MessageBox.Show("Schwerer Fehler: " + e.Exception.Message + "\n\nNeu starten?", "Die - Kassa",
 				System.Windows.Forms.MessageBoxButtons.YesNo) == DialogResult.Yes)
 			{
@@ -344,6 +359,7 @@ namespace Kassa
 				SplashScreen.CloseForm();
 
 			mutex.ReleaseMutex();
+			sperre?.Close();
 			if (System.Windows.Forms.MessageBox.Show("Schwerer Fehler: " + e.ExceptionObject.ToString() + "\n\nNeu starten?", "Die - Kassa",
 				System.Windows.Forms.MessageBoxButtons.YesNo) == DialogResult.Yes)
 			{

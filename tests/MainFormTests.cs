@@ -1,13 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Kassa.Tests
 {
 	/// <summary>
 	/// Program start and main window: the start under Mono, the demo licence, the activity log, the
-	/// backup and the key dispatch of the main window on the example client (data/).
+	/// backup, the key dispatch (screen keys and keyboard) and the scanner of the main window on
+	/// the example client (data/).
 	/// </summary>
 	public class MainFormTests : IDisposable
 	{
@@ -137,6 +139,61 @@ namespace Kassa.Tests
 				Assert.Single(form.ListBox.Items.Cast<object>());
 				Assert.True(form.FunktionsTaste(KEY.ID.UP, 0, 0, null));
 				Assert.Equal(0, form.ListBox.SelectedIndex);
+			}
+			finally
+			{
+				FileWatcher.StopWatcher();
+				Globals.StopAllThreads();
+				form.Dispose();
+				Globals.ActualStammPath = strStamm;
+			}
+		}
+
+		[Fact]
+		public void Tastatur_ohne_Taste_fuehrt_die_Layout_Taste_ihrer_Funktion_aus()
+		{
+			string strStamm = Globals.ActualStammPath;
+			Beispiel.Mandant(Beispiel.Kopie("tastatur"));
+			MainForm form = new MainForm();
+			try
+			{
+				StammTaste kaffee = Globals.StammDaten.getStammTaste(0, false, false), cola = Globals.StammDaten.getStammTaste(1, false, false);
+				form.FunktionsTaste(kaffee.KeyID, kaffee.Value, kaffee.Mode, kaffee);
+				form.FunktionsTaste(cola.KeyID, cola.Value, cola.Mode, cola);
+				// Delete and Ctrl+Space give no key: the layout's Löschen voids Cola, Bar pays cash.
+				Assert.True(form.FunktionsTaste(KEY.ID.CLR, 0, 0, null));
+				Assert.Equal("Kaffee", ((Bon)form.ListBox.Items.Cast<object>().Single()).Text);
+				Assert.True(form.FunktionsTaste(KEY.ID.BAR, 0, 0, null));
+				Assert.Empty(form.ListBox.Items);
+				// Ctrl+Space again lists the day's receipts, each row with its number and time.
+				Assert.True(form.FunktionsTaste(KEY.ID.BAR, 0, 0, null));
+				Assert.Matches(@"^Beleg-Nr 1  \d\d:\d\d$", ((Bon)form.ListBox.Items[0]).Text);
+			}
+			finally
+			{
+				FileWatcher.StopWatcher();
+				Globals.StopAllThreads();
+				form.Dispose();
+				Globals.ActualStammPath = strStamm;
+			}
+		}
+
+		[Fact]
+		public void Gescanntes_Preisetikett_fuer_Diverses_fragt_den_Text_und_bucht_den_Preis()
+		{
+			string strStamm = Globals.ActualStammPath;
+			Beispiel.Mandant(Beispiel.Kopie("scanner"));
+			MainForm form = new MainForm();
+			try
+			{
+				using (Timer t = new Timer() { Interval = 100 })
+				{
+					// answers the free-text dialog of Diverses (article 5)
+					t.Tick += (s, e) => { foreach (Kassa.Dialoge.dlgPluText d in Application.OpenForms.OfType<Kassa.Dialoge.dlgPluText>().ToList()) { d.PLU_Text = "Blumen"; d.DialogResult = DialogResult.OK; } };
+					t.Start();
+					form.OnPluScanner(null, new HaveBarcodeEventArgs(0, true, 0, "2800005012507"));
+				}
+				Assert.Equal("1 Blumen 12,50", form.ListBox.Items.Cast<Bon>().Single().ToString());
 			}
 			finally
 			{
