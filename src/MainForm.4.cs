@@ -621,10 +621,10 @@ namespace Kassa
                     PlayFix();
                     SetupDlg.SetupHaveButton(new Taste(theBut, false), (ModifierKeys & Keys.Control) == Keys.Control, false );
                 }
-                else if(taste==null && IsPluPreisDialog())
+                else if(IsPluPreisDialog())
                 {
                     PlayFix();
-                    StammTaste s = new StammTaste(theBut, false);
+                    StammTaste s = taste ?? new StammTaste(theBut, false);
                     PluPreisDialog.PluPreisHaveButton(s);
                 }
                 else if(taste != null)

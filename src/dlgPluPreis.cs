@@ -61,10 +61,12 @@ namespace Kassa
 
         /// <summary>
         /// An empty field leaves the level without a price; a field that is no amount stops the
-        /// save.
+        /// save. The article is looked up again by its number, as the file watcher may have
+        /// reloaded the master data since it was shown (e.g. after the last save).
         /// </summary>
         private void butSpeichern_Click(object sender, EventArgs e)
         {
+            plu = plu != null ? Globals.StammDaten.getStammPLU(plu.Value) : null;
             if (plu == null)
                 return;
             int[] nPreis = new int[tbPreis.Length];

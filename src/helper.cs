@@ -501,15 +501,15 @@ namespace Kassa
         /// <summary>
         /// Parses decimal text into an integer scaled by 10^nach, e.g. "1.234,5" with nach 2 gives
         /// 123450. '.' and spaces are skipped as grouping. ',' or ':' starts the decimals. A '-'
-        /// anywhere makes the result negative, and every other character is ignored. Digits past
-        /// nach decimals are cut off, not rounded, so "1,239" gives 123. Any non-empty text returns
-        /// true, even one without digits, which gives 0. Only an empty string returns false.
+        /// anywhere makes the result negative. Digits past nach decimals are cut off, not rounded,
+        /// so "1,239" gives 123. Text without a digit or with any other character is no amount and
+        /// returns false with 0.
         /// </summary>
         public static bool tryZiff2Komm(string str, out long result, int nach = 2)
         {
             result = 0;
             int lStr = str.Length;
-            if (lStr <= 0)
+            if (lStr <= 0 || !str.Any(char.IsDigit) || str.Any(c => "0123456789., :-".IndexOf(c) < 0))
                 return false;
             long erg = 0;
             bool bIsMinus = false;
@@ -558,7 +558,7 @@ namespace Kassa
         {
             result = 0;
             int lStr = str.Length;
-            if (lStr <= 0)
+            if (lStr <= 0 || !str.Any(char.IsDigit) || str.Any(c => "0123456789., :-".IndexOf(c) < 0))
                 return false;
             int erg = 0;
             bool bIsMinus = false;
@@ -1290,8 +1290,7 @@ namespace Kassa
             return erg;
         }
         /// <summary>
-        /// A missing key gives nDefault. Any present value parses, with stray characters ignored as
-        /// in tryZiff2Komm.
+        /// A missing key, or a value that is no amount for tryZiff2Komm, gives nDefault.
         /// </summary>
         public static Int32 JSON_get2Ziff(String strJSON, String Key, int nDefault = 0)
         {
