@@ -98,6 +98,8 @@ namespace Kassa
 			}
 			try
 			{
+				if (bExport)
+					Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(strDatei)));
 				if (radioSeite.Checked)
 					Anzahl = bExport ? SeiteExport(strDatei) : SeiteImport(strDatei);
 				else if (bExport)
