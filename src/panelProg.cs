@@ -94,6 +94,14 @@ namespace Kassa	{
 			SeiteAdd(new panelProgStamm(StammDrucker.strSection,"Drucker"));
 			SeiteAdd(new panelProgStamm(StammSchank.strSection,"Schank"));
 			SeiteAdd(new panelProgStamm("Mobile","Mobile Geräte"));
+			SeiteAdd(new panelProgStamm(StammECR.strSection,"Kartenterminals"));
+			SeiteAdd(new panelProgStamm(StammSchloss.strSection,"Kellnerschloss"));
+			SeiteAdd(new panelProgStamm(StammDisplay.strSection,"Displays"));
+			SeiteAdd(new panelProgStamm(StammEtikett.strSection,"Etiketten"));
+			SeiteAdd(new panelProgStamm(StammEtikettElem.strSection,"Etikett-Elemente"));
+			SeiteAdd(new panelProgStamm(StammLager.strSection,"Lager"));
+			SeiteAdd(new panelProgStamm(StammEKBerater.strSection,"EKBerater"));
+			SeiteAdd(new panelProgStamm(StammSystem.strSection,"System"));
 			SeiteAdd(new panelProgFinanzOnline());
 			SeiteAdd(new panelProgStamm(StammSignatur.strSection,"Signaturkarten"));
 			SeiteAdd(new panelSystemLocal());

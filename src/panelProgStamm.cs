@@ -9,8 +9,9 @@ namespace Kassa	{
 	/// Plain master-data page of panelProg: the section's records in a list on the left and one
 	/// edit row per public field or property of the record type. Every edit goes into the record
 	/// at once (the other rows are shown again, as some members show the same data), so leaving
-	/// the panel in any way (Fertig, Esc) saves it with the master data. Right mouse on a row gives
-	/// its value to all records of the section.
+	/// the panel in any way (Fertig, Esc) saves it with the master data. A setup object of the
+	/// record (the scanner or mobile setup of a system setting) gets a row per member of its own.
+	/// Right mouse on a row gives its value to all records of the section.
 	/// </summary>
 	public class panelProgStamm:panelProgBase
 	{
@@ -22,18 +23,32 @@ namespace Kassa	{
 			public MemberInfo member;
 			public Type typ;
 			public Control ctrl;
+			/// <summary>
+			/// The setup object the member belongs to; null for a member of the record itself.
+			/// </summary>
+			public Feld teil;
+			object Ziel(IStamm stamm)
+			{
+				return teil==null ? stamm : teil.Get(stamm);
+			}
 			public object Get(IStamm stamm)
 			{
+				object ziel=Ziel(stamm);
+				if(ziel==null)
+					return null;
 				if(member is FieldInfo fi)
-					return fi.GetValue(stamm);
-				return ((PropertyInfo)member).GetValue(stamm,null);
+					return fi.GetValue(ziel);
+				return ((PropertyInfo)member).GetValue(ziel,null);
 			}
 			public void Set(IStamm stamm,object wert)
 			{
+				object ziel=Ziel(stamm);
+				if(ziel==null)
+					return;
 				if(member is FieldInfo fi)
-					fi.SetValue(stamm,wert);
+					fi.SetValue(ziel,wert);
 				else
-					((PropertyInfo)member).SetValue(stamm,wert,null);
+					((PropertyInfo)member).SetValue(ziel,wert,null);
 			}
 		}
 
@@ -80,7 +95,7 @@ namespace Kassa	{
 			return typ.IsEnum || typ==typeof(string) || typ==typeof(bool) || typ==typeof(Color) || typ==typeof(int) || typ==typeof(long)
 				|| typ==typeof(uint) || typ==typeof(short) || typ==typeof(byte) || typ==typeof(float) || typ==typeof(double) || typ==typeof(decimal);
 		}
-		void FelderAnlegen(Type typRecord)
+		void FelderAnlegen(Type typRecord,Feld teil=null)
 		{
 			panelFelder.SuspendLayout();
 			foreach(MemberInfo m in typRecord.GetMembers(BindingFlags.Public|BindingFlags.Instance))
@@ -90,18 +105,26 @@ namespace Kassa	{
 					typ=fi.FieldType;
 				if(m is PropertyInfo pi && pi.CanRead && pi.CanWrite && pi.GetIndexParameters().Length==0)
 					typ=pi.PropertyType;
+				// A setup object of the record (a class of this program) gets a row per member.
+				if(typ!=null && teil==null && typ.IsClass && !typ.IsArray && typ.Assembly==typRecord.Assembly)
+				{
+					FelderAnlegen(typ,new Feld(){member=m,typ=typ});
+					continue;
+				}
 				// Index is the record number of the navigation bar, Exist its check box.
 				if(typ==null || m.Name=="Index" || m.Name=="Exist" || !Editierbar(typ))
 					continue;
-				Feld feld=new Feld(){member=m,typ=typ};
+				Feld feld=new Feld(){member=m,typ=typ,teil=teil};
 				feld.ctrl=FeldControl(feld);
-				Label lb=new Label(){Text=m.Name,AutoSize=true,Anchor=AnchorStyles.Left};
+				Label lb=new Label(){Text=teil==null ? m.Name : teil.member.Name+"."+m.Name,AutoSize=true,Anchor=AnchorStyles.Left};
 				lb.MouseUp+=(s,e)=>Feld_MouseUp(feld,e);
 				feld.ctrl.MouseUp+=(s,e)=>Feld_MouseUp(feld,e);
 				panelFelder.Controls.Add(lb);
 				panelFelder.Controls.Add(feld.ctrl);
 				felder.Add(feld);
-				if(typ==typeof(string) && (feldText==null || m.Name=="Display"))
+				// The list names a record by its Display, else by its key (system settings), else by
+				// its first text.
+				if(teil==null && ((typ==typeof(string) && (feldText==null || m.Name=="Display")) || m.Name=="key"))
 					feldText=feld;
 			}
 			panelFelder.ResumeLayout();
@@ -160,7 +183,7 @@ namespace Kassa	{
 			bNumChange=true;
 			foreach(Feld f in felder)
 				if(f!=feld)
-					WertZeigen(f,f.Get(stamm));
+					WertZeigen(f,stamm);
 			bNumChange=false;
 			RefreshListBoxItem(stamm);
 		}
@@ -176,8 +199,22 @@ namespace Kassa	{
 			}
 			return wert?.ToString() ?? "";
 		}
-		void WertZeigen(Feld feld,object wert)
+		void WertZeigen(Feld feld,IStamm stamm)
 		{
+			object wert=feld.Get(stamm);
+			// A member of a setup the record does not have (the scanner of another setting) is
+			// greyed out and empty.
+			feld.ctrl.Enabled=feld.teil==null || feld.teil.Get(stamm)!=null;
+			if(!feld.ctrl.Enabled)
+			{
+				if(feld.ctrl is CheckBox ch0)
+					ch0.Checked=false;
+				else if(feld.ctrl is ComboBox cb0)
+					cb0.SelectedIndex=-1;
+				else
+					feld.ctrl.Text="";
+				return;
+			}
 			if(feld.ctrl is CheckBox ch)
 				ch.Checked=(bool)wert;
 			else if(feld.typ==typeof(Color))
@@ -240,6 +277,12 @@ namespace Kassa	{
 		{
 			panelNavi_Visible(true,strTitel);
 			panelExpImp_Visible(true);
+			// A system setting is made when first asked for (FileStamm.getStammSystem): the page asks
+			// for every one of its section, so that the list offers each.
+			if(FileStamm.newStammFromSection(strSection) is StammSystem)
+				foreach(StammSystem.Key k in Enum.GetValues(typeof(StammSystem.Key)))
+					if(StammSystem.KeySection(k,false)==strSection)
+						Globals.StammDaten.getStammSystem(k);
 			SelectListBoxFill();
 			int n=nIndex;
 			if(n<0 && lstAuswahl.Items.Count>0)
@@ -258,7 +301,7 @@ namespace Kassa	{
 			Prog_edNummer.Text=(nIndex+1).ToString();
 			Prog_chExist.Checked=stamm.Exist;
 			foreach(Feld feld in felder)
-				WertZeigen(feld,feld.Get(stamm));
+				WertZeigen(feld,stamm);
 			SelectListBox(stamm);
 			bNumChange=false;
 		}
@@ -293,7 +336,7 @@ namespace Kassa	{
 
 		void Feld_MouseUp(Feld feld,MouseEventArgs e)
 		{
-			if(e.Button!=MouseButtons.Right || nIndex<0)
+			if(e.Button!=MouseButtons.Right || nIndex<0 || !feld.ctrl.Enabled)
 				return;
 			ReadFromDlg();
 			IStamm stamm=Globals.StammDaten.getIStammElement(strSection,nIndex,false,false);
@@ -310,7 +353,7 @@ namespace Kassa	{
 			if(br==null)
 				return;
 			IStamm stamm=(IStamm)lstAuswahl.Items[e.Index];
-			string strText=feldText==null ? stamm.ToString() : feldText.Get(stamm) as string;
+			string strText=feldText==null ? stamm.ToString() : feldText.Get(stamm)?.ToString();
 			lst_DrawNummerText(sender,e,br,0,stamm.Index+1,strText ?? "");
 		}
 	}
