@@ -141,5 +141,62 @@ namespace Kassa.Tests
 
 			Assert.Equal(390, Globals.StammDaten.getStammPLU(1).getPreis(0));
 		}
+
+		[Fact]
+		public void Preisdialog_speichert_nach_dem_Neuladen_und_verweigert_abc()
+		{
+			string strFile = Path.Combine(Beispiel.Kopie("preisdlg"), "kassa.prg");
+			Globals.StammDaten = Laden(strFile);
+			using (dlgPluPreis dlg = new dlgPluPreis())
+			{
+				dlg.Show();
+				dlg.PluPreisHaveButton(Globals.StammDaten.getStammTaste(0));
+				TextBox[] tb = Alle(dlg).OfType<TextBox>().ToArray();
+				Button speichern = Alle(dlg).OfType<Button>().Single(b => b.Text == "Speichern");
+				tb[0].Text = "3,00";
+				speichern.PerformClick();
+				// the file watcher reloads the master data after a save
+				Globals.StammDaten.Load("PLU");
+				tb[1].Text = "2,20";
+				speichern.PerformClick();
+				tb[0].Text = "9,99";
+				tb[2].Text = "abc";
+				speichern.PerformClick();
+			}
+
+			StammPLU plu = Laden(strFile).getStammPLU(1);
+			Assert.Equal(300, plu.getPreis(0));
+			Assert.Equal(220, plu.getPreis(1));
+			Assert.Equal(StammBase.KEIN_WERT, plu.getPreis(2));
+		}
+
+		[Fact]
+		public void Systemseite_speichert_die_Mobile_Einstellung()
+		{
+			string strFile = NeueDatei();
+			Globals.StammDaten = Laden(strFile);
+
+			using (Form form = new Form())
+			{
+				panelProgBase seite = ProgZeigen(form, "System").getActiveProgPanel();
+				seite.WriteToDlg((int)StammSystem.Key.Mobile);
+				Feld(seite, "mobile.Port").Text = "8090";
+			}
+			Globals.StammDaten.Save("NoLayout");
+
+			Assert.Equal(8090, Laden(strFile).getStammSystem(StammSystem.Key.Mobile).mobile.Port);
+		}
+
+		[Fact]
+		public void Kassen_ID_von_System_lokal_wird_gespeichert()
+		{
+			string strFile = NeueDatei();
+			Globals.StammDaten = Laden(strFile);
+
+			using (Form form = new Form())
+				Alle(ProgZeigen(form, "System lokal")).OfType<TextBox>().Single(t => t.Name == "edKassenID").Text = "KASSE-17";
+
+			Assert.Equal("KASSE-17", Laden(strFile).KassenID);
+		}
 	}
 }
