@@ -667,7 +667,7 @@ namespace Kassa
 				foreach (Bon b in LeseFilter(f))
 				{
 					if (!(b.TPLU_RC || b.TSPA_RC || (b.TBEI_RC && bLager))) continue;
-					if (b.Lagein != bLager) continue;
+					if (b.Lagein && !bLager) continue;
 					DetailItem di = ret.Find(d => d.IsEqual(b, f.bTaeglich));
 					if (di != null)
 						di.Add(b);

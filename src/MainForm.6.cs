@@ -364,7 +364,8 @@ namespace Kassa
 
 			else if (Mode == TagMonatAbre.ABR.Kel)
 			{
-				StammSystem Sys = Globals.StammDaten.getStammSystem(StammSystem.Key.TagAbschluss, false);
+				StammSystem Sys = new StammSystem();
+				Sys.Copy(Globals.StammDaten.getStammSystem(StammSystem.Key.TagAbschluss, false));
 				Sys.Abr_Auto = false;
 				Sys.Abr_Backup = false;
 				Sys.Abr_BonNum = true;

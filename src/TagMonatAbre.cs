@@ -192,9 +192,25 @@ namespace Kassa
 					DatenSicherung.BackupAll(Globals.ActualStammPath, strZiel);
 			}
 
-			if (!bDruck)
+			// Dispenser memories cleared, the closing exported as the department XML of the reports
+			// panel, the terminal end-of-day run as the ABR key's mode ECR does it.
+			if (sys.Abr_Schank)
+				FileSchank.SchankLoeschen(nBediener);
+			if (sys.Export_AfterExport)
+			{
+				Directory.CreateDirectory(Globals.StammDaten.ImportExportPfadLang);
+				File.WriteAllText(Path.Combine(Globals.StammDaten.ImportExportPfadLang, string.Format("{0:yyyyMMdd}_{1}_{2}.xml", DateTime.Now, art, nNummer)),
+					BonDruckXML.SpartenAbr2XML(bons, string.Format("{0:dd.MM.yyyy}", DateTime.Now), string.Format("{0:dd.MM.yyyy HH:mm}", DateTime.Now), 0));
+			}
+			if (sys.Abr_ECRAbre && winParent is MainForm main)
+				main.Invoke((Func<bool>)(() => main.TASTE_TagMonatAbr(KEY.ID.ABR, ABR.ECR, 0)));
+
+			// A closing whose sums are all zero prints only with Abr_NullBon; the department rows
+			// print with Abr_Sparten, the receipt numbers with Abr_BonNum.
+			if (!bDruck || (!sys.Abr_NullBon && bons.Bons.TrueForAll(b => b.ZeileArt != Bon.Zeile.SpaSum || b.Umsatz == 0)))
 				return true;
-			Globals.bonDruck.DruckListeSpa(bons.Bons);
+			Globals.bonDruck.DruckListeSpa(bons.Bons.FindAll(b => (sys.Abr_Sparten || (b.ZeileArt != Bon.Zeile.SpaZeile && b.ZeileArt != Bon.Zeile.SpaKassa))
+				&& (sys.Abr_BonNum || !b.Text.StartsWith("Beleg-Nr:"))));
 			if (detail != null)
 				Globals.bonDruck.DruckListeDet(detail);
 			if (bedList != null)

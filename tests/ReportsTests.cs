@@ -430,6 +430,40 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Lager_im_Verbrauchsmodus_zeigt_die_verkauften_Mengen()
+		{
+			Panel(p =>
+			{
+				Ctl<Button>(p, "Abr_butLager").PerformClick();
+				Assert.Equal(new[] { "1:2", "2:2", "3:1", "4:1" }, Ctl<ListBox>(p, "Abr_lstAnzeige").Items.OfType<DetailItem>()
+					.Where(d => d.typ == DetailItem.Typ.Zeile).Select(d => d.PluNummer + ":" + d.Stk).ToArray());
+			});
+		}
+
+		[Fact]
+		public void Bedienerabschluss_laesst_die_Einstellungen_des_Tagesabschlusses()
+		{
+			MainForm form = new MainForm();
+			try
+			{
+				Globals.StammDaten.getStammKellner(0).AbrMode = StammBediener.ABR.alle;
+				StammTaste anna = Globals.StammDaten.getStammTaste(20, false, false);
+				Assert.True(form.FunktionsTaste(anna.KeyID, anna.Value, anna.Mode, anna));
+				string strTag = Globals.StammDaten.getStammSystem(StammSystem.Key.TagAbschluss, false).toCSV();
+
+				Assert.True(form.FunktionsTaste(KEY.ID.ABR, 0, (int)TagMonatAbre.ABR.Kel, null));
+				Assert.Equal(1200, FileBon.getBonlist(new AbrFilter() { strMonate = new[] { Monat } }).Single(b => b.bonArtAbr).BetragGesamt);
+				Assert.Equal(strTag, Globals.StammDaten.getStammSystem(StammSystem.Key.TagAbschluss, false).toCSV());
+			}
+			finally
+			{
+				FileWatcher.StopWatcher();
+				Globals.StopAllThreads();
+				form.Dispose();
+			}
+		}
+
+		[Fact]
 		public void Export_der_Sparten_als_XML_und_DEP_Export()
 		{
 			Panel(p =>
