@@ -2711,7 +2711,7 @@ namespace Kassa
                                 // printer's own path if one is set and otherwise to the finance
                                 // log.
                                 DruckFile(GenerateRawBonListe(bonList, dru, true), (!string.IsNullOrEmpty(dru.FilePath) ? dru.FilePath : Globals.FinanzProt), dru.Index);
-                                if (dru.BonPrt)
+                                if (dru.IsDruEna(false))
                                 {
                                     BonBuffer bonBuff = GenerateRawBonListe(bonList, dru, false);
                                     if (bonBuff != null) DruckBonMode(dru, bonBuff);
@@ -2751,7 +2751,7 @@ namespace Kassa
                             {
                                 // As the other report lists, the receipt list is written to a file too.
                                 DruckFile(GenerateRawBonListe(bonList, dru, true), (!string.IsNullOrEmpty(dru.FilePath) ? dru.FilePath : Globals.FinanzProt), dru.Index);
-                                if (dru.BonPrt)
+                                if (dru.IsDruEna(false))
                                 {
                                     BonBuffer bonBuff = GenerateRawBonListe(bonList, dru, false);
                                     if (bonBuff != null) DruckBonMode(dru, bonBuff);
@@ -2766,7 +2766,7 @@ namespace Kassa
 
                             if (dru != null && dru.Exist && dru.Enable)
                             {
-                                if (dru.BonPrt)
+                                if (dru.IsDruEna(false))
                                 {
                                     BonBuffer bonBuff = GenerateRawBonListe(bonList, dru, false);
                                     if (bonBuff != null) DruckBonMode(dru, bonBuff);

@@ -513,7 +513,7 @@ namespace Kassa
 							DisplayR = "Keine Daten";
 							return false;
 						}
-                        Bon bonHead = new Bon(bonTmp.bonArt, Bon.Zeile.List, "Einzelbon");
+                        Bon bonHead = new Bon(bonTmp.bonArt, Bon.Zeile.List, "Einzelbon") { BelegDatumUhrzeit = DateTime.Now };
 						bonHead.PL_BON = bPlBon;
 						bonHead.bereich.Copy(bonTmp.bereich);
 						listDruck.Insert(0, bonHead);
