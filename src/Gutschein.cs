@@ -45,9 +45,9 @@ namespace Kassa
                     File.WriteAllText(file, szGutscheinFileHeader);
                 }
                 // Text mit < löschen
-                string szWriteText = strText.IndexOf('<') > 0 ? helper.strBetween(strText, "<>", helper.BETWEEN.Left) : strText;
-                // Each row repeats the number and amount inside "<nummer/betrag>" after the text,
-                // so a re-read entry carries its voucher tag even when the text was cut at '<'.
+                string szWriteText = strText.IndexOf('<') >= 0 ? helper.strBetween(strText, "<>", helper.BETWEEN.Left) : strText;
+                // The text is cut at its tag and each row puts "<nummer/betrag>" after it, so every
+                // row carries the voucher tag once.
                 File.AppendAllText(file, String.Format("{0};{1:yyyy-MM-dd HH:mm:ss};{2};{3};{4}<{5}/{6}>;{7};{8}\r\n",
                     bVerkauf, DateTime.Now, Betrag, strNummer, szWriteText, strNummer, Betrag, (bStor ? "True" : ""), strBeleg));
             }

@@ -148,9 +148,10 @@ namespace Kassa
                         return false;
                     }
                     
-                    za                  = zz;
-                    // This sets the flag on the payment type object returned by master data, so
-                    // the flag may stay set for later payments of the same type.
+                    // The flag goes on a copy of the payment type; later payments of the type keep
+                    // the setting of the master data.
+                    za                  = new StammZahlArt();
+                    za.Copy(zz);
                     za.GUTSCHEIN_CSV    = true;
                     nMode               = za.Index;
                     strZahlArtDisplay   = DisplayR;

@@ -184,6 +184,33 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Gutschein_mit_Tag_steht_einmal_in_der_CSV_eine_spaetere_Zahlung_ohne_Tag_nicht()
+		{
+			MainForm form = new MainForm();
+			try
+			{
+				Func<int, bool> taste = n => { StammTaste t = Globals.StammDaten.getStammTaste(n, false, false); return form.FunktionsTaste(t.KeyID, t.Value, t.Mode, t); };
+				taste(2);
+				foreach (char c in "<12/5,00>")
+					form.FunktionsTaste(c == ',' ? KEY.ID.COMMA : KEY.ID.ZIFF, char.IsDigit(c) ? c - '1' : c, 0, null);
+				Assert.True(taste(142));
+				Assert.True(taste(22));
+				taste(0);
+				Assert.True(taste(142));
+
+				string[] csv = File.ReadAllLines(Gutschein.Files().Single());
+				Assert.Equal(2, csv.Length);
+				Assert.Equal(new[] { "12", "<12/5,00>" }, csv[1].Split(';').Skip(3).Take(2).ToArray());
+			}
+			finally
+			{
+				FileWatcher.StopWatcher();
+				Globals.StopAllThreads();
+				form.Dispose();
+			}
+		}
+
+		[Fact]
 		public void Etikett_zeichnet_den_EAN13_mit_Pruefziffer()
 		{
 			using (Bitmap bmp = new Bitmap(452, 150))
