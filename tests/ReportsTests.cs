@@ -275,7 +275,10 @@ namespace Kassa.Tests
 				Bon abr = FileBon.LastBon(Monat, FileBon.LastFilter.AbrTag);
 				Assert.NotNull(abr);
 				Assert.Equal(0, abr.Bediener);
-				Assert.Contains("Tagesabschluss", Druckdatei("Tagesabschluss"));
+				string druck = Druckdatei("Tagesabschluss");
+				Assert.Contains("Tagesabschluss", druck);
+				// the example client's day closing prints its receipt numbers (Abr_BonNum)
+				Assert.Contains("Beleg-Nr:", druck);
 
 				Ctl<RadioButton>(p, "Abr_labelSort_rbAbreTag").Checked = true;
 				Ctl<Button>(p, "Abr_butEinzelBons").PerformClick();
