@@ -79,6 +79,8 @@ namespace Kassa	{
 			IStamm muster=string.IsNullOrEmpty(strSection) ? null : FileStamm.newStammFromSection(strSection);
 			if(muster!=null)
 				FelderAnlegen(muster.GetType());
+			// The table gives its free height to its last row: an empty one, so that the last label stays beside its field.
+			panelFelder.Controls.Add(new Label(){AutoSize=true});
 		}
 		/// <summary>
 		/// False when the master data has no record type for the section.
