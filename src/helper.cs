@@ -499,6 +499,14 @@ namespace Kassa
             }
         }
         /// <summary>
+        /// True when str holds a digit and only digits and the characters tryZiff2Komm reads
+        /// ('.', ',', ':', '-' and spaces).
+        /// </summary>
+        static bool IstBetrag(string str)
+        {
+            return str.Any(char.IsDigit) && str.All(c => "0123456789., :-".IndexOf(c) >= 0);
+        }
+        /// <summary>
         /// Parses decimal text into an integer scaled by 10^nach, e.g. "1.234,5" with nach 2 gives
         /// 123450. '.' and spaces are skipped as grouping. ',' or ':' starts the decimals. A '-'
         /// anywhere makes the result negative. Digits past nach decimals are cut off, not rounded,
@@ -509,7 +517,7 @@ namespace Kassa
         {
             result = 0;
             int lStr = str.Length;
-            if (lStr <= 0 || !str.Any(char.IsDigit) || str.Any(c => "0123456789., :-".IndexOf(c) < 0))
+            if (lStr <= 0 || !IstBetrag(str))
                 return false;
             long erg = 0;
             bool bIsMinus = false;
@@ -558,7 +566,7 @@ namespace Kassa
         {
             result = 0;
             int lStr = str.Length;
-            if (lStr <= 0 || !str.Any(char.IsDigit) || str.Any(c => "0123456789., :-".IndexOf(c) < 0))
+            if (lStr <= 0 || !IstBetrag(str))
                 return false;
             int erg = 0;
             bool bIsMinus = false;
