@@ -33,5 +33,24 @@ namespace Kassa.Tests
 			Globals.iniVar.LfdPath = Path.Combine(dir, "lfd") + Path.DirectorySeparatorChar;
 			Globals.iniVar.FinanzPath = Path.Combine(dir, "Finanz") + Path.DirectorySeparatorChar;
 		}
+
+		/// <summary>
+		/// Runs test with the main window on the loaded client, then stops the watcher and the
+		/// threads the window started.
+		/// </summary>
+		public static void Hauptfenster(Action<MainForm> test)
+		{
+			MainForm form = new MainForm();
+			try
+			{
+				test(form);
+			}
+			finally
+			{
+				FileWatcher.StopWatcher();
+				Globals.StopAllThreads();
+				form.Dispose();
+			}
+		}
 	}
 }

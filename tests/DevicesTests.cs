@@ -138,10 +138,9 @@ namespace Kassa.Tests
 				stamm.Save("");
 
 				// The main window starts the lock, scanner and display threads (demo licence).
-				MainForm form = new MainForm();
-				IntPtr h = form.Handle;
-				try
+				Beispiel.Hauptfenster(form =>
 				{
+					IntPtr h = form.Handle;
 					schloss.Schreibe("W002");
 					Assert.True(Warte(() => form.Main_KellnerNr == 2));
 
@@ -157,13 +156,7 @@ namespace Kassa.Tests
 					// The key taken off the lock logs the waiter out.
 					schloss.Schreibe("W000");
 					Assert.True(Warte(() => form.Main_KellnerNr == 0));
-				}
-				finally
-				{
-					FileWatcher.StopWatcher();
-					Globals.StopAllThreads();
-					form.Dispose();
-				}
+				});
 			}
 		}
 
@@ -305,19 +298,12 @@ namespace Kassa.Tests
 					Assert.Equal(ArtikelArt.PLU, e.artikelArt);
 					Assert.False(gebucht.TryTake(out HavePluEventArgs mehr, 300));
 					// ... and the main window books it (MainForm wires PluEmpfangen to OnBon_ausSchank).
-					MainForm form = new MainForm();
-					IntPtr h = form.Handle;
-					try
+					Beispiel.Hauptfenster(form =>
 					{
+						IntPtr h = form.Handle;
 						form.OnBon_ausSchank(prot, e);
 						Assert.Contains(form.ListBox.Items.OfType<Bon>(), b => b.Plu == 4 && b.Stk == 2);
-					}
-					finally
-					{
-						FileWatcher.StopWatcher();
-						Globals.StopAllThreads();
-						form.Dispose();
-					}
+					});
 
 					// The Schank log keeps what went out and what came in, which LSV2 decodes.
 					LSV2.Init();

@@ -108,7 +108,6 @@ namespace Kassa.Tests
 			string dir = Beispiel.Kopie("ecr");
 			Beispiel.Mandant(dir);
 
-			MainForm form = new MainForm();
 			System.Windows.Forms.Timer schliessen = new System.Windows.Forms.Timer { Interval = 100 };
 			schliessen.Tick += (s, e) =>
 			{
@@ -117,44 +116,44 @@ namespace Kassa.Tests
 			};
 			try
 			{
-				Globals.StammDaten.getStammZahlArt(1).ECR_TERMINAL = true;
-				StammECR stamm = Globals.StammDaten.getStammECR(0, true);
-				stamm.Exist = true;
-				stamm.ecrTyp = StammECR.ECRTyp.HOBEX_ZVT;
-				stamm.strIP = "127.0.0.1";
-				stamm.nPort = nPort;
-				StammTaste schnitzel = Globals.StammDaten.getStammTaste(2, false, false);
-				StammTaste karte = Globals.StammDaten.getStammTaste(23, false, false);
-				schliessen.Start();
+				Beispiel.Hauptfenster(form =>
+				{
+					Globals.StammDaten.getStammZahlArt(1).ECR_TERMINAL = true;
+					StammECR stamm = Globals.StammDaten.getStammECR(0, true);
+					stamm.Exist = true;
+					stamm.ecrTyp = StammECR.ECRTyp.HOBEX_ZVT;
+					stamm.strIP = "127.0.0.1";
+					stamm.nPort = nPort;
+					StammTaste schnitzel = Globals.StammDaten.getStammTaste(2, false, false);
+					StammTaste karte = Globals.StammDaten.getStammTaste(23, false, false);
+					schliessen.Start();
 
-				form.FunktionsTaste(schnitzel.KeyID, schnitzel.Value, schnitzel.Mode, schnitzel);
-				Assert.True(form.FunktionsTaste(karte.KeyID, karte.Value, karte.Mode, karte));
-				List<Bon> journal = new List<Bon>();
-				FileBon.readBonFile(Globals.BonDaten.getFileName(), ref journal, null);
-				Bon txId = journal.Single(b => b.ZeileArt == Bon.Zeile.ECR_TxId);
-				Assert.EndsWith("-000001-00001250", txId.Text);
-				Assert.Equal(1250, txId.Umsatz);
-				Assert.Contains(journal, b => b.ZeileArt == Bon.Zeile.TextMono && b.Text.StartsWith("Beleg-Nr.") && b.Text.EndsWith("000001"));
-				Assert.Equal(ZahlArt.KARTE, journal.Single(b => b.ZeileArt == Bon.Zeile.BonEnde).zahlArt);
+					form.FunktionsTaste(schnitzel.KeyID, schnitzel.Value, schnitzel.Mode, schnitzel);
+					Assert.True(form.FunktionsTaste(karte.KeyID, karte.Value, karte.Mode, karte));
+					List<Bon> journal = new List<Bon>();
+					FileBon.readBonFile(Globals.BonDaten.getFileName(), ref journal, null);
+					Bon txId = journal.Single(b => b.ZeileArt == Bon.Zeile.ECR_TxId);
+					Assert.EndsWith("-000001-00001250", txId.Text);
+					Assert.Equal(1250, txId.Umsatz);
+					Assert.Contains(journal, b => b.ZeileArt == Bon.Zeile.TextMono && b.Text.StartsWith("Beleg-Nr.") && b.Text.EndsWith("000001"));
+					Assert.Equal(ZahlArt.KARTE, journal.Single(b => b.ZeileArt == Bon.Zeile.BonEnde).zahlArt);
 
-				// 90 Schnitzel: 1125,00 is above the terminal's limit
-				form.FunktionsTaste(KEY.ID.ZIFF, 8, 0, null);
-				form.FunktionsTaste(KEY.ID.ZIFF, -1, 0, null);
-				form.FunktionsTaste(schnitzel.KeyID, schnitzel.Value, schnitzel.Mode, schnitzel);
-				Assert.False(form.FunktionsTaste(karte.KeyID, karte.Value, karte.Mode, karte));
-				Assert.Equal("limit überschritten", form.Display);
-				Assert.Single(form.ListBox.Items.Cast<object>());
-				journal.Clear();
-				FileBon.readBonFile(Globals.BonDaten.getFileName(), ref journal, null);
-				Assert.Single(journal.FindAll(b => b.ZeileArt == Bon.Zeile.BonEnde));
+					// 90 Schnitzel: 1125,00 is above the terminal's limit
+					form.FunktionsTaste(KEY.ID.ZIFF, 8, 0, null);
+					form.FunktionsTaste(KEY.ID.ZIFF, -1, 0, null);
+					form.FunktionsTaste(schnitzel.KeyID, schnitzel.Value, schnitzel.Mode, schnitzel);
+					Assert.False(form.FunktionsTaste(karte.KeyID, karte.Value, karte.Mode, karte));
+					Assert.Equal("limit überschritten", form.Display);
+					Assert.Single(form.ListBox.Items.Cast<object>());
+					journal.Clear();
+					FileBon.readBonFile(Globals.BonDaten.getFileName(), ref journal, null);
+					Assert.Single(journal.FindAll(b => b.ZeileArt == Bon.Zeile.BonEnde));
+				});
 			}
 			finally
 			{
 				schliessen.Dispose();
-				FileWatcher.StopWatcher();
-				Globals.StopAllThreads();
 				Globals.bonDruck.RequestStop();
-				form.Dispose();
 				try { Directory.Delete(dir, true); } catch (Exception) { }
 			}
 		}

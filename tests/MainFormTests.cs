@@ -65,36 +65,38 @@ namespace Kassa.Tests
 			Assert.Contains(";++V1;Taste;a,b c;5;Tisch 1;", lines[1]);
 		}
 
-		[Fact]
-		public void switchPanel_fuellt_das_AutoSize_Hauptfenster_mit_dem_Panel()
+		/// <summary>
+		/// Runs test with the main window on a copy of the example client named strName.
+		/// </summary>
+		static void Hauptfenster(string strName, Action<MainForm> test)
 		{
 			string strStamm = Globals.ActualStammPath;
-			Globals.ActualStammPath = Beispiel.Kopie("main");
-			Globals.Mandant = "kassa";
-			MainForm form = new MainForm();
+			Beispiel.Mandant(Beispiel.Kopie(strName));
 			try
 			{
-				form.Show();
-				form.switchPanel("panelProg");
-				Assert.Equal(form.DisplayRectangle.Size, form.Controls["panelProg"].Size);
+				Beispiel.Hauptfenster(test);
 			}
 			finally
 			{
-				FileWatcher.StopWatcher();
-				Globals.StopAllThreads();
-				form.Dispose();
 				Globals.ActualStammPath = strStamm;
 			}
 		}
 
 		[Fact]
+		public void switchPanel_fuellt_das_AutoSize_Hauptfenster_mit_dem_Panel()
+		{
+			Hauptfenster("main", form =>
+			{
+				form.Show();
+				form.switchPanel("panelProg");
+				Assert.Equal(form.DisplayRectangle.Size, form.Controls["panelProg"].Size);
+			});
+		}
+
+		[Fact]
 		public void FunktionsTaste_baut_die_Eingabe_und_fuehrt_Tasten_aus()
 		{
-			string strStamm = Globals.ActualStammPath;
-			Globals.ActualStammPath = Beispiel.Kopie("main");
-			Globals.Mandant = "kassa";
-			MainForm form = new MainForm();
-			try
+			Hauptfenster("main", form =>
 			{
 				// ZIFF values are the digit minus one, so the "0" key carries -1.
 				Assert.True(form.FunktionsTaste(KEY.ID.ZIFF, 0, 0, null));
@@ -114,23 +116,13 @@ namespace Kassa.Tests
 				Assert.Single(form.ListBox.Items.Cast<object>());
 				Assert.True(form.FunktionsTaste(KEY.ID.UP, 0, 0, null));
 				Assert.Equal(0, form.ListBox.SelectedIndex);
-			}
-			finally
-			{
-				FileWatcher.StopWatcher();
-				Globals.StopAllThreads();
-				form.Dispose();
-				Globals.ActualStammPath = strStamm;
-			}
+			});
 		}
 
 		[Fact]
 		public void Tastatur_ohne_Taste_fuehrt_die_Layout_Taste_ihrer_Funktion_aus()
 		{
-			string strStamm = Globals.ActualStammPath;
-			Beispiel.Mandant(Beispiel.Kopie("tastatur"));
-			MainForm form = new MainForm();
-			try
+			Hauptfenster("tastatur", form =>
 			{
 				StammTaste kaffee = Globals.StammDaten.getStammTaste(0, false, false), cola = Globals.StammDaten.getStammTaste(1, false, false);
 				form.FunktionsTaste(kaffee.KeyID, kaffee.Value, kaffee.Mode, kaffee);
@@ -143,23 +135,13 @@ namespace Kassa.Tests
 				// Ctrl+Space again lists the day's receipts, each row with its number and time.
 				Assert.True(form.FunktionsTaste(KEY.ID.BAR, 0, 0, null));
 				Assert.Matches(@"^Beleg-Nr 1  \d\d:\d\d$", ((Bon)form.ListBox.Items[0]).Text);
-			}
-			finally
-			{
-				FileWatcher.StopWatcher();
-				Globals.StopAllThreads();
-				form.Dispose();
-				Globals.ActualStammPath = strStamm;
-			}
+			});
 		}
 
 		[Fact]
 		public void Gescanntes_Preisetikett_fuer_Diverses_fragt_den_Text_und_bucht_den_Preis()
 		{
-			string strStamm = Globals.ActualStammPath;
-			Beispiel.Mandant(Beispiel.Kopie("scanner"));
-			MainForm form = new MainForm();
-			try
+			Hauptfenster("scanner", form =>
 			{
 				using (Timer t = new Timer() { Interval = 100 })
 				{
@@ -169,14 +151,7 @@ namespace Kassa.Tests
 					form.OnPluScanner(null, new HaveBarcodeEventArgs(0, true, 0, "2800005012507"));
 				}
 				Assert.Equal("1 Blumen 12,50", form.ListBox.Items.Cast<Bon>().Single().ToString());
-			}
-			finally
-			{
-				FileWatcher.StopWatcher();
-				Globals.StopAllThreads();
-				form.Dispose();
-				Globals.ActualStammPath = strStamm;
-			}
+			});
 		}
 	}
 }

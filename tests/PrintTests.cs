@@ -186,8 +186,7 @@ namespace Kassa.Tests
 		[Fact]
 		public void Gutschein_mit_Tag_steht_einmal_in_der_CSV_eine_spaetere_Zahlung_ohne_Tag_nicht()
 		{
-			MainForm form = new MainForm();
-			try
+			Beispiel.Hauptfenster(form =>
 			{
 				Func<int, bool> taste = n => { StammTaste t = Globals.StammDaten.getStammTaste(n, false, false); return form.FunktionsTaste(t.KeyID, t.Value, t.Mode, t); };
 				taste(2);
@@ -201,13 +200,7 @@ namespace Kassa.Tests
 				string[] csv = File.ReadAllLines(Gutschein.Files().Single());
 				Assert.Equal(2, csv.Length);
 				Assert.Equal(new[] { "12", "<12/5,00>" }, csv[1].Split(';').Skip(3).Take(2).ToArray());
-			}
-			finally
-			{
-				FileWatcher.StopWatcher();
-				Globals.StopAllThreads();
-				form.Dispose();
-			}
+			});
 		}
 
 		[Fact]

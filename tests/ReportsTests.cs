@@ -432,8 +432,7 @@ namespace Kassa.Tests
 		[Fact]
 		public void Bedienerabschluss_laesst_die_Einstellungen_des_Tagesabschlusses()
 		{
-			MainForm form = new MainForm();
-			try
+			Beispiel.Hauptfenster(form =>
 			{
 				Globals.StammDaten.getStammKellner(0).AbrMode = StammBediener.ABR.alle;
 				StammTaste anna = Globals.StammDaten.getStammTaste(20, false, false);
@@ -443,13 +442,7 @@ namespace Kassa.Tests
 				Assert.True(form.FunktionsTaste(KEY.ID.ABR, 0, (int)TagMonatAbre.ABR.Kel, null));
 				Assert.Equal(1200, FileBon.getBonlist(new AbrFilter() { strMonate = new[] { Monat } }).Single(b => b.bonArtAbr).BetragGesamt);
 				Assert.Equal(strTag, Globals.StammDaten.getStammSystem(StammSystem.Key.TagAbschluss, false).toCSV());
-			}
-			finally
-			{
-				FileWatcher.StopWatcher();
-				Globals.StopAllThreads();
-				form.Dispose();
-			}
+			});
 		}
 
 		[Fact]
