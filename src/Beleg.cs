@@ -80,6 +80,9 @@ namespace Kassa {
 			Int64 nSumZahlArten = 0;
 			Int64 nSumMixZahlArt = 0;
 			Int64 nSumGutschein = 0;
+			Int64 nLokalGegeben = 0;
+			Int64 nLokalCashBack = 0;
+			List<KeyValuePair<SteuerItemList, SteuerItem>> lokalSteuern = new List<KeyValuePair<SteuerItemList, SteuerItem>>();
 			if (bEinzelbeleg) {
 				endBon = bonList.Find(bon => bon.ZeileArt == Bon.Zeile.BonEinzel || bon.ZeileArt == Bon.Zeile.BonEnde || bon.ZeileArt == Bon.Zeile.BonKurz);
 				headBon = bonList.Find(bon => bon.ZeileArt == Bon.Zeile.Head);
@@ -108,8 +111,8 @@ namespace Kassa {
 						nSumZahlArten += bon.Betrag(false);
 					}
 				}
-				if (bon.ZeileArt == Bon.Zeile.Gegeben)  { nGegeben += bon.Umsatz; }
-				if (bon.ZeileArt == Bon.Zeile.CashBack) { nCashBack += bon.Umsatz; }
+				if (bon.ZeileArt == Bon.Zeile.Gegeben)  { nLokalGegeben += bon.Umsatz; }
+				if (bon.ZeileArt == Bon.Zeile.CashBack) { nLokalCashBack += bon.Umsatz; }
 
 				if (bon.ZeileArt == Bon.Zeile.ZahlArt && bon.Betrag(false) != 0) {
 					lokalZahlArten.AddItem(new ZahlArtItem(bon, false) { barTyp = bEinzelbeleg ? BarTyp.alle : bon.barTyp });
@@ -130,13 +133,13 @@ namespace Kassa {
 							}
 							if (!bon.THAUS_RC) {
 								if (bon.GutKas) {
-									SteuernSonstige.AddItem(new SteuerItem(bon));
+									lokalSteuern.Add(new KeyValuePair<SteuerItemList, SteuerItem>(SteuernSonstige, new SteuerItem(bon)));
 								} else if (bon.bonArt == Bon.BonArt.Rechnung && !bEinzelbeleg) {
-									SteuernRechnung.AddItem(new SteuerItem(bon));
+									lokalSteuern.Add(new KeyValuePair<SteuerItemList, SteuerItem>(SteuernRechnung, new SteuerItem(bon)));
 								} else if (bon.bonArt == Bon.BonArt.Lieferschein && !bEinzelbeleg) {
-									SteuernLieferschein.AddItem(new SteuerItem(bon));
+									lokalSteuern.Add(new KeyValuePair<SteuerItemList, SteuerItem>(SteuernLieferschein, new SteuerItem(bon)));
 								} else {
-									SteuernBar.AddItem(new SteuerItem(bon));
+									lokalSteuern.Add(new KeyValuePair<SteuerItemList, SteuerItem>(SteuernBar, new SteuerItem(bon)));
 								}
 							}
 						}
@@ -181,6 +184,9 @@ namespace Kassa {
 				}
 				return false;
 			}
+			nGegeben += nLokalGegeben;
+			nCashBack += nLokalCashBack;
+			lokalSteuern.ForEach(s => s.Key.AddItem(s.Value));
 			if (bEinzelbeleg) {
 				if (lokalZahlArten.Find(b => b.zahlArt == ZahlArt.BAR) == null) {
 					ZahlArten.AddItem(new ZahlArtItem(ZahlArt.BAR, BarTyp.alle, 0, Enum.GetName(typeof(ZahlArt), ZahlArt.BAR)));
