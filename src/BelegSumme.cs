@@ -11,7 +11,7 @@ namespace Kassa
         /// </summary>
         public int nRabatt = 0; // hoechste Rabattstufe im Beleg
         public Int64 nSumTotal = 0; // Endsumme (tatsächlich gebucht)
-        public Int64 nSumVollPreis = 0; // wenn nRabatt > 0, tatsächlicher Rabattanteil = Vollpreissumme - Endsumme
+        public Int64 nSumVollPreis = 0; // wenn nRabatt > 0, tatsächlicher Rabattanteil = Vollpreissumme - Endsumme - Training - Haus
         public Int64 nSumTraining = 0; //Trainingsendsumme (tatsächlich gebucht)
         public Int64 nSumHaus = 0; // Hausendsumme (tatsächlich gebucht)
 
@@ -108,7 +108,7 @@ namespace Kassa
         {
             get
             {
-                return nSumVollPreis - nSumTotal;
+                return nSumVollPreis - nSumTotal - nSumTraining - nSumHaus;
             }
         }
     }
