@@ -1059,9 +1059,8 @@ public void AddImage(string strImg)
             Add(new byte[] { 0x1b, (byte)'*', 0, (byte)((width) & 0xff), (byte)((width >> 8) & 0xff) });
             for (int w = 0; w < width; w++)
             {
-                // The first column of every band starts with all eight dots set, so the left edge
-                // of each band always prints black.
-                byte b = (byte)((w == 0) ? 255 : 0);
+                // Every column starts with no dots set; only dark pixels set a dot.
+                byte b = 0;
                 for (int it = 0; it < 8; it++)
                 {
                     Color c = bmp.GetPixel(w, h * 8 + it);
@@ -1075,6 +1074,7 @@ public void AddImage(string strImg)
         }
         Add(new byte[] { 0x1b, (byte)'2' });
     }
+    bmp.Dispose();
 
     Add(new byte[] { 0x0A, 0x0A, 0x0d });
 }
