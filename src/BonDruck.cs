@@ -1416,7 +1416,7 @@ namespace Kassa
                     {
                         // The leftover tail is also too long. The same hard cut is applied once
                         // more, and the remainder goes out without a further check.
-                        int nRest = nBreite - tmp.Length - 1;
+                        int nRest = nBreite - 1;
                         newStr.Add(tmp.Substring(0, nRest).Trim());
                         newStr.Add(tmp.Substring(nRest));
                     }
