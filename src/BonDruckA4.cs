@@ -557,7 +557,7 @@ namespace Kassa {
 
         //////////////////////////////////////////////////////
         private float PrintSeite(PosParam TopPos, PrintParam param) {
-            if (BonParam.dru.AbrSeiteNummer == false) {
+            if (param.dru.AbrSeiteNummer == false) {
                 return 0.0f;
             }
 
@@ -1429,6 +1429,10 @@ namespace Kassa {
             }
 
             if (!bBon && (!bLager || (bLieferschein && BonParam.dru.LieferBetrag))) { // kein Lager oder LS-Betrag !
+                if (bel == null) {
+                    bel = new Beleg(bPSeite1 ? -2 : BonParam.nDru, Globals.StammDaten.sysNetto);
+                    bel.Add(bonList.Bons, ZahlArt.none, true);
+                }
                 // Bar-Umsatz anzeigen
                 if (!bPSeite1 && !bPListe) {
                     if (BonParam.dru.BonSteuern) {
@@ -2771,7 +2775,7 @@ namespace Kassa {
         private void PrintDetailListe(object sender, PrintPageEventArgs ev) {
             bool bNetto = Globals.StammDaten.sysNetto;
             float nHFont = DetParam.fontNorm.Height;
-            PosParam TopPos = new PosParam(DetParam.Seite, DetParam.MarginH, BonParam.MarginV, ev, nHFont);
+            PosParam TopPos = new PosParam(DetParam.Seite, DetParam.MarginH, DetParam.MarginV, ev, nHFont);
             DetParam.SetListBreiten(ev);
 
             long sumAusgabe = 0;
@@ -2796,9 +2800,9 @@ namespace Kassa {
                 TopPos.TopPos += PrintHeader(TopPos, DetParam, false);
                 TopPos.TopPos += nHFont;
 
-                if (!string.IsNullOrEmpty(BonParam.dru.HeadLine1) || !string.IsNullOrEmpty(BonParam.dru.HeadLine2)) {
-                    TopPos.TopPos += PrintQLine(TopPos, BonParam.fontNorm, BonParam.dru.HeadLine1, BonParam.dru.HeadCenter);
-                    TopPos.TopPos += PrintQLine(TopPos, BonParam.fontNorm, BonParam.dru.HeadLine2, BonParam.dru.HeadCenter);
+                if (!string.IsNullOrEmpty(DetParam.dru.HeadLine1) || !string.IsNullOrEmpty(DetParam.dru.HeadLine2)) {
+                    TopPos.TopPos += PrintQLine(TopPos, DetParam.fontNorm, DetParam.dru.HeadLine1, DetParam.dru.HeadCenter);
+                    TopPos.TopPos += PrintQLine(TopPos, DetParam.fontNorm, DetParam.dru.HeadLine2, DetParam.dru.HeadCenter);
                     TopPos.TopPos += nHFont;
                 }
 
@@ -2912,7 +2916,7 @@ namespace Kassa {
                     TopPos.TopPos += PrintSeite(TopPos, DetParam);
                     PrintDruLinefeed(TopPos, DetParam);
 
-                    ev.HasMorePages = !BonParam.dru.Etikett;
+                    ev.HasMorePages = !DetParam.dru.Etikett;
                     DetParam.nLine = n;
                     DetParam.Seite++;
                     return; // gehe wieder hier rein
@@ -3005,7 +3009,7 @@ namespace Kassa {
 
         private void PrintLagerListe(object sender, PrintPageEventArgs ev) {
             float nHFont = LagParam.fontNorm.Height;
-            PosParam TopPos = new PosParam(LagParam.Seite, LagParam.MarginH, BonParam.MarginV, ev, nHFont);
+            PosParam TopPos = new PosParam(LagParam.Seite, LagParam.MarginH, LagParam.MarginV, ev, nHFont);
             LagParam.SetListBreiten(ev);
 
             TopPos.TopPos = TopPos.TopAbs;
@@ -3014,9 +3018,9 @@ namespace Kassa {
                 TopPos.TopPos += PrintHeader(TopPos, LagParam, false);
                 TopPos.TopPos += nHFont;
 
-                if (!string.IsNullOrEmpty(BonParam.dru.HeadLine1) || !string.IsNullOrEmpty(BonParam.dru.HeadLine2)) {
-                    TopPos.TopPos += PrintQLine(TopPos, BonParam.fontNorm, BonParam.dru.HeadLine1, BonParam.dru.HeadCenter);
-                    TopPos.TopPos += PrintQLine(TopPos, BonParam.fontNorm, BonParam.dru.HeadLine2, BonParam.dru.HeadCenter);
+                if (!string.IsNullOrEmpty(LagParam.dru.HeadLine1) || !string.IsNullOrEmpty(LagParam.dru.HeadLine2)) {
+                    TopPos.TopPos += PrintQLine(TopPos, LagParam.fontNorm, LagParam.dru.HeadLine1, LagParam.dru.HeadCenter);
+                    TopPos.TopPos += PrintQLine(TopPos, LagParam.fontNorm, LagParam.dru.HeadLine2, LagParam.dru.HeadCenter);
                     TopPos.TopPos += nHFont;
                 }
 
@@ -3065,7 +3069,7 @@ namespace Kassa {
                     TopPos.TopPos += PrintSeite(TopPos, LagParam);
                     PrintDruLinefeed(TopPos, LagParam);
 
-                    ev.HasMorePages = !BonParam.dru.Etikett;
+                    ev.HasMorePages = !LagParam.dru.Etikett;
                     LagParam.nLine = n;
                     LagParam.Seite++;
                     return; // gehe wieder hier rein
@@ -3074,7 +3078,7 @@ namespace Kassa {
 
             if (TopPos.Pos > (TopPos.Bottom)) {
                 TopPos.TopPos += PrintSeite(TopPos, LagParam);
-                ev.HasMorePages = !BonParam.dru.Etikett;
+                ev.HasMorePages = !LagParam.dru.Etikett;
                 return; // gehe wieder hier rein
             }
             if (ev.HasMorePages || LagParam.Seite > 1) {
@@ -3087,7 +3091,7 @@ namespace Kassa {
         //////////////////////////////////////////////////////
         private void PrintBedienerListe(object sender, PrintPageEventArgs ev) {
             float nHFont = BedParam.fontNorm.Height;
-            PosParam TopPos = new PosParam(BedParam.Seite, BedParam.MarginH, BonParam.MarginV, ev, nHFont);
+            PosParam TopPos = new PosParam(BedParam.Seite, BedParam.MarginH, BedParam.MarginV, ev, nHFont);
             BedParam.SetListBreiten(ev);
 
             bool bHead = false; //Kopf muss gedruckt werden
@@ -3105,9 +3109,9 @@ namespace Kassa {
                 TopPos.TopPos += PrintHeader(TopPos, BedParam, false);
                 TopPos.TopPos += nHFont;
 
-                if (!string.IsNullOrEmpty(BonParam.dru.HeadLine1) || !string.IsNullOrEmpty(BonParam.dru.HeadLine2)) {
-                    TopPos.TopPos += PrintQLine(TopPos, BonParam.fontNorm, BonParam.dru.HeadLine1, BonParam.dru.HeadCenter);
-                    TopPos.TopPos += PrintQLine(TopPos, BonParam.fontNorm, BonParam.dru.HeadLine2, BonParam.dru.HeadCenter);
+                if (!string.IsNullOrEmpty(BedParam.dru.HeadLine1) || !string.IsNullOrEmpty(BedParam.dru.HeadLine2)) {
+                    TopPos.TopPos += PrintQLine(TopPos, BedParam.fontNorm, BedParam.dru.HeadLine1, BedParam.dru.HeadCenter);
+                    TopPos.TopPos += PrintQLine(TopPos, BedParam.fontNorm, BedParam.dru.HeadLine2, BedParam.dru.HeadCenter);
                     TopPos.TopPos += nHFont;
                 }
 
@@ -3201,7 +3205,7 @@ namespace Kassa {
                     TopPos.TopPos += PrintLine(TopPos, BedParam.fontBold, "Zwischensumme:", helper.Ziff2Komm(sumBar, ',') + E(BedParam.dru), BedParam.szRightSpace);
                     TopPos.TopPos += PrintSeite(TopPos, BedParam);
 
-                    ev.HasMorePages = !BonParam.dru.Etikett;
+                    ev.HasMorePages = !BedParam.dru.Etikett;
                     BedParam.nLine = n;
                     BedParam.Seite++;
                     return; // gehe wieder hier rein
