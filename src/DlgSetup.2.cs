@@ -848,9 +848,9 @@ partial class DlgSetup
 			this.Taste_panelZeit_lb.FormattingEnabled = true;
 			this.Taste_panelZeit_lb.ItemHeight = 16;
 			this.Taste_panelZeit_lb.Items.AddRange(new object[] {
-									"Datum: {0:dd.MM.YYYY}",
+									"Datum: {0:dd.MM.yyyy}",
 									"Zeit: {0:HH:mm:ss} ",
-									"Datum-Zeit: {0:dd.MM.YYYY HH:mm:ss}"});
+									"Datum-Zeit: {0:dd.MM.yyyy HH:mm:ss}"});
 			this.Taste_panelZeit_lb.Location = new System.Drawing.Point(13, 12);
 			this.Taste_panelZeit_lb.Name = "Taste_panelZeit_lb";
 			this.Taste_panelZeit_lb.Size = new System.Drawing.Size(225, 48);
