@@ -12,11 +12,12 @@ namespace Kassa
     //  class DlgSetup
     public partial class DlgSetup : Form {
         private void Taste_panelZeit_lb_MouseClick(Object sender, MouseEventArgs e) {
-            // SelectedItem is assumed non-null here; only the part from the first '{' onward is
-            // copied to the key text. If there is no '{', IndexOf returns -1 and Substring throws.
-            var item = Taste_panelZeit_lb.SelectedItem.ToString();
+            // Only the part from the first '{' onward is copied to the key text; nothing is copied
+            // when no item is selected or the item has no '{'.
+            var item = Taste_panelZeit_lb.SelectedItem?.ToString();
             if (!String.IsNullOrEmpty(item)) {
                 var ind = item.IndexOf('{');
+                if (ind < 0) return;
                 item = item.Substring(ind);
                 Taste_edText.Text = item;
             }
