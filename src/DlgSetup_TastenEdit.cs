@@ -295,7 +295,7 @@ namespace Kassa
 
             // Numbers the selected keys in a row, starting at the first key's value: with first
             // value 10, the keys get 10, 11, 12 in selection order.
-            StammTaste st = Globals.StammDaten.getStammTaste(selTasten[0].nTaste);
+            StammTaste st = Globals.StammDaten.getStammTaste(selTasten[0].nTaste, selTasten[0].bZiff, true);
             int nVal = st.Value;
             if ((selTasten?.Count ?? 0) == 0) return;
 
@@ -800,8 +800,8 @@ namespace Kassa
         private void Taste_edValue_TextChanged(object sender, EventArgs e)
         {
             if (bNumChange) return;
-            // A null selection gives false here and does not return.
-            if (selTasten?.Count <= 0) return;
+            // A null selection counts as empty here and returns.
+            if ((selTasten?.Count ?? 0) <= 0) return;
             bNumChange = true;
             TasteReadFromDlg();
 
