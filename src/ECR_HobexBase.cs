@@ -358,9 +358,9 @@ namespace Kassa
 					{
 						strReceiptNo = result.ReceiptNo;
 						strTransactionID = result.TransactionId;
-						// Tip is converted back to cents and truncated, so a floating-point result
-						// such as 0.29 * 100 = 28.999… is stored as 28.
-						nTip = (long)(result.TipAmount * 100);
+						// Tip is converted back to cents and rounded, so a floating-point result
+						// such as 0.29 * 100 = 28.999… is stored as 29.
+						nTip = (long)Math.Round(result.TipAmount * 100);
 
 						onFertig(ZvtResultCode.OK, "Zahlung OK");
 					}
