@@ -99,9 +99,13 @@ namespace Kassa
                    return false;
             }
 
-            // The return value of Init is ignored, so a missing or wrongly typed master record is
-            // only logged and the thread still starts with whatever terminal was set before.
-            Init(false);
+            // A missing or wrongly typed master record makes Init fail, and the request is then
+            // refused before any thread starts.
+            if (!Init(false))
+            {
+                strMeldung = "nicht möglich";
+                return false;
+            }
             AutoResetEvent are = new AutoResetEvent(false);
 
             setRequestInProgress(true);
