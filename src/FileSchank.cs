@@ -260,9 +260,9 @@ namespace Kassa
             {
                 for (int i = 0; i < KaffeeCreditBuff.Length && i < parrStk.Length; i++)
                 {
-                    // The loop stops at 8 entries because parrStk has length 8, so only the first
-                    // 8 of the 16 credit slots are shown.
-                    int nCredit = (KaffeeCreditBuff[i << 1] << 8) + KaffeeCreditBuff[((i << 1) + 1)];
+                    // The loop stops at 8 entries because parrStk has length 8, so only the slots
+                    // of products 1 to 8 are shown.
+                    int nCredit = (KaffeeCreditBuff[(i + 1) << 1] << 8) + KaffeeCreditBuff[(((i + 1) << 1) + 1)];
                     parrStk[i] = nCredit;
                 }
 
@@ -590,9 +590,9 @@ namespace Kassa
                     if (!schank.EPROT_AutoCredit)
                         addLast(string.Format("{0}{1:000}", bon.TSTOR_RC ? 'C' : 'K', bon.Plu % 1000), strPLU);
                     else if (schank.EPROT_Kel3stellig)
-                        addLast(string.Format("K{0:000}{1:000}", bon.TSTOR_RC ? 'S' : 'K', (bon.Plu % 1000), bon.Bediener), strPLU);
+                        addLast(string.Format("K{0}{1:000}{2:000}", bon.TSTOR_RC ? 'S' : 'K', (bon.Plu % 1000), bon.Bediener), strPLU);
                     else
-                        addLast(string.Format("K{0:000}{1:00}", bon.TSTOR_RC ? 'S' : 'K', (bon.Plu % 1000), bon.Bediener % 100), strPLU);
+                        addLast(string.Format("K{0}{1:000}{2:00}", bon.TSTOR_RC ? 'S' : 'K', (bon.Plu % 1000), bon.Bediener % 100), strPLU);
                 }
             }
 
@@ -1165,6 +1165,11 @@ namespace Kassa
                     neuBon.PL_BON = lastPlu.PL_BON;
                 neuBon.PL_EINZELN = beilage.PL_EINZELN;
                 neuBon.PL_DRUCK_FL = lastPlu.PL_DRUCK_FL;
+            }
+            if (neuBon == null)
+            {
+                Log("Schank - EinzelBon: Beilage ohne vorherige PLU (PLU:{0} STK:{1} Tisch:{2} Kel:{3} Schank:{4}", nPlu, nStk, nTisch, nKel, nSchank);
+                return;
             }
             neuBon.bonArt = Bon.BonArt.Bar;
             // On a table, BonKeine keeps the line open; otherwise BonEnde closes the receipt right
