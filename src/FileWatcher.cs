@@ -110,7 +110,7 @@ namespace Kassa
         public static void watchPrg_Changed(object sender, System.IO.FileSystemEventArgs e)
         {
             if (isLoading)
-                isLoading = true;
+                return;
             try
             {
                 // The watcher that fired is switched off during the reload so further Changed
