@@ -30,9 +30,9 @@ namespace Kassa
 			// Null or empty values drop the whole element, including its line break.
 			if ( string.IsNullOrEmpty( strValue)) return "";
 
-			// The "?" placeholder in the template receives the value; the value is not
+			// The "?" placeholder in the template receives the value; the value is
 			// XML-escaped.
-			return strTag.Replace("?", strValue) + Environment.NewLine;
+			return strTag.Replace("?", System.Security.SecurityElement.Escape(strValue)) + Environment.NewLine;
 		}
 
 		private string SessionEnvelope( string xmlBody) {
