@@ -67,6 +67,7 @@ namespace Kassa
                      }
                      else // Wort ist länger als width 
                      {
+                        if (L.Trim().Length > 0) { LINE.Add(L.Trim()); L = ""; }
                         // The leftover part of a cut word becomes the start of the next line and
                         // is not checked again here, so it can still be wider than the width.
                         for (int j = strWords[i].Length; j > 0; j--)
