@@ -91,7 +91,7 @@ namespace Kassa
                             {
                                 strPlu = displayParts[1];
                             }
-                            else
+                            else if (displayParts.Count == 1)
                             {
                                 strPlu = displayParts[0];
                             }
@@ -791,11 +791,15 @@ namespace Kassa
                     if (nPluNum > 0)
                     {
                         Artikelx = Globals.StammDaten.getStammPLU(nPluNum - 1, true, false);
+                        if (Artikelx == null)
+                        {
+                            nPluNum = 0;
+                        }
                     }
                     nVkPreis = 0;
                     // The page jump is taken from the next article in the chain after the first
                     // line is booked, because Artikelx was already moved forward.
-                    if (nCnt == 0 && Artikelx.nSeiteNachfolge > 0)
+                    if (nCnt == 0 && Artikelx != null && Artikelx.nSeiteNachfolge > 0)
                     {
                         bStartSeite = true;
                         nStartSeite = Artikelx.nSeiteNachfolge;
