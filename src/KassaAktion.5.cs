@@ -1185,7 +1185,7 @@ namespace Kassa
                     // Haus oder Gastro
                     if (bHAUS)
                     {
-                        nBelegNummer = FileBon.NeueBelegNummer(BereichArt.BAR, $"HausBon-{za.BelegKreis}");
+                        nBelegNummer = FileBon.NeueBelegNummer(BereichArt.BAR, "HausBon-0");
                     }
                     else if (za.zahlArt == ZahlArt.RECHNUNG)
                     {
@@ -1243,8 +1243,8 @@ namespace Kassa
             if (!rChk.success)
             {
                 // If storing fails, the open bill is written back to the area so nothing is lost.
-                // Auto-numbered receipts have no area to restore.
-                if (!bereich.IsEmpty && !bKassaNummer)
+                // An empty area has nothing to restore.
+                if (!bereich.IsEmpty)
                 {
                     Globals.OffeneBons.getByBereichNum(FileBon.BereichStatus.Replace, bereich, BonList.Bons);
                     Globals.AktivLog.Write(logPlatz, VK, strFunktion, $"{strTaste} - {BonList.Count} Replace Fehler beim Eintragen in die tbl", BedNum, bereich.Name, null, "", logDisp, "");
