@@ -59,12 +59,11 @@ namespace Kassa
                 sList.Add("Alle Kellner Tag");
             if (iTyp == 45)
                 sList.Add("Alle Kellner Mon");
-            // Subtypes 46 and 47 both print the same text, so the output does not tell day and
-            // month apart for a single server.
+            // Subtypes 46 and 47 print day and month totals for a single server.
             if (iTyp == 46)
                 sList.Add("Kellner Tag");
             if (iTyp == 47)
-                sList.Add("Kellner Tag");
+                sList.Add("Kellner Mon");
             if (iTyp == 55)
                 sList.Add("Alle Kel+Gesammt Tag");
             if (iTyp == 56)
