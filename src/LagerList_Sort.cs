@@ -27,7 +27,7 @@ namespace Kassa
 
             // A filter row sorts before every other item in ascending order, but after them when
             // bAscending is false, because the operands were swapped.
-            if (a.typ == LagerItem.Typ.Filter) return -1;
+            if (a.typ == LagerItem.Typ.Filter) return b.typ == LagerItem.Typ.Filter ? 0 : -1;
             if (b.typ == LagerItem.Typ.Filter) return 1;
 
             // With bTaeglich the date comes first, so PLU or name only orders items within the
