@@ -18,8 +18,9 @@ namespace Kassa {
       if (extScreen != null) {
         if (this.WindowState == FormWindowState.Minimized) { extScreen.ShowScreen(false); } else { extScreen.ShowScreen(true); }
       }
-      // bSizeMoving stays set until ResumeEnd, so splitter events fired during the resize do not
+      // bSizeMoving is set while the state change is handled, so splitter events fired meanwhile do not
       // restore the stored positions and fight the resize.
+      bool bWasSizeMoving = bSizeMoving;
       bSizeMoving = true;
       try {
         Globals.StammDaten.setStammSystemValue(StammSystem.Key.MainIsMaximized, this.WindowState == FormWindowState.Maximized ? 1 : 0, false);
@@ -27,6 +28,8 @@ namespace Kassa {
         Globals.StammDaten.Save(StammSystem.strSectionLocal);
       } catch (Exception ex) {
         Globals.KassaLog.ErrorFormat("MainForm_SizeChanged: {0} - {1}", ex.GetType().ToString(), ex.Message);
+      } finally {
+        bSizeMoving = bWasSizeMoving;
       }
     }
 
