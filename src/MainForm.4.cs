@@ -155,7 +155,7 @@ namespace Kassa
                     };
             }
 
-            if (bActive)
+            if (bActive && thePoints.Length == 6)
             {
                 // Resize keeps the first 6 tab points, so the body outline continues from the
                 // tab's last point.
