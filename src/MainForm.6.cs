@@ -98,6 +98,7 @@ namespace Kassa
 					// On the local system page the key is ignored entirely.
 					if (P.GetType() == typeof(panelSystemLocal))
 					{
+						AktionMutex.ReleaseMutex();
 						return;
 					}
 					// Any other programming page only signs out and switches back; no new staff
