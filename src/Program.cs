@@ -13,10 +13,10 @@ namespace Kassa
     static class Program
     {
         /// <summary>
-        /// Created with initial ownership; only the first process gets it, and every exit path
-        /// below releases it before leaving.
+        /// Created without initial ownership; Main takes it once with WaitOne, so a single
+        /// ReleaseMutex frees it (the handler for non-UI exceptions closes it instead).
         /// </summary>
-        private static Mutex mutex = new Mutex(true, "{83BCA359-DF3C-4781-A19C-F2E7B2CA6AD6}");
+        private static Mutex mutex = new Mutex(false, "{83BCA359-DF3C-4781-A19C-F2E7B2CA6AD6}");
         /// <summary>
         /// The lock file beside the exe, locked while the program runs: under Mono the named mutex
         /// holds within one process only, the lock across processes.
@@ -349,7 +349,8 @@ namespace Kassa
 		}
 
 		/// <summary>
-		/// Same handling for exceptions outside the UI thread.
+		/// Same handling for exceptions outside the UI thread; the mutex handle is closed instead
+		/// of released, since this thread may not own it.
 		/// </summary>
 		static void Application_UIException(object sender, UnhandledExceptionEventArgs e)
 		{
@@ -358,7 +359,7 @@ namespace Kassa
 			if (SplashScreen.IsVisible())
 				SplashScreen.CloseForm();
 
-			mutex.ReleaseMutex();
+			mutex.Close();
 			sperre?.Close();
 			if (System.Windows.Forms.MessageBox.Show("Schwerer Fehler: " + e.ExceptionObject.ToString() + "\n\nNeu starten?", "Die - Kassa",
 				System.Windows.Forms.MessageBoxButtons.YesNo) == DialogResult.Yes)
