@@ -97,13 +97,14 @@ namespace Kassa.SmartCard
 		public byte[] getTag(int nTag)
 		{
 			int iHistOffset, nAnzHistorical;
-			int lll, inf;
+			int lll, inf, histEnd;
 
 			iHistOffset = getOffHistorical(out nAnzHistorical);
 			if (iHistOffset < 0 || nAnzHistorical == 0)
 				return new byte[0];
 
 			int chlen = 0;
+			histEnd = (int)Math.Min((long)iHistOffset + nAnzHistorical, (long)state.m_cbAtr);
 
 			// Tag parsing only applies when the first historical byte is 0x80.
 			if (state.m_rgbAtr[iHistOffset] != 0x80)
@@ -111,7 +112,7 @@ namespace Kassa.SmartCard
 
 			iHistOffset++;
 			// i ist 1.Offset des 1. Tags
-			while (iHistOffset < state.m_cbAtr)
+			while (iHistOffset < histEnd)
 			{
 				// High nibble is the tag and low nibble the length. For example, 0x43 means tag 4
 				// with 3 data bytes.
