@@ -148,7 +148,15 @@ namespace Kassa
             {
                 filename = filename.Substring(1);
             }
-            return Path.Combine(htmlDir, filename);
+            string reqFile = Path.Combine(htmlDir, filename);
+            return IsInHtmlDir(reqFile, htmlDir) ? reqFile : htmlDir;
+        }
+
+        private static bool IsInHtmlDir(string path, string htmlDir)
+        {
+            int nQuery = path.IndexOf('?');
+            string fullPath = Path.GetFullPath(nQuery >= 0 ? path.Substring(0, nQuery) : path);
+            return fullPath.StartsWith(Path.GetFullPath(htmlDir), StringComparison.OrdinalIgnoreCase);
         }
         public void Run()
         {
@@ -411,6 +419,8 @@ namespace Kassa
                 filename = filename.Substring(1);
             }
             string rawFile = Path.Combine(htmlDir, filename);
+            if (!IsInHtmlDir(rawFile, htmlDir))
+                return DefaultResult(rawUrl);
 
             if (!rawUrl.StartsWith("/kassa", StringComparison.InvariantCultureIgnoreCase))
             {
