@@ -564,7 +564,7 @@ namespace Kassa
                         break;
                     case 0xeb:      // Seriennummer bcd
                         if (!fits(buffer, nZeiger, 9)) { nZeiger = end; break; }
-                        ZVT_Container.Add(new ZVT_elem(buffer[nZeiger], (uint)ArrBcdToInt(buffer, nZeiger + 1, 8)));
+                        ZVT_Container.Add(new ZVT_elem(buffer[nZeiger], ArrBcdToString(buffer, nZeiger + 1, 8)));
                         nZeiger += 1 + 8;
                         elemCount++;
                         break;
