@@ -305,7 +305,7 @@ namespace Kassa
             if (fonts.Length != 0)
                 strName = fonts[0];
             if (fonts.Length > 1)
-                Single.TryParse(fonts[1].Replace('.', ','), out Size);
+                Single.TryParse(fonts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out Size);
             if (fonts.Length > 2)
                 Enum.TryParse(fonts[2], out style);
             else
