@@ -338,6 +338,7 @@ namespace Kassa
 
                 // Typ
                 aTyp = m_dba.getBonTyp();
+                Abr_cbTypBar.Items.Clear();
                 Abr_cbTypBar.Items.Add("Typ: Alle");
                 for (i = 0; i < aTyp.Count; i++)
                 {
@@ -711,8 +712,9 @@ namespace Kassa
                                 if (strFilter != "")
                                 {
                                     strFilter = Regex.Replace(strFilter, @" and convert\(bondaten.Bediener, SIGNED INTEGER\) = \d+", "");
+                                    strFilter = Regex.Replace(strFilter, @"^convert\(bondaten.Bediener, SIGNED INTEGER\) = \d+( and )?", "");
                                     if (_kel > 0)
-                                        strFilter += " and convert(bondaten.Bediener, SIGNED INTEGER) = " + _kel;
+                                        strFilter += (strFilter != "" ? " and " : "") + "convert(bondaten.Bediener, SIGNED INTEGER) = " + _kel;
                                 }
                                 else
                                 {
@@ -808,7 +810,7 @@ namespace Kassa
                                 else
                                 {
                                     if (filterText.Length > 4)
-                                        strFilter = "datenkassenbons.PLUNr like " + filterText + " OR articles.Bezeichnung like " + filterText + " OR bondaten.Bediener like " + filterText + " OR bondaten.BonNr like " + filterText;
+                                        strFilter = "(datenkassenbons.PLUNr like " + filterText + " OR articles.Bezeichnung like " + filterText + " OR bondaten.Bediener like " + filterText + " OR bondaten.BonNr like " + filterText + ")";
                                 }
                             }
                             break;
@@ -821,7 +823,7 @@ namespace Kassa
 
                                 if (strFilter != "")
                                 {
-                                    strFilter = Regex.Replace(strFilter, @" and bondaten.iVerkaufStelle = '.*'", "");
+                                    strFilter = Regex.Replace(strFilter, @" and bondaten.iVerkaufStelle = '[^']*'", "");
                                     if (vkStelle > 0)
                                         strFilter += " and bondaten.iVerkaufStelle = '" + (vkStelle - 1) + "'";
                                 }
@@ -905,7 +907,7 @@ namespace Kassa
                     kk = " (";
 
                     if (filterTypHaus == "False" && filterTypTraining == "False")
-                        kk += ")";
+                        kk = "";
                     else if (filterTypHaus == "False")
                     {
                         if (filterTypBar.sBar == "alle")
@@ -971,17 +973,20 @@ namespace Kassa
                 if (strFilter != "")
                 {
                     strFilter = Regex.Replace(strFilter, @" and \( *\(bondaten.*?\) *\)", "");
+                    strFilter = Regex.Replace(strFilter, @" and \(articles\.Preis\d = bondaten\.Betrag\)", "");
+                    strFilter = Regex.Replace(strFilter, @"^ ?\( *\(bondaten.*?\) *\)( and )?", "");
+                    strFilter = Regex.Replace(strFilter, @"^ ?\(articles\.Preis\d = bondaten\.Betrag\)( and )?", "");
                     if (kk != "")
-                        strFilter += " and" + kk;
+                        strFilter += (strFilter != "" ? " and" : "") + kk;
                     if (zz != "")
-                        strFilter += " and" + zz;
+                        strFilter += (strFilter != "" ? " and" : "") + zz;
                 }
                 else
                 {
                     if (kk != "")
                         strFilter = kk;
-                    else if (zz != "")
-                        strFilter += zz;
+                    if (zz != "")
+                        strFilter += (kk != "" ? " and" : "") + zz;
                 }
             }
             catch (Exception ex)
@@ -1141,9 +1146,9 @@ namespace Kassa
                             Abr_lstAnzeige.Items.Clear();
                             Abr_lstAnzeige.Invalidate();
                             for (j = 0; j < alBonNr.Count; j++)
-                                if (strBonArray[j].Substring(strBonArray[j].Length - 2) == "-" + filterSparte || filterSparte == 0)
+                                if (strBonArray[j].EndsWith("-" + filterSparte) || filterSparte == 0)
                                 {
-                                    strBonArray[j] = strBonArray[j].Substring(0, strBonArray[j].Length - 2);
+                                    strBonArray[j] = strBonArray[j].Substring(0, strBonArray[j].Length - ("-" + filterSparte).Length);
 
                                     if (m_dba.currentTag != 0 && m_dba.currentTag != 24)
                                     {
@@ -1464,6 +1469,7 @@ namespace Kassa
                         if (sHeader[0] != "KorrLT.")
                         {
                             ArrayList arrBon = m_dba.getBons(((BonData.CBonItem)strBon[j]).strBonNrList);
+                            iAnzBar = 0;
                             for (int i = 0; i < arrBon.Count; i++)
                             {
                                 BONHEADERDATA bon = (BONHEADERDATA)arrBon[i];
@@ -1772,7 +1778,7 @@ namespace Kassa
                     kind = "Zahlart";
 
                 if (kind == "Spa" || kind == "Preis")
-                    add = ArtOK(((BonData.TagItem)Abr_lstAnzeige.Items[i]).strText, "Haus") && (filterPLUNr == 0);
+                    add = (filterPLUNr == 0);
                 else
                 {
                     if (ArtOK(((BonData.TagItem)Abr_lstAnzeige.Items[i]).strText, "Haus"))
@@ -1883,8 +1889,7 @@ namespace Kassa
                         for (int i = 0; i < Abr_lstAnzeige.SelectedItems.Count; i++)
                         {
 
-                            Zeile = (BonData.TagItem)Bons[i];
-                            receipt.Add(CReceipt.Center(600) + Zeile.strText, null, pStyle.strNorm, form.LanguageONOFF);
+                            receipt.Add(CReceipt.Center(600) + (Bons[i] is BonData.TagItem ? ((BonData.TagItem)Bons[i]).strText : Bons[i].ToString()), null, pStyle.strNorm, form.LanguageONOFF);
 
                         }
                         receipt.Add(LanguageTexts.PRT11, null, pStyle.strBoldOn, null);
