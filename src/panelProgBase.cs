@@ -249,10 +249,11 @@ namespace Kassa	{
 			{
 				// After a fill that yields at least one entry, the first record is shown; the list
 				// box count, not the import count, decides this.
-				if(SelectListBoxFill()>=0)
+				if(SelectListBoxFill()>0)
 					nIndex=0;
 				WriteToDlg(nIndex);
-				getListBox().SelectedIndex=nIndex;
+				if(getListBox().Items.Count>0)
+					getListBox().SelectedIndex=nIndex;
 			}
 			MyMessageBox.Show(this,string.Format("{0} Datensätze importiert",num),
 			                                     MessageBoxButtons.OK,false,null,null);
