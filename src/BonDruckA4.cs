@@ -702,6 +702,7 @@ namespace Kassa {
                 if (TopPos.IsDraw && TopPos.TopPos < TopPos.TopAbs + nOv - 3 * nNewLine - size) {
                     TopPos.ev.Graphics.DrawImage(bmp, TopPos.Left + (TopPos.Width - bmp.Width) / 2, TopPos.Pos + nNewLine, bmp.Width, bmp.Height);
                 }
+                bmp.Dispose();
                 return size + 2 * nNewLine;
             }
             catch (Exception ex) {
