@@ -404,7 +404,7 @@ namespace Kassa
 					{
 						strReceiptNo = result.ReceiptNo;
 						strTransactionID = result.TransactionId;
-						nTip = (long)(result.TipAmount * 100);
+						nTip = (long)Math.Round(result.TipAmount * 100);
 
 
 						onFertig(ZvtResultCode.OK, "Gutschrift OK");
@@ -435,7 +435,7 @@ namespace Kassa
 					{
 						strReceiptNo = result.ReceiptNo;
 						strTransactionID = result.TransactionId;
-						nTip = (long)(result.TipAmount * 100);
+						nTip = (long)Math.Round(result.TipAmount * 100);
 
 						onFertig(ZvtResultCode.OK, "Authorisation " + result.ResponseText);
 					}
@@ -465,7 +465,7 @@ namespace Kassa
 						// Capture keeps the stored transaction ID, which the caller set to the
 						// pre-authorisation's ID before starting.
 						strReceiptNo = result.ReceiptNo;
-						nTip = (long)(result.TipAmount * 100);
+						nTip = (long)Math.Round(result.TipAmount * 100);
 
 						onFertig(ZvtResultCode.OK, "Zahlung OK");
 					}
@@ -487,7 +487,7 @@ namespace Kassa
 					else
 					{
 						strReceiptNo = result.ReceiptNo;
-						nTip = (long)(result.TipAmount * 100);
+						nTip = (long)Math.Round(result.TipAmount * 100);
 
 						onFertig(ZvtResultCode.OK, "Cancel OK");
 					}
