@@ -149,7 +149,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
     
             setRequestInProgress(true);
 
@@ -177,7 +177,11 @@ namespace Kassa
                 strMeldung = szBusy;
                 return false;
             }
-            Init(false);
+            if (!Init(false))
+            {
+                strMeldung = "nicht möglich";
+                return false;
+            }
 
             AutoResetEvent are = new AutoResetEvent(false);
 
@@ -211,7 +215,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
 
             setRequestInProgress(true);
     
@@ -235,7 +239,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
 
             setRequestInProgress(true);
            
@@ -254,7 +258,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
 
             setRequestInProgress(true);
             
@@ -274,7 +278,7 @@ namespace Kassa
             {
                 return false;
             }
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
 
             setRequestInProgress(true);
 
@@ -294,7 +298,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(true);
+            if (!Init(true)) { onDisplay("nicht möglich", false); return false; }
 
             setRequestInProgress(true);
            
@@ -340,7 +344,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(true);
+            if (!Init(true)) { onDisplay("nicht möglich", false); return false; }
 
             setRequestInProgress(true);
 
@@ -364,7 +368,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
 
             setRequestInProgress(true);
 
@@ -386,7 +390,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
 
             // The transaction id is stored on the instance as well as in tParam, so it outlives
             // this request, unlike the pre-auth reserve call, which keeps it only in tParam.
@@ -413,7 +417,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
 
             strTransactionID = strTxId;
             setRequestInProgress(true);
@@ -436,7 +440,7 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false)) { onDisplay("nicht möglich", false); return false; }
                 strTransactionID = strTxId;
             setRequestInProgress(true);
     
@@ -468,7 +472,11 @@ namespace Kassa
                 return false;
             }
 
-            Init(false);
+            if (!Init(false))
+            {
+                strMeldung = "nicht möglich";
+                return false;
+            }
 
             AutoResetEvent are = new AutoResetEvent(false);
 
@@ -505,7 +513,7 @@ namespace Kassa
                 onDisplay("nicht möglich", false);
                 return false;
             }
-            Init(true);
+            if (!Init(true)) { onDisplay("nicht möglich", false); return false; }
 
             setRequestInProgress(true);
 
