@@ -56,9 +56,9 @@ namespace Kassa
 			Log("FinanzOnline: Session Login");
 
 			string sessionBody = "<ses:loginRequest>" + Environment.NewLine +
-								 "<ses:tid>" + tid + "</ses:tid>" + Environment.NewLine +
-								 "<ses:benid>" + benid + "</ses:benid>" + Environment.NewLine +
-								 "<ses:pin>" + pin + "</ses:pin>" + Environment.NewLine +
+								 "<ses:tid>" + System.Security.SecurityElement.Escape(tid) + "</ses:tid>" + Environment.NewLine +
+								 "<ses:benid>" + System.Security.SecurityElement.Escape(benid) + "</ses:benid>" + Environment.NewLine +
+								 "<ses:pin>" + System.Security.SecurityElement.Escape(pin) + "</ses:pin>" + Environment.NewLine +
 								 "<ses:herstellerid>" + herstellerid + "</ses:herstellerid>" + Environment.NewLine +
 								 "</ses:loginRequest>";
 
@@ -77,8 +77,8 @@ namespace Kassa
 			Log("FinanzOnline: Session Logout");
 
 			string sessionBody = "<ses:logoutRequest>" + Environment.NewLine +
-								 "<ses:tid>" + tid + "</ses:tid>" + Environment.NewLine +
-								 "<ses:benid>" + benid + "</ses:benid>" + Environment.NewLine +
+								 "<ses:tid>" + System.Security.SecurityElement.Escape(tid) + "</ses:tid>" + Environment.NewLine +
+								 "<ses:benid>" + System.Security.SecurityElement.Escape(benid) + "</ses:benid>" + Environment.NewLine +
 								 "<ses:id>" + sessionId + "</ses:id>" + Environment.NewLine +
 								 "</ses:logoutRequest>";
 
@@ -93,8 +93,8 @@ namespace Kassa
 				"<soapenv:Header/>" + Environment.NewLine +
 				"<soapenv:Body>" + Environment.NewLine +
 				"<rkdb:rkdbRequest>" + Environment.NewLine +
-				"<rkdb:tid>" + FO_cred.strTID + "</rkdb:tid>" + Environment.NewLine +
-				"<rkdb:benid>" + FO_cred.strBENID + "</rkdb:benid>" + Environment.NewLine +
+				"<rkdb:tid>" + System.Security.SecurityElement.Escape(FO_cred.strTID) + "</rkdb:tid>" + Environment.NewLine +
+				"<rkdb:benid>" + System.Security.SecurityElement.Escape(FO_cred.strBENID) + "</rkdb:benid>" + Environment.NewLine +
 				"<rkdb:id>" + FO_cred.strSessionID + "</rkdb:id>" + Environment.NewLine +
 				"<rkdb:art_uebermittlung>" + (FO_cred.bTest ? "T" : "P") + "</rkdb:art_uebermittlung>" + Environment.NewLine;
 
@@ -146,7 +146,7 @@ namespace Kassa
 				 "<rkdb:paket_nr>" + FO_cred.strPaketNr + "</rkdb:paket_nr>" + Environment.NewLine +
 				 "<rkdb:ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</rkdb:ts_erstellung>" + Environment.NewLine +
 				 "<rkdb:satznr>1</rkdb:satznr>" + Environment.NewLine +
-				 "<rkdb:kassenidentifikationsnummer>" + strKassenID + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
+				 "<rkdb:kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(strKassenID) + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
 				 "</rkdb:status_kasse>";
 
 			Result ret = QuerySession(rkdbRequestEnvelope(FO_cred, rkdbBody));
@@ -164,7 +164,7 @@ namespace Kassa
 				 "<rkdb:registrierung_kasse>" + Environment.NewLine +
 				 "<rkdb:satznr>1</rkdb:satznr>" + Environment.NewLine +
 				 Optional("<rkdb:kundeninfo>?</rkdb:kundeninfo>", strKundeninfo) +
-				 "<rkdb:kassenidentifikationsnummer>" + strKassenID + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
+				 "<rkdb:kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(strKassenID) + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
 				 "<rkdb:benutzerschluessel>" + strAESKey + "</rkdb:benutzerschluessel>" + Environment.NewLine +
 				 "</rkdb:registrierung_kasse>";
 
@@ -177,10 +177,10 @@ namespace Kassa
 					"<rkdb:ausfall_kasse>" + Environment.NewLine +
 					"<rkdb:satznr>1</rkdb:satznr>" + Environment.NewLine +
 					Optional("<rkdb:kundeninfo>?</rkdb:kundeninfo>", strKundeninfo) +
-					"<rkdb:kassenidentifikationsnummer>" + strKassenID + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
+					"<rkdb:kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(strKassenID) + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
 
 					"<rkdb:ausfall>" + Environment.NewLine +
-					"<rkdb:begruendung>" + strGrund + "</rkdb:begruendung>" + Environment.NewLine +
+					"<rkdb:begruendung>" + System.Security.SecurityElement.Escape(strGrund) + "</rkdb:begruendung>" + Environment.NewLine +
 					"<rkdb:beginn_ausfall>" + strZeit + "</rkdb:beginn_ausfall>" + Environment.NewLine +
 					"</rkdb:ausfall>" + Environment.NewLine +
 					"</rkdb:ausfall_kasse>";
@@ -194,7 +194,7 @@ namespace Kassa
 					"<rkdb:wiederinbetriebnahme_kasse>" + Environment.NewLine +
 					"<rkdb:satznr>1</rkdb:satznr>" + Environment.NewLine +
 					Optional("<rkdb:kundeninfo>?</rkdb:kundeninfo>", strKundeninfo) +
-					"<rkdb:kassenidentifikationsnummer>" + strKassenID + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
+					"<rkdb:kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(strKassenID) + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
 					"<rkdb:ende_ausfall>" + strZeit + "</rkdb:ende_ausfall>" + Environment.NewLine +
 					"</rkdb:wiederinbetriebnahme_kasse>";
 
@@ -209,9 +209,9 @@ namespace Kassa
 					 "<rkdb:ausfall_kasse>" + Environment.NewLine +
 					 "<rkdb:satznr>1</rkdb:satznr>" + Environment.NewLine +
 					 Optional("<rkdb:kundeninfo>?</rkdb:kundeninfo>", strKundeninfo) +
-					 "<rkdb:kassenidentifikationsnummer>" + strKassenID + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
+					 "<rkdb:kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(strKassenID) + "</rkdb:kassenidentifikationsnummer>" + Environment.NewLine +
 					 "<rkdb:ausserbetriebnahme>" + Environment.NewLine +
-					 "<rkdb:begruendung>" + strGrund + "</rkdb:begruendung>" + Environment.NewLine +
+					 "<rkdb:begruendung>" + System.Security.SecurityElement.Escape(strGrund) + "</rkdb:begruendung>" + Environment.NewLine +
 					 "</rkdb:ausserbetriebnahme>" + Environment.NewLine +
 					 "</rkdb:ausfall_kasse>";
 			return QuerySession(rkdbEnvelope(FO_cred, rkdbBody));
@@ -259,7 +259,7 @@ namespace Kassa
 					"<rkdb:zertifikatsseriennummer hex=\"true\">" + strSerienNummer + "</rkdb:zertifikatsseriennummer>" + Environment.NewLine +
 
 					"<rkdb:ausfall>" + Environment.NewLine +
-					"<rkdb:begruendung>" + strGrund + "</rkdb:begruendung>" + Environment.NewLine +
+					"<rkdb:begruendung>" + System.Security.SecurityElement.Escape(strGrund) + "</rkdb:begruendung>" + Environment.NewLine +
 					"<rkdb:beginn_ausfall>" + strZeit + "</rkdb:beginn_ausfall>" + Environment.NewLine +
 					"</rkdb:ausfall>" + Environment.NewLine +
 					"</rkdb:ausfall_se>";
@@ -289,7 +289,7 @@ namespace Kassa
 					 Optional("<rkdb:kundeninfo>?</rkdb:kundeninfo>", strKundeninfo) +
 					 "<rkdb:zertifikatsseriennummer hex=\"true\">" + strSerienNummer + "</rkdb:zertifikatsseriennummer>" + Environment.NewLine +
 					 "<rkdb:ausserbetriebnahme>" + Environment.NewLine +
-					 "<rkdb:begruendung>" + strGrund + "</rkdb:begruendung>" + Environment.NewLine +
+					 "<rkdb:begruendung>" + System.Security.SecurityElement.Escape(strGrund) + "</rkdb:begruendung>" + Environment.NewLine +
 					 "</rkdb:ausserbetriebnahme>" + Environment.NewLine +
 					 "</rkdb:ausfall_se>";
 			return QuerySession(rkdbEnvelope(FO_cred, rkdbBody));
