@@ -142,7 +142,7 @@ namespace Kassa
 					{
 						int nCredit = (FileSchank.KaffeeCreditBuff[n << 1] << 8) + FileSchank.KaffeeCreditBuff[(n << 1) + 1];
 						if (nCredit != 0)
-							strZeile += string.Format(" T{0}={1}", n + 1, nCredit);
+							strZeile += string.Format(" T{0}={1}", n, nCredit);
 					}
 				}
 				lbCredits.Items.Add(strZeile);
