@@ -85,6 +85,18 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Rabatt_eines_Trainingsbelegs_ist_nur_der_Nachlass()
+		{
+			Bon b = new Bon(1, 1, false, 500, MwstTyp.Normal, "Kaffee") { TPLU_RC = true, MWST = 2000, TRAIN_RC = true };
+			b.setRabatt(10, 0, false, false);
+			BelegSumme sum = new BelegSumme();
+			sum.AddBetraege(b, false);
+			Assert.Equal(450, sum.nSumTraining);
+			// printed as "10% Rabatt -0,50", not -5,00
+			Assert.Equal(50, sum.nSumRabatt);
+		}
+
+		[Fact]
 		public void Belegnummer_laeuft_nach_neuem_Laden_weiter()
 		{
 			Assert.Equal(1, Globals.BonDaten.AddListe(Barbeleg(), FileBon.BonArt.Beleg).bon.BelegNummer);

@@ -328,6 +328,22 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void ELCON_Autocredit_Satz_traegt_Typ_Artikel_und_Kellner()
+		{
+			StammSchank schank = Globals.StammDaten.getStammSchank(0, true);
+			schank.Protokoll = StammSchank.Prot.ELCON;
+			schank.Credit = schank.EPROT_AutoCredit = true;
+			schank.EPROT_Kel3stellig = false;
+			FileSchank queue = new FileSchank(Path.Combine(dir, "elcon.schank"), schank);
+
+			queue.addLast(new Bon(5, 1, false, 320, MwstTyp.Normal, "Cola") { TCRED_RC = true, Bediener = 2 });
+			schank.EPROT_Kel3stellig = true;
+			queue.addLast(new Bon(5, 1, false, 320, MwstTyp.Normal, "Cola") { TCRED_RC = true, TSTOR_RC = true, Bediener = 2 });
+
+			Assert.Equal(new[] { "KK00502", "KS005002" }, File.ReadAllLines(queue.FileName));
+		}
+
+		[Fact]
 		public void LSV2_Tischanfrage_wird_erkannt_und_dekodiert()
 		{
 			LSV2.Init();

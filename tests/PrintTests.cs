@@ -204,6 +204,13 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Wort_laenger_als_zwei_Zeilen_wird_ohne_Ausnahme_umbrochen()
+		{
+			string[] zeilen = BonDruck.reSplit(new[] { new string('x', 50) }, 0, 20);
+			Assert.Equal(new[] { new string('x', 19), new string('x', 19), new string('x', 12) }, zeilen);
+		}
+
+		[Fact]
 		public void Etikett_zeichnet_den_EAN13_mit_Pruefziffer()
 		{
 			using (Bitmap bmp = new Bitmap(452, 150))

@@ -166,6 +166,29 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void FinanzOnline_Registrierung_und_Ausfall_mit_Sonderzeichen()
+		{
+			FinanzOnlineServer server = new FinanzOnlineServer();
+			server.AddTeilnehmer("TID12345", "BENID1", "PIN123");
+			server.Start();
+			try
+			{
+				DatenKassaFO fo = new DatenKassaFO(Globals.StammDaten, null) { FO_URL = server.URL, KundenInfo = "Wirt & Söhne <Bar>" };
+				FinanzOnlineCredentials cred = new FinanzOnlineCredentials { strTID = "TID12345", strBENID = "BENID1", strPin = "PIN123" };
+				FinanzOnlineThread th = new FinanzOnlineThread();
+				th.SendParam = new FinanzOnlineStartParam { KassaFO = fo, art = FinanzOnline.ART.KAS_REGISTRIEREN, FO_cred = cred };
+				Assert.True(Sende(th).bOK);
+				th = new FinanzOnlineThread();
+				th.SendParam = new FinanzOnlineStartParam { KassaFO = fo, art = FinanzOnline.ART.KAS_AUSFALL, FO_cred = cred, strParam = "Strom & Netz weg" };
+				Assert.True(Sende(th).bOK);
+			}
+			finally
+			{
+				server.Stop();
+			}
+		}
+
+		[Fact]
 		public void FinanzOnline_Registrierung_und_Status()
 		{
 			FinanzOnlineServer server = new FinanzOnlineServer();

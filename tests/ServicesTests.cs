@@ -135,6 +135,14 @@ namespace Kassa.Tests
 			Directory.CreateDirectory(Path.Combine(dir, "html"));
 			File.WriteAllText(Path.Combine(dir, "html", "kassa.html"), "<html>Handy</html>");
 			Assert.Equal("<html>Handy</html>", web.DownloadString(url));
+			// A path that climbs out of the html folder is refused: here the master data beside it.
+			using (TcpClient tc = new TcpClient("127.0.0.1", S.Port))
+			{
+				NetworkStream ns = tc.GetStream();
+				byte[] req = Encoding.ASCII.GetBytes("GET /kassa/kassa/../kassa.prg HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n");
+				ns.Write(req, 0, req.Length);
+				Assert.DoesNotContain("[PLU]", new StreamReader(ns).ReadToEnd());
+			}
 
 			string logon = web.DownloadString(url + "logon?PIN=1111");
 			Assert.Contains("\"ret\":\"OK\"", logon);

@@ -136,6 +136,23 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Import_einer_leeren_Datei_mit_Loeschen_leert_die_Artikelseite()
+		{
+			string strFile = NeueDatei();
+			Globals.StammDaten = Laden(strFile);
+			string strCsv = Path.Combine(Path.GetDirectoryName(strFile), "PLU.csv");
+			File.WriteAllText(strCsv, StammPLU.strCsvHead + "\r\n");
+
+			using (Form form = new Form())
+			{
+				panelProgBase seite = ProgZeigen(form, "Artikel").getActiveProgPanel();
+				Antworten("Löschen", "OK");
+				seite.Import(strCsv);
+				Assert.Empty(seite.getListBox().Items);
+			}
+		}
+
+		[Fact]
 		public void Preis_auf_der_Artikelseite_geht_in_den_Artikel()
 		{
 			Globals.StammDaten = Laden(NeueDatei());

@@ -446,6 +446,56 @@ namespace Kassa.Tests
 		}
 
 		[Fact]
+		public void Folgeartikel_ausserhalb_der_Stammdaten_bucht_nur_den_Artikel()
+		{
+			Globals.StammDaten.getStammPLU(1).nPluNachfolge = Stamm.MAXPLU + 2;
+			Assert.True(kasse.Taste(KEY.ID.FIX_ARTIKEL, 0));
+			Assert.Equal("1 Kaffee 2,80", kasse.Liste.Single().ToString());
+		}
+
+		[Fact]
+		public void Artikeltaste_mit_nur_Stern_fragt_nach_dem_Artikel()
+		{
+			Assert.False(kasse.Taste(KEY.ID.ARTIKEL, 41, "*", null, true));
+			Assert.Equal(KassaAktion.DialogArt.PluWahl, kasse.akt.dlgArt);
+		}
+
+		[Fact]
+		public void Hausbons_ueber_Zahlart_mit_anderem_Belegkreis_bekommen_eigene_Nummern()
+		{
+			StammZahlArt bar2 = Globals.StammDaten.getStammZahlArt(2, true);
+			bar2.zahlArt = ZahlArt.BAR;
+			bar2.Display = "Bar 2";
+			bar2.BelegKreis = 2;
+			bar2.HAUS = true;
+			bar2.Exist = true;
+			bar2.Enable = true;
+			NeueTaste(36, KEY.ID.BAR, 0, 2);
+			NeueTaste(38, KEY.ID.HAUS);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			Assert.True(kasse.Taste(KEY.ID.HAUS, 38));
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 1);
+			Assert.True(kasse.Taste(KEY.ID.BAR, 36));
+			List<Bon> enden = Belegenden();
+			Assert.True(enden.All(b => b.THAUS_RC && b.BelegKreis == 0));
+			Assert.Equal(new[] { 1, 2 }, enden.Select(b => b.ReNummer));
+		}
+
+		[Fact]
+		public void Autonummer_Fehler_beim_Buchen_laesst_den_offenen_Bon_am_Bereich()
+		{
+			Globals.StammDaten.getStammZahlArt(0).AUTO_NUMMER = true;
+			kasse.Taste(KEY.ID.BEDIENER, 40, "1111", null, true);
+			kasse.Taste(KEY.ID.FIX_ARTIKEL, 0);
+			// the journal cannot be written: a folder stands where the file goes
+			Directory.CreateDirectory(Globals.BonDaten.getFileName());
+			Assert.False(kasse.Taste(KEY.ID.BAR, 22));
+			Assert.StartsWith("Fehler beim Eintragen", kasse.akt.MsgBox);
+			// Anna's bar (waiter 1) still holds the open bill
+			Assert.Equal("1 Kaffee 2,80", Globals.OffeneBons.getByBereichNum(FileBon.BereichStatus.List, new Bereich { Kel = 1 }).Single().ToString());
+		}
+
+		[Fact]
 		public void Tisch_mit_Platz_parken_und_aus_der_Liste_wieder_aufrufen()
 		{
 			Assert.True(kasse.Taste(KEY.ID.BEREICH, 42, "12*3", null, true));
