@@ -1,8 +1,7 @@
 using System.Drawing;
 
 namespace Kassa
-{ // ######################################## Setup.cs ########################################
-	#region moved
+{
 	/// <summary>
 	/// Callbacks through which setup dialogs report to their host.
 	/// </summary>
@@ -27,5 +26,4 @@ namespace Kassa
 	public delegate void StartWatchers(string strStamm, string strBons, string strTbl, string strPLU);
 	public delegate void StopWatchers();
 	public delegate void PortMonitorShow(PortMonitorTyp typ, int nIndex);
-	#endregion
 }
