@@ -3125,12 +3125,12 @@ namespace Kassa
                             // batch is still dropped.
                             while (eti.Count > 0)
                             {
-                                EtikettPrintItem eprit = eti.First();
+                                EtikettPrintItem etiItem = eti.First();
                                 eti.RemoveAt(0);
 
-                                StammDrucker stmDru = Globals.StammDaten.getStammDrucker(eprit.eti.nDrucker - 1, false);
+                                StammDrucker stmDru = Globals.StammDaten.getStammDrucker(etiItem.eti.nDrucker - 1, false);
                                 if (stmDru != null ? stmDru.IsDruEna(true) : false)
-                                    etikett.printEtikett(eprit, stmDru);
+                                    etikett.printEtikett(etiItem, stmDru);
                             }
 
                             etikettQueue.TryDequeue(out eti);

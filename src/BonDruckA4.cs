@@ -109,7 +109,7 @@ namespace Kassa {
         public void printSparten(BonListe bonList, StammDrucker dru, int nDru) {
             BonParam = new PrintBonParam(bonList, dru, nDru); // Festlegung der Layoutparameter
             try {
-                Bon borned = bonList.Find(b => (b.ZeileArt == Bon.Zeile.Head));
+                Bon kopf = bonList.Find(b => (b.ZeileArt == Bon.Zeile.Head));
                 string strFile = "";
                 if (bonList.IsMonat) {
                     strFile += bonList.IsJahr ? "JAHR_" : "MONAT_";
@@ -120,7 +120,7 @@ namespace Kassa {
                 strFile += "Sparten";
 
                 if (bonList.IsTag && !bonList.IsMonat) {
-                    strFile += string.Format("_{0:d4}-{1:d2}-{2:d2}", borned.Year, borned.Month, borned.Day);
+                    strFile += string.Format("_{0:d4}-{1:d2}-{2:d2}", kopf.Year, kopf.Month, kopf.Day);
                 }
                 if (bonList.Bediener != 0) {
                     strFile += string.Format("_Bed_{0:d3}", bonList.Bediener);
@@ -153,19 +153,19 @@ namespace Kassa {
             BedParam = new PrintBedParam(List, dru, nDru);
             try {
                 string strFile = "";
-                BedienerItem borned = List.Find(b => (b.typ == DetailItem.Typ.Head));
-                if (null != borned) {
-                    if (borned.Name.IndexOf("Tag", StringComparison.InvariantCultureIgnoreCase) >= 0) {
+                BedienerItem kopf = List.Find(b => (b.typ == DetailItem.Typ.Head));
+                if (null != kopf) {
+                    if (kopf.Name.IndexOf("Tag", StringComparison.InvariantCultureIgnoreCase) >= 0) {
                         strFile += "TAG_";
                     }
-                    if (borned.Name.IndexOf("Monat", StringComparison.InvariantCultureIgnoreCase) >= 0) {
+                    if (kopf.Name.IndexOf("Monat", StringComparison.InvariantCultureIgnoreCase) >= 0) {
                         strFile += "MONAT_";
                     }
                 }
                 strFile += "Bediener_Liste";
 
-                if ((null != borned) && (borned.Name.IndexOf("Tag", StringComparison.InvariantCultureIgnoreCase) >= 0)) {
-                    strFile += string.Format("_{0:d4}-{1:d2}-{2:d2}", borned.AbreZeit.Year, borned.AbreZeit.Month, borned.AbreZeit.Day);
+                if ((null != kopf) && (kopf.Name.IndexOf("Tag", StringComparison.InvariantCultureIgnoreCase) >= 0)) {
+                    strFile += string.Format("_{0:d4}-{1:d2}-{2:d2}", kopf.AbreZeit.Year, kopf.AbreZeit.Month, kopf.AbreZeit.Day);
                 }
 
                 strFile = PrFilePrefix(dru.Index, strFile);
@@ -2639,12 +2639,12 @@ namespace Kassa {
                 string strFile = "";
 
                 // Datum zeigen
-                DetailItem borned = detList.Find(b => (b.typ == DetailItem.Typ.Head));
-                if (null != borned) {
-                    if (borned.Name.IndexOf("Tag", StringComparison.InvariantCultureIgnoreCase) >= 0) {
-                        strFile += string.Format("TAG_{0:d4}-{1:d2}-{2:d2}_", borned.Year, borned.Month, borned.Day);
+                DetailItem kopf = detList.Find(b => (b.typ == DetailItem.Typ.Head));
+                if (null != kopf) {
+                    if (kopf.Name.IndexOf("Tag", StringComparison.InvariantCultureIgnoreCase) >= 0) {
+                        strFile += string.Format("TAG_{0:d4}-{1:d2}-{2:d2}_", kopf.Year, kopf.Month, kopf.Day);
                     }
-                    if (borned.Name.IndexOf("Monat", StringComparison.InvariantCultureIgnoreCase) >= 0) {
+                    if (kopf.Name.IndexOf("Monat", StringComparison.InvariantCultureIgnoreCase) >= 0) {
                         strFile += "MONAT_";
                     }
                 }

@@ -311,16 +311,16 @@ namespace Kassa
             string strSave = strMeldung + " CSI - RestStück";
             if (rest?.Count() > 0)
             {
-                bool mepty = true;
+                bool bLeer = true;
                 for (int i = 0; i < rest.Count(); i++)
                 {
                     if (rest[i] != 0)
                     {
                         strSave += string.Format(" {0}:{1}", i + 1, rest[i]);
-                        mepty = false;
+                        bLeer = false;
                     }
                 }
-                if (mepty) strSave += " leer";
+                if (bLeer) strSave += " leer";
             }
             else
                 strSave += " leer";

@@ -45,7 +45,7 @@ namespace Kassa
                     return false;
                 }
                 msg = String.Format(" Value: {0}", key.Value);
-                int PluObsolete = 0;
+                int nPluVorher = 0;
                 // The display text is split at '*' into quantity and number parts, and empty parts
                 // are dropped. For example, "3*125" gives ["3","125"] and "125*" gives ["125"].
                 List<String> displayParts = DisplayR.Split(new[] { '*' }, StringSplitOptions.RemoveEmptyEntries).ToList();
@@ -55,7 +55,7 @@ namespace Kassa
                 if (DisplayR.Length > 0 && dlgArt == DialogArt.PluWahl && DisplayR.IndexOf('*') >= 0 && displayParts.Count == 1)
                 {
                     // jetzt ist die Nummer zuerst eingegeben worden
-                    int.TryParse(displayParts[0], out PluObsolete);
+                    int.TryParse(displayParts[0], out nPluVorher);
                 }
                 if (key.KeyID == KEY.ID.ARTIKEL)
                 {
@@ -68,7 +68,7 @@ namespace Kassa
                         if (!String.IsNullOrEmpty(strDlgResult) && DlgResult == DialogResult.OK)
                         {
                             bZiffMode = true;
-                            if (PluObsolete > 0)
+                            if (nPluVorher > 0)
                                 DisplayR += strDlgResult;
                             else
                                 DisplayR = strDlgResult;
@@ -250,12 +250,12 @@ namespace Kassa
                     }
                     String strPLU = Ziff[Ziff.Count() - 1];
                     Ziff.RemoveAt(Ziff.Count() - 1);
-                    long PluObsolete = -1;
-                    long.TryParse(strPLU, out PluObsolete);
+                    long lPluEingabe = -1;
+                    long.TryParse(strPLU, out lPluEingabe);
                     // A number that does not parse as positive first opens the selection dialog.
                     // If the dialog has already run and still returns such a value, the input is
                     // rejected.
-                    if (PluObsolete <= 0)
+                    if (lPluEingabe <= 0)
                     {
                         if (this.dlgArt == DialogArt.none)
                         {
@@ -274,7 +274,7 @@ namespace Kassa
 
                     // A number above 10000 is looked up as a barcode first. If that fails, it is
                     // decoded as a scale label.
-                    if (nType == ArtikelArt.PLU && PluObsolete > 10000)
+                    if (nType == ArtikelArt.PLU && lPluEingabe > 10000)
                     {
                         nPluNum = Globals.StammDaten.getPluFromBarcode(strPLU);
                         if (nPluNum <= 0)
@@ -332,7 +332,7 @@ namespace Kassa
                     }
                     else
                     {
-                        nPluNum =  (int)PluObsolete;
+                        nPluNum =  (int)lPluEingabe;
                     }
                 }
                 // A department line always needs an amount.

@@ -1120,7 +1120,7 @@ namespace Kassa
             }
 
 
-            string strZopfer = strZahlArtDisplay;
+            string strZahlArtText = strZahlArtDisplay;
 
             // For plain cash, or a payment type found by its display name, no extra payment text
             // is passed on unless a voucher line exists. Otherwise a payment line is added for any
@@ -1128,7 +1128,7 @@ namespace Kassa
             if ((parseEnum.zahlArt(strZahlArtDisplay) != 0 || strZahlArtDisplay == "BAR")
                 && ListBeleg.Find(_ => _.ZeileArt == Bon.Zeile.Gutschein) == null)
             {
-                strZopfer = "";
+                strZahlArtText = "";
             }
             else
             {
@@ -1154,7 +1154,7 @@ namespace Kassa
                 
             // The end line must be added before the payment type is set on the end lines and
             // before numbering.
-            ListBeleg.AddEndbon(BedNum, -1, za.zahlArt, strZopfer);
+            ListBeleg.AddEndbon(BedNum, -1, za.zahlArt, strZahlArtText);
             
             if (nMode != 0)
             {

@@ -288,7 +288,7 @@ namespace Kassa
             try
             {
                 int nAnzahl = Globals.StammDaten.SeitenAnzahl;
-                StammSeite stamTmpm = Globals.StammDaten.getStammSeite(m_nAktuelleSeite, true);
+                StammSeite seite = Globals.StammDaten.getStammSeite(m_nAktuelleSeite, true);
 
                 Rectangle rect = rectTabSeite((sender as SplitterPanel).ClientRectangle);  // der ganze Bereich  Platz rechts oben
                 Point p = (sender as Control).PointToClient(Cursor.Position);
@@ -325,7 +325,7 @@ namespace Kassa
                     (bTabLinks && rect.Width - nTabHeight >= 100 && rect.Height >= 100))
                 {
                     Rectangle buttons = ButArrayRect(rect);
-                    paintButtons(e, p, stamTmpm, buttons);
+                    paintButtons(e, p, seite, buttons);
                 }
             }
             catch (Exception ex)

@@ -897,19 +897,19 @@ namespace Kassa
             {
                 return;
             }
-            var klassaEvent = FillAktion();
-            klassaEvent.KeyID = KEY.ID.ARTIKEL;
+            var akt = FillAktion();
+            akt.KeyID = KEY.ID.ARTIKEL;
             // The dispenser order goes through the normal article key as if "count*PLU" had been
             // typed in digit mode, for example "2*105".
-            klassaEvent.DisplayR = string.Format("{0}*{1}", arg.nStk, arg.nPlu);
-            klassaEvent.bZiffMode = true;
-            var dialogArt = klassaEvent.Taste_Artikel(false);
+            akt.DisplayR = string.Format("{0}*{1}", arg.nStk, arg.nPlu);
+            akt.bZiffMode = true;
+            var dialogArt = akt.Taste_Artikel(false);
             // If booking stopped at a free-text dialog, the article is booked a second time.
-            if (!dialogArt && klassaEvent.dlgArt == KassaAktion.DialogArt.FreiText)
+            if (!dialogArt && akt.dlgArt == KassaAktion.DialogArt.FreiText)
             {
-                klassaEvent.Taste_Artikel(false);
+                akt.Taste_Artikel(false);
             }
-            FillFromAktion(klassaEvent);
+            FillFromAktion(akt);
         }
         public void setKelPreis()
         {

@@ -240,7 +240,7 @@ namespace Kassa
 
                 String strText = "";
                 String strBetrag = "";
-                String strKinetDisplay = "";
+                String strBereichName = "";
                 String strPLUNr = "";
 
                 bool bAktiv = true;
@@ -321,13 +321,13 @@ namespace Kassa
                     Color butColorBack = taste.BackColor;
                     if (taste.KeyID == KEY.ID.FIX_BEREICH)
                     {
-                        strBetrag = StammTaste.GetBereichColors(taste, Main_KellnerNr, Bereiche, ref iIndexBed, ref butColorBack, ref butColorText, out strKinetDisplay);
+                        strBetrag = StammTaste.GetBereichColors(taste, Main_KellnerNr, Bereiche, ref iIndexBed, ref butColorBack, ref butColorText, out strBereichName);
 
                         // The text from the area state replaces the key text only when it differs
                         // from the area's standard name.
-                        if (!String.IsNullOrEmpty(strKinetDisplay) && strKinetDisplay != Stamm.BereichName((BereichArt)taste.Mode, false))
+                        if (!String.IsNullOrEmpty(strBereichName) && strBereichName != Stamm.BereichName((BereichArt)taste.Mode, false))
                         {
-                            strText = strKinetDisplay;
+                            strText = strBereichName;
                         }
 
                         if (bMouse)
@@ -814,12 +814,12 @@ namespace Kassa
             Size sz = butArrayRectSize(seite, butArrayRect);
             // Grid position comes from the key number relative to the page: 10 columns per row, as
             // in paintBut. Key 133 with TastOff 120 is row 1, column 3.
-            int ndex = movingBut.Index - (seite == null ? 0 : seite.TastOff);
+            int nIndex = movingBut.Index - (seite == null ? 0 : seite.TastOff);
             // This is the key's plain cell without its own size or offset; the setup dialog
             // applies the mouse delta to it.
             Rectangle staticButRect = new Rectangle(
-                    butArrayRect.Left + (ndex % 10) * butArrayRect.Width / sz.Width,
-                    butArrayRect.Top + (ndex / 10) * butArrayRect.Height / sz.Height,
+                    butArrayRect.Left + (nIndex % 10) * butArrayRect.Width / sz.Width,
+                    butArrayRect.Top + (nIndex / 10) * butArrayRect.Height / sz.Height,
                     butArrayRect.Width / sz.Width,
                     butArrayRect.Height / sz.Height
             );

@@ -225,18 +225,18 @@ namespace Kassa
                         }
                         bis = Abr_lstTage.SelectedIndices[i];
                     }
-                    Bon bons = (Bon)Abr_lstTage.Items[von];
-                    Bon bone = (Bon)Abr_lstTage.Items[bis];
+                    Bon bonVon = (Bon)Abr_lstTage.Items[von];
+                    Bon bonBis = (Bon)Abr_lstTage.Items[bis];
                     if (!bDate)
                     {
                         // This assignment replaces the "Tag" prefix set above, so the caption
                         // starts with either "Einzelne Tage" or "Tage von".
                         sTxt = einzeln ? "Einzelne Tage" : "Tage von";
-                        sTxt += string.Format(" {0}.{1}.{2} - {3}.{4}.{5}", bons.Day, mon_str[bons.Month - 1], bons.Year, bone.Day, mon_str[bone.Month - 1], bone.Year);
+                        sTxt += string.Format(" {0}.{1}.{2} - {3}.{4}.{5}", bonVon.Day, mon_str[bonVon.Month - 1], bonVon.Year, bonBis.Day, mon_str[bonBis.Month - 1], bonBis.Year);
                     }
                     else
                     {
-                        sTxt += string.Format("{0:0000}{1:00}{2:00} - {3:0000}{4:00}{5:00}", bons.Year, bons.Month, bons.Day, bone.Year, bone.Month, bone.Day);
+                        sTxt += string.Format("{0:0000}{1:00}{2:00} - {3:0000}{4:00}{5:00}", bonVon.Year, bonVon.Month, bonVon.Day, bonBis.Year, bonBis.Month, bonBis.Day);
                     }
                 }
             }

@@ -493,7 +493,7 @@ namespace Kassa
             // ******** Spartenliste ********
             if (abrTyp == AbrTyp.SPARTE)
             {
-                // The category summary right-aligns amounts at une, the right edge worked out from
+                // The category summary right-aligns amounts at fPosRechts, the right edge worked out from
                 // name, quantity, type and sum columns.
                 Graphics gr = e.Graphics;
                 Font font;
@@ -503,7 +503,7 @@ namespace Kassa
                 float fPosText = fPosNr + 10;
                 float fPosMwst = fPosText + GraphicHelper.szName(gr, e.Font) + GraphicHelper.szMenge(gr, e.Font);
                 float fPosApt = fPosMwst + 10;
-                float une = fPosApt + GraphicHelper.szFrei("Besonders", gr, e.Font) + GraphicHelper.szSumme(gr, e.Font);
+                float fPosRechts = fPosApt + GraphicHelper.szFrei("Besonders", gr, e.Font) + GraphicHelper.szSumme(gr, e.Font);
 
                 if (lb.Items[e.Index].GetType() == typeof(string))
                 {
@@ -514,8 +514,8 @@ namespace Kassa
                 if (lb.Items[e.Index].GetType() == typeof(FormatString))
                 {
                     FormatString s = lb.Items[e.Index] as FormatString;
-                    // Left-aligned format strings start at the text indent, the others at une.
-                    s.nOff = s.align == System.Windows.Forms.VisualStyles.HorizontalAlign.Left ? nPos : (int)une;
+                    // Left-aligned format strings start at the text indent, the others at fPosRechts.
+                    s.nOff = s.align == System.Windows.Forms.VisualStyles.HorizontalAlign.Left ? nPos : (int)fPosRechts;
                     s.Draw(e, brush);
                     return;
                 }
@@ -525,9 +525,9 @@ namespace Kassa
                     font = z.bHeader ? new Font(e.Font, FontStyle.Bold) : e.Font;
                     string s = z.ZwSumme > 0 ? String.Format("{0} {1}:", z.ZwSumme, z.Text) : z.Text;
                     // A ZwSumme above zero puts that count in front of the text, as "3 Bar:".
-                    GraphicHelper.Draw3String(e, brush, font, "", fPosText, s, true, helper.Ziff2Komm(z.Betrag, ',') + "€", new int[2] { nPos, e.Bounds.Right - (int)une }, e.Bounds.Top + 1, 0, false);
+                    GraphicHelper.Draw3String(e, brush, font, "", fPosText, s, true, helper.Ziff2Komm(z.Betrag, ',') + "€", new int[2] { nPos, e.Bounds.Right - (int)fPosRechts }, e.Bounds.Top + 1, 0, false);
                     if (z.Text.StartsWith("Summe"))
-                        gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Top + 2), new Point((int)une, e.Bounds.Top + 2));
+                        gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Top + 2), new Point((int)fPosRechts, e.Bounds.Top + 2));
                     return;
                 }
                 if (lb.Items[e.Index].GetType() == typeof(SteuerItem))
@@ -538,13 +538,13 @@ namespace Kassa
                     GraphicHelper.DrawString(e, brush, font, r.strMWST, fPosText + GraphicHelper.szPreis(gr, e.Font) - GraphicHelper.szFrei(r.strMWST, gr, e.Font), System.Windows.Forms.VisualStyles.HorizontalAlign.Left, -1, -1);
                     // The three values are joined with a backslash-t sequence, not a tab
                     // character, before GraphicHelper.DrawString lays them out.
-                    GraphicHelper.DrawString(e, brush, font, r.strNetto + "\\t" + r.strSteuer + "\\t" + r.strBrutto, e.Bounds.Right - (int)une, System.Windows.Forms.VisualStyles.HorizontalAlign.Right, -1, -1);
+                    GraphicHelper.DrawString(e, brush, font, r.strNetto + "\\t" + r.strSteuer + "\\t" + r.strBrutto, e.Bounds.Right - (int)fPosRechts, System.Windows.Forms.VisualStyles.HorizontalAlign.Right, -1, -1);
                     // A line under the "MWST" header row and one above "Summe" rows frame the tax
                     // block.
                     if (r.strMWST == "MWST")
-                        gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Bottom - 3), new Point((int)une, e.Bounds.Bottom - 3));
+                        gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Bottom - 3), new Point((int)fPosRechts, e.Bounds.Bottom - 3));
                     if (r.strMWST.StartsWith("Summe"))
-                        gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Top + 2), new Point((int)une, e.Bounds.Top + 2));
+                        gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Top + 2), new Point((int)fPosRechts, e.Bounds.Top + 2));
                     return;
                 }
                 // ************** ab hier Bons *****************
@@ -601,11 +601,11 @@ namespace Kassa
 
                 // 4. Summen
                 string strSumme = helper.Ziff2Komm(b.BetragGesamt, ',');
-                gr.DrawString(strSumme, font, brush, une - gr.MeasureString(strSumme, font).Width, e.Bounds.Top + yoff);
+                gr.DrawString(strSumme, font, brush, fPosRechts - gr.MeasureString(strSumme, font).Width, e.Bounds.Top + yoff);
 
                 // Category 253 is the one sum row that gets no separator line.
                 if (b.Sparte != 253 && b.IsSumme)
-                    gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Top + 3), new Point((int)une, e.Bounds.Top + 3));
+                    gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Top + 3), new Point((int)fPosRechts, e.Bounds.Top + 3));
             }
 
             // ******** BedienerStat ********
