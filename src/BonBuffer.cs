@@ -168,11 +168,11 @@ return (x.KEIN_RKSV_RC ? 1 : 0) - (y.KEIN_RKSV_RC ? 1 : 0);
 return x.Sparte - y.Sparte;
 }
 // For Sparte below 240, lines with KEIN_RKSV_RC set follow those without it.
-if (((x.Sparte < 240) && x.KEIN_RKSV_RC) && ((y.Sparte < 240) && !y.KEIN_RKSV_RC))
+if (((x.Sparte < Stamm.MAXSPARTE) && x.KEIN_RKSV_RC) && ((y.Sparte < Stamm.MAXSPARTE) && !y.KEIN_RKSV_RC))
 {
 return 1;
 }
-if (((x.Sparte < 240) && !x.KEIN_RKSV_RC) && ((y.Sparte < 240) && y.KEIN_RKSV_RC))
+if (((x.Sparte < Stamm.MAXSPARTE) && !x.KEIN_RKSV_RC) && ((y.Sparte < Stamm.MAXSPARTE) && y.KEIN_RKSV_RC))
 {
 return -1;
 }
@@ -183,11 +183,11 @@ if (y.ZeileArt == Bon.Zeile.SpaZeile)
 {
 return 1;
 }
-if (y.Sparte == 251)
+if (y.Sparte == (int)Stamm.SPA.SUMVERKAUF)
 {
 return 1;
 }
-if (y.Sparte > 251)
+if (y.Sparte > (int)Stamm.SPA.SUMVERKAUF)
 {
 return -1;
 }
@@ -198,11 +198,11 @@ if (x.ZeileArt == Bon.Zeile.SpaZeile)
 {
 return -1;
 }
-if (x.Sparte == 251)
+if (x.Sparte == (int)Stamm.SPA.SUMVERKAUF)
 {
 return -1;
 }
-if (x.Sparte > 251)
+if (x.Sparte > (int)Stamm.SPA.SUMVERKAUF)
 {
 return 1;
 }

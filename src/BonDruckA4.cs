@@ -2354,11 +2354,11 @@ namespace Kassa {
 
             // Departments from 0 to 239 are regular departments. The SPA total rows are looked up
             // separately by PrintSparteSumme.
-            if ((BonParam.bonList.FindAll(b => (b.Sparte >= 0) && (b.Sparte < 240) && ((b.ZeileArt == Bon.Zeile.SpaZeile) || (b.ZeileArt == Bon.Zeile.BonZeile)))?.Count ?? 0) > 0) {
+            if ((BonParam.bonList.FindAll(b => (b.Sparte >= 0) && (b.Sparte < Stamm.MAXSPARTE) && ((b.ZeileArt == Bon.Zeile.SpaZeile) || (b.ZeileArt == Bon.Zeile.BonZeile)))?.Count ?? 0) > 0) {
                 TopPos.TopPos += nHFont;
 
                 TopPos.TopPos += PrintSpartenHead(TopPos, BonParam);
-                BonListe bonList = BonParam.bonList.FindAll(b => (b.Sparte >= 0) && (b.Sparte < 240) && ((b.ZeileArt == Bon.Zeile.SpaZeile) || (b.ZeileArt == Bon.Zeile.BonZeile)));
+                BonListe bonList = BonParam.bonList.FindAll(b => (b.Sparte >= 0) && (b.Sparte < Stamm.MAXSPARTE) && ((b.ZeileArt == Bon.Zeile.SpaZeile) || (b.ZeileArt == Bon.Zeile.BonZeile)));
 
                 bonList?.Bons?.OrderBy(b => b.Sparte)?.ToList()?.ForEach(b => {
                     TopPos.TopPos += PrintSpartenZeile(TopPos, BonParam, b);
@@ -2366,7 +2366,7 @@ namespace Kassa {
 
                 TopPos.TopPos += PrintSparteSumme(TopPos, BonParam, BonParam.bonList, Stamm.SPA.SUMVERKAUF, true, true);
             }
-            BonListe bonKassList = BonParam.bonList.FindAll(b => ((b.Sparte >= 0) && (b.Sparte < 240) && (b.ZeileArt == Bon.Zeile.SpaKassa)));
+            BonListe bonKassList = BonParam.bonList.FindAll(b => ((b.Sparte >= 0) && (b.Sparte < Stamm.MAXSPARTE) && (b.ZeileArt == Bon.Zeile.SpaKassa)));
             if (bonKassList.Count > 0) {
                 TopPos.TopPos += nHFont;
                 TopPos.TopPos += PrintLine(TopPos, BonParam.fontBold, "Sonstige Buchungen", false, false);

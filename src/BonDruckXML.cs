@@ -127,7 +127,7 @@ namespace Kassa {
          BonListe bonSparten = bonList.FindAll((Bon b1) => {
             // Only sparte numbers 0 to 239 count as real sparten. Lines outside that range are
             // skipped here and below.
-            return b1.Sparte >= 0 && b1.Sparte < 240 && b1.ZeileArt == Bon.Zeile.SpaZeile;
+            return b1.Sparte >= 0 && b1.Sparte < Stamm.MAXSPARTE && b1.ZeileArt == Bon.Zeile.SpaZeile;
          });
          if (bonSparten != null)
             bonSparten.Bons.OrderBy((Bon b1) => b1.Sparte).ToList().ForEach((b1) => {
@@ -135,7 +135,7 @@ namespace Kassa {
             });
 
          BonListe bonKasse = bonList.FindAll((Bon b1) => {
-            return b1.Sparte >= 0 && b1.Sparte < 240 && b1.ZeileArt == Bon.Zeile.SpaKassa;
+            return b1.Sparte >= 0 && b1.Sparte < Stamm.MAXSPARTE && b1.ZeileArt == Bon.Zeile.SpaKassa;
          });
          if (bonKasse != null)
             bonKasse.Bons.OrderBy((Bon b1) => b1.Sparte).ToList().ForEach((b1) => {

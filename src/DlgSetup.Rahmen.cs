@@ -54,7 +54,7 @@ namespace Kassa
             int nVon;
             if (!int.TryParse(Seite_edKopieVon.Text, out nVon)) return;
             nVon--;
-            if (nVon < 0 || nVon >= 60 || nVon == nSeite || nSeite < 0) return;
+            if (nVon < 0 || nVon >= Stamm.MAXPAGE + Stamm.EXTRAPAGE || nVon == nSeite || nSeite < 0) return;
             StammSeite von = Globals.StammDaten.getStammSeite(nVon);
             if (von == null)
             {
@@ -68,8 +68,8 @@ namespace Kassa
             nach.Copy(von);
             nach.Index = nSeite;
             nach.TastOff = nTastOff;
-            for (int m = 0; m < 12; m++)
-                for (int j = 0; j < 10; j++)
+            for (int m = 0; m < Stamm.PLUVERTICAL; m++)
+                for (int j = 0; j < Stamm.PLUHORIZONTAL; j++)
                 {
                     StammTaste tasteVon = Globals.StammDaten.getStammTaste(j, m, nVon, false);
                     bool bVon = (tasteVon != null) && tasteVon.Exist;

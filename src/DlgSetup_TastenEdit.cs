@@ -135,8 +135,8 @@ namespace Kassa
             // is already covered by the first.
             if (selTasten[0].bZiff)
             {
-                if (selTasten[0].nTaste >= 200) return;
-                if (selTasten[0].nTaste >= 7200) return;
+                if (selTasten[0].nTaste >= Stamm.KEYHORIZONTAL * Stamm.KEYVERTICAL) return;
+                if (selTasten[0].nTaste >= Stamm.MAXTASTE) return;
             }
 
             TasteReadWrite(false);
@@ -735,12 +735,12 @@ namespace Kassa
             int nEnd = 0;
             if (selTasten[0].bZiff)
             {
-                nMax = 200;
+                nMax = Stamm.KEYHORIZONTAL * Stamm.KEYVERTICAL;
                 nEnd = nMax - 1;
             }
             else
             {
-                nMax = 120;
+                nMax = Stamm.PLUHORIZONTAL * Stamm.PLUVERTICAL;
                 int nPage = selTasten[0].nTaste / nMax;
                 nMin = nMax * nPage;
                 nEnd = nMin + nMax;

@@ -944,7 +944,7 @@ namespace Kassa
             {
                 // Categories are 1..240 and PLUs are 1..1000. Side dishes only have to be non-zero
                 // here; their existence is checked below.
-                if (nPlu == 0 || nPlu > 240)
+                if (nPlu == 0 || nPlu > Stamm.MAXSPARTE)
                 {
                     strText = string.Format("ungültige Sparten Nummer: {0}", nPlu);
                     return false;
@@ -991,7 +991,7 @@ namespace Kassa
                         return false;
                     }
 
-                    if (plu.nSparte >= 240)
+                    if (plu.nSparte >= Stamm.MAXSPARTE)
                     {
                         strText = string.Format("ungültige Sparten Nummer: {0}", plu.nSparte + 1);
                         return false;
@@ -1022,7 +1022,7 @@ namespace Kassa
                     return false;
                 }
 
-                if (nKel > 250)
+                if (nKel > Stamm.MAXKEL)
                 {
                     strText = string.Format("ungültige Bediener Nummer: {0}", nKel);
                     return false;
@@ -1053,7 +1053,7 @@ namespace Kassa
             if (schank.Protokoll != StammSchank.Prot.SESAM) return 0;
 
             uint PL_DRUCK_FL = 0;
-            for (int i = 0; i < 25; i++)
+            for (int i = 0; i < Stamm.MAXDRU; i++)
             {
                 StammDrucker stammDrucker = Globals.StammDaten.getStammDrucker(i, false);
                 if (stammDrucker != null && stammDrucker.Extern == nExt)

@@ -211,7 +211,7 @@ namespace Kassa
             {
                 if (BonList.Count == 0 || SelIndex < 0 || SelIndex >= BonList.Count)
                 {
-                    ShowListen(BedNum, bereich.art, true, bBereichListe, (ZahlArt)(nMode == 0 ? 8 : nMode));
+                    ShowListen(BedNum, bereich.art, true, bBereichListe, nMode == 0 ? ZahlArt.none : (ZahlArt)nMode);
                     return true;
                 }
             }

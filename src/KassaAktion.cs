@@ -607,7 +607,7 @@ namespace Kassa
             // 0x00800000 for printer 2. Only printers routed to a SESAM dispenser set bits for
             // that dispenser.
             nDruckBit = 0x00400000;
-            for (int n = 1; n <= 25; ++n)                 // 25 Drucker
+            for (int n = 1; n <= Stamm.MAXDRU; ++n)                 // 25 Drucker
             {
                 StammDrucker stDru = Globals.StammDaten.getStammDrucker(n - 1, false);
                 if (stDru != null && stDru.Enable)

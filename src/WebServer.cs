@@ -575,8 +575,8 @@ namespace Kassa
                 string strReturn = "{\r\n";
                 strReturn += helper.JSON_KeyValue("request", "Seiten", ',');
 
-                strReturn += helper.JSON_KeyValue("MaxZeilen", 12, ',');
-                strReturn += helper.JSON_KeyValue("MaxSpalten", 10, ',');
+                strReturn += helper.JSON_KeyValue("MaxZeilen", Stamm.PLUVERTICAL, ',');
+                strReturn += helper.JSON_KeyValue("MaxSpalten", Stamm.PLUHORIZONTAL, ',');
                 strReturn += "\"Seiten\":[";
                 string seiteString = "";
                 foreach (IStamm p in Globals.StammDaten.getIStammDaten(StammSeite.strSectionMobile))
@@ -683,8 +683,8 @@ namespace Kassa
 
                     if (bZiffer)
                     {
-                        strReturn += helper.JSON_KeyValue("MaxZeilen", (int)20, ',');
-                        strReturn += helper.JSON_KeyValue("MaxSpalten", (int)10, ',');
+                        strReturn += helper.JSON_KeyValue("MaxZeilen", Stamm.KEYVERTICAL, ',');
+                        strReturn += helper.JSON_KeyValue("MaxSpalten", Stamm.KEYHORIZONTAL, ',');
                         strReturn += helper.JSON_KeyValue("Zeilen", Globals.StammDaten.getStammSystemValue(StammSystem.Key.AnzZiff_Ylocal, true), ',');
                         strReturn += helper.JSON_KeyValue("Spalten", Globals.StammDaten.getStammSystemValue(StammSystem.Key.AnzZiff_Xlocal, true), ',');
 
@@ -718,8 +718,8 @@ namespace Kassa
                             {
                                 width = seite.Size.Width;
                                 offset = seite.TastOff;
-                                strReturn += helper.JSON_KeyValue("MaxZeilen", 12, ',');
-                                strReturn += helper.JSON_KeyValue("MaxSpalten", 10, ',');
+                                strReturn += helper.JSON_KeyValue("MaxZeilen", Stamm.PLUVERTICAL, ',');
+                                strReturn += helper.JSON_KeyValue("MaxSpalten", Stamm.PLUHORIZONTAL, ',');
                                 strReturn += helper.JSON_KeyValue("Zeilen", seite.Size.Height, ',');
                                 strReturn += helper.JSON_KeyValue("Spalten", seite.Size.Width, ',');
                                 strReturn += helper.JSON_KeyValue("Offset", seite.TastOff, ',');
@@ -740,14 +740,14 @@ namespace Kassa
                                 continue;
                             if (std.Index < offset)
                                 continue;
-                            if (std.Index >= offset + 12 * 10)
+                            if (std.Index >= offset + Stamm.PLUVERTICAL * Stamm.PLUHORIZONTAL)
                                 break;
                             bool bFound = false;
-                            for (int i = 0; i < 12; i++)
+                            for (int i = 0; i < Stamm.PLUVERTICAL; i++)
                             {
-                                if (std.Index < offset + i * 10)
+                                if (std.Index < offset + i * Stamm.PLUHORIZONTAL)
                                     break;
-                                if (std.Index < offset + (i * 10) + width)
+                                if (std.Index < offset + (i * Stamm.PLUHORIZONTAL) + width)
                                 {
                                     bFound = true;
                                     break;

@@ -131,9 +131,9 @@ namespace Kassa
 			using (StreamWriter writer = new StreamWriter(strDatei, false, Kodierung()))
 			{
 				writer.WriteLine(new StammTaste().CsvHead);
-				for (int i = 0; i < 120; i++)
+				for (int i = 0; i < Stamm.PLUHORIZONTAL * Stamm.PLUVERTICAL; i++)
 				{
-					StammTaste taste = Globals.StammDaten.getStammTaste(i % 10, i / 10, nSeite - 1, false);
+					StammTaste taste = Globals.StammDaten.getStammTaste(i % Stamm.PLUHORIZONTAL, i / Stamm.PLUHORIZONTAL, nSeite - 1, false);
 					if (taste == null || !taste.Exist) continue;
 					writer.WriteLine(taste.toCSV());
 					n++;

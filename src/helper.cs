@@ -1163,8 +1163,7 @@ namespace Kassa
         }
         public static string name_cbCOM(string strPort)
         {
-            string strRet = "";
-            return strRet;
+            return "";
         }
 
         public static Int64 toNetto(Int64 betrag, int mwst)

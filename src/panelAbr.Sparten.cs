@@ -78,7 +78,7 @@ namespace Kassa
             List<Bon> _Gutscheine = new List<Bon>();
             this.abrSparte.ForEach(delegate (Bon b)
             {
-                if (b.ZeileArt == Bon.Zeile.ZahlArt && (((int)b.zahlArt == 0) || (b.BetragGesamt != 0L)))
+                if (b.ZeileArt == Bon.Zeile.ZahlArt && ((b.zahlArt == ZahlArt.BAR) || (b.BetragGesamt != 0L)))
                 {
                     int num;
                     string strZa = b.Text;
@@ -182,7 +182,7 @@ namespace Kassa
             {
                 // The range 0..239 holds the regular groups. The values from 0xfb upward are sum
                 // rows and are added singly below.
-                return ((b.Sparte >= 0) && (b.Sparte < 240)) && ((b.ZeileArt == Bon.Zeile.SpaZeile) || (b.ZeileArt == Bon.Zeile.BonZeile));
+                return ((b.Sparte >= 0) && (b.Sparte < Stamm.MAXSPARTE)) && ((b.ZeileArt == Bon.Zeile.SpaZeile) || (b.ZeileArt == Bon.Zeile.BonZeile));
             });
             if (list != null)
             {
@@ -205,7 +205,7 @@ namespace Kassa
             }
             List<Bon> list2 = this.abrSparte.FindAll(delegate (Bon b)
             {
-                return ((b.Sparte >= 0) && (b.Sparte < 240)) && (b.ZeileArt == Bon.Zeile.SpaKassa);
+                return ((b.Sparte >= 0) && (b.Sparte < Stamm.MAXSPARTE)) && (b.ZeileArt == Bon.Zeile.SpaKassa);
             });
             // The 0xfc and 0xfd sums are shown only when at least one SpaKassa row exists. Without
             // such a row they are left out even if present.

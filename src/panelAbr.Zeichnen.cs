@@ -579,7 +579,7 @@ namespace Kassa
                 string sSparte = "";
                 // Category numbers 240 and above, and payment-type rows, are special rows with no
                 // number, tax rate or tax type; the columns stay empty.
-                if ((b.Sparte < 240) && (b.ZeileArt != Bon.Zeile.ZahlArt))
+                if ((b.Sparte < Stamm.MAXSPARTE) && (b.ZeileArt != Bon.Zeile.ZahlArt))
                 {
                     sSparte = (b.Sparte + 1).ToString();
                     SizeF anz = e.Graphics.MeasureString(sSparte, font);
@@ -589,14 +589,14 @@ namespace Kassa
                 gr.DrawString(b.Text, font, brush, fPosText, e.Bounds.Top + yoff);
 
                 // 3. MWST
-                if ((b.Sparte < 240) && (b.ZeileArt != Bon.Zeile.ZahlArt))
+                if ((b.Sparte < Stamm.MAXSPARTE) && (b.ZeileArt != Bon.Zeile.ZahlArt))
                 {
                     string u = helper.Ziff2Komm(b.MWST, ',');
                     gr.DrawString(u, font, brush, fPosMwst - gr.MeasureString(u, font).Width, e.Bounds.Top + yoff);
                 }
 
                 // 2.1 APT
-                if ((b.Sparte < 240) && (b.ZeileArt != Bon.Zeile.ZahlArt))
+                if ((b.Sparte < Stamm.MAXSPARTE) && (b.ZeileArt != Bon.Zeile.ZahlArt))
                     gr.DrawString(Enum.GetName(typeof(MwstTyp), b.mwstTyp), font, brush, fPosApt, e.Bounds.Top + yoff);
 
                 // 4. Summen
@@ -604,7 +604,7 @@ namespace Kassa
                 gr.DrawString(strSumme, font, brush, fPosRechts - gr.MeasureString(strSumme, font).Width, e.Bounds.Top + yoff);
 
                 // Category 253 is the one sum row that gets no separator line.
-                if (b.Sparte != 253 && b.IsSumme)
+                if (b.Sparte != (int)Stamm.SPA.ENDSUM && b.IsSumme)
                     gr.DrawLine(SystemPens.WindowFrame, new Point(e.Bounds.Left, e.Bounds.Top + 3), new Point((int)fPosRechts, e.Bounds.Top + 3));
             }
 

@@ -531,7 +531,7 @@ namespace Kassa
             if (typ == typeof(Bon))
             {
                 Bon bon = (Bon)objItem;
-                if (bon.IsSumme || bon.Sparte == 256)
+                if (bon.IsSumme || bon.Sparte == (int)Stamm.SPA.TRAINING)
                 {
                     e.ItemHeight = lstFontHeight + 14;
                     return;
