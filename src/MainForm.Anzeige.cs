@@ -954,7 +954,7 @@ namespace Kassa
         }
         #endregion
 
-        #region Panel Switch ku dell
+        #region Panel Switch
         /// <summary>
         /// Returns the first visible management panel, or null when the sales screen is shown.
         /// </summary>
