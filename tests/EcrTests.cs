@@ -103,6 +103,38 @@ namespace Kassa.Tests
 		/// again. A declined payment's dialog stays open until "Schließen" (pressed here by a timer).
 		/// </summary>
 		[Fact]
+		public void Trinkgeld_des_Terminals_kommt_centgenau_an()
+		{
+			// A terminal answering 0,29 tip: 0.29 * 100 is 28.999... in binary floating point.
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			new Thread(() =>
+			{
+				using (TcpClient c = l.AcceptTcpClient())
+				{
+					new StreamReader(c.GetStream()).ReadLine();
+					byte[] a = System.Text.Encoding.UTF8.GetBytes("R\t00\tZahlung erfolgt\nF\tRECEIPTNO\t000001\nF\tTIP\t29\nE\n");
+					c.GetStream().Write(a, 0, a.Length);
+				}
+			}) { IsBackground = true }.Start();
+			StammECR stamm = Globals.StammDaten.getStammECR(0, true);
+			stamm.Exist = true;
+			stamm.ecrTyp = StammECR.ECRTyp.HOBEX_TECS;
+			stamm.strIP = "127.0.0.1";
+			stamm.nPort = ((IPEndPoint)l.LocalEndpoint).Port;
+			ECR_EventArgs fertig = null;
+			ManualResetEvent done = new ManualResetEvent(false);
+			IECR ecr = new ECR_HobexTECS(0, null, null, (s, e) => { fertig = e; done.Set(); }, null);
+
+			Assert.True(ecr.PurchaseAsync(1250));
+			Assert.True(done.WaitOne(20000));
+			l.Stop();
+
+			Assert.Equal(ZvtResultCode.OK, fertig.Result);
+			Assert.Equal(29, ecr.getTip);
+		}
+
+		[Fact]
 		public void Kartentaste_bucht_mit_TxId_und_laesst_den_Bon_bei_Ablehnung_offen()
 		{
 			string dir = Beispiel.Kopie("ecr");
@@ -164,38 +196,6 @@ namespace Kassa.Tests
 	/// </summary>
 	public class EcrBelegTests
 	{
-		[Fact]
-		public void Trinkgeld_des_Terminals_kommt_centgenau_an()
-		{
-			// A terminal answering 0,29 tip: 0.29 * 100 is 28.999... in binary floating point.
-			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			new Thread(() =>
-			{
-				using (TcpClient c = l.AcceptTcpClient())
-				{
-					new StreamReader(c.GetStream()).ReadLine();
-					byte[] a = System.Text.Encoding.UTF8.GetBytes("R\t00\tZahlung erfolgt\nF\tRECEIPTNO\t000001\nF\tTIP\t29\nE\n");
-					c.GetStream().Write(a, 0, a.Length);
-				}
-			}) { IsBackground = true }.Start();
-			StammECR stamm = Globals.StammDaten.getStammECR(0, true);
-			stamm.Exist = true;
-			stamm.ecrTyp = StammECR.ECRTyp.HOBEX_TECS;
-			stamm.strIP = "127.0.0.1";
-			stamm.nPort = ((IPEndPoint)l.LocalEndpoint).Port;
-			ECR_EventArgs fertig = null;
-			ManualResetEvent done = new ManualResetEvent(false);
-			IECR ecr = new ECR_HobexTECS(0, null, null, (s, e) => { fertig = e; done.Set(); }, null);
-
-			Assert.True(ecr.PurchaseAsync(1250));
-			Assert.True(done.WaitOne(20000));
-			l.Stop();
-
-			Assert.Equal(ZvtResultCode.OK, fertig.Result);
-			Assert.Equal(29, ecr.getTip);
-		}
-
 		[Fact]
 		public void Druckerbeleg_des_Terminals_wird_aus_TLV_Zeilen_gelesen()
 		{
