@@ -6,11 +6,11 @@ using System.Text;
 namespace Kassa {
    public class BonDruckXML {
       /// <summary>
-      /// Removes CR and LF so a value stays on one line, and escapes only '&lt;' and '&gt;'. Other
+      /// Removes CR and LF so a value stays on one line, and escapes '&amp;', '&lt;' and '&gt;'. Other
       /// characters are written unchanged.
       /// </summary>
       private static string repl(string s) {
-         return s.Replace("\n", "").Replace("\r", "").Replace("<", "&lt;").Replace(">", "&gt;");
+         return s.Replace("\n", "").Replace("\r", "").Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
       }
       /// <summary>
       /// Writes the total of the first SpaSum or AbrSum line for this sum type. Returns an empty
@@ -236,7 +236,7 @@ namespace Kassa {
                                             StringSplitOptions.RemoveEmptyEntries);
 
          if (!string.IsNullOrEmpty(strLabel)) {
-            strRet +=   strTabs + "\t<label>" + strLabel + "</label>\r";
+            strRet +=   strTabs + "\t<label>" + System.Security.SecurityElement.Escape(strLabel) + "</label>\r";
          }
          else {
             strRet +=   strTabs + "\t<label />\r";
@@ -246,7 +246,7 @@ namespace Kassa {
          // no <wert> at all.
          if (!string.IsNullOrEmpty(strWert)) {
             foreach(string s in astrWert) 
-               strRet +=   strTabs + "\t<wert>" + s + "</wert>\r";
+               strRet +=   strTabs + "\t<wert>" + System.Security.SecurityElement.Escape(s) + "</wert>\r";
          }
          else {
             strRet +=   strTabs + "\t<wert />\r";
@@ -310,7 +310,7 @@ namespace Kassa {
          if (bNurText && bonList.Count == 1) {
             Bon bonText = bonList[0];
             if (!string.IsNullOrEmpty(bonText.Text)) {
-               strRet +=            "\t<text>" + bonText.Text + "</text>\r";
+               strRet +=            "\t<text>" + repl(bonText.Text) + "</text>\r";
             }
             strRet +=               "</header>\r";
             strRet +=               "</einzelbon>\r";
@@ -359,26 +359,26 @@ namespace Kassa {
             }
          }
          if (bBonListe) {
-            strRet +=                  "\t<text>" + bon.headBon.bereich.Name + " Liste</text>\r";
+            strRet +=                  "\t<text>" + repl(bon.headBon.bereich.Name) + " Liste</text>\r";
          }
          // Info lines have their own counter, separate from nZeile.
          int nInfo = 1;
          bonList.HeadBons().ForEach((bonHead) => {
             if (bonHead == null) return;
             if (bonHead.ZeileArt == Bon.Zeile.Head) {
-               strRet +=         "\t<text>" + bonHead.Text + "</text>\r";
+               strRet +=         "\t<text>" + repl(bonHead.Text) + "</text>\r";
             }
             else if (bonHead.ZeileArt == Bon.Zeile.Info) {
                // "Referenz:" is written as a line of its own. Substring(10) also skips the
-               // character after the colon, so "Referenz: 123" gives "123". The text must be at
-               // least 10 characters long.
+               // character after the colon, so "Referenz: 123" gives "123"; "Referenz:" alone gives
+               // an empty line.
                if (bonHead.Text.StartsWith("Referenz:", StringComparison.InvariantCultureIgnoreCase)) {
                   strRet += string.Format("\t<info zeile=\"{0}\">Referenz:</info>\r", nInfo);
                   nInfo++;
-                  strRet += string.Format("\t<info zeile=\"{0}\">{1}</info>\r", nInfo, bonHead.Text.Substring(10));
+                  strRet += string.Format("\t<info zeile=\"{0}\">{1}</info>\r", nInfo, repl(bonHead.Text.Substring(Math.Min(10, bonHead.Text.Length))));
                }
                else {
-                  strRet += string.Format("\t<info zeile=\"{0}\">{1}</info>\r", nInfo, bonHead.Text);
+                  strRet += string.Format("\t<info zeile=\"{0}\">{1}</info>\r", nInfo, repl(bonHead.Text));
                }
                nInfo++;
             }
@@ -400,7 +400,7 @@ namespace Kassa {
          bonList.FindAll((Bon b1) => {
             return b1.ZeileArt == Bon.Zeile.Text;
          })?.ForEach((Bon bo) => {
-            strRet += "\t<text>" + bo.Text + "</text>\r";
+            strRet += "\t<text>" + repl(bo.Text) + "</text>\r";
          });
          // Null and start receipts print their text and QR block and then end the document. No
          // positions or sums follow.
@@ -490,7 +490,7 @@ namespace Kassa {
                               "\t\t\t<steuer>" + helper.Ziff2Komm(bo.MWST, ',') + "</steuer>\r" +
                               "\t\t\t<betrag>" + helper.Ziff2Komm(bo.BetragMwst, ',') + "</betrag>\r" +
                               "\t\t</mwst>\r" +
-                              "\t\t<text>" + (bo.Text) + "</text>\r" +
+                              "\t\t<text>" + repl(bo.Text) + "</text>\r" +
                               "\t\t<einzelpreis>" + (bo.TPLU_RC ? helper.Ziff2Komm(bo.VollEPreis, ',') : "") + "</einzelpreis>\r";
                   // The discount block is only written for a single-item discount above zero. The
                   // rate is shown with a decimal comma when RABATT_KOMMA is set.

@@ -203,6 +203,26 @@ namespace Kassa.Tests
 			});
 		}
 
+		/// <summary>
+		/// The receipt as XML (the reports panel's export): texts with '&amp;' and '&lt;', a voucher sold with its
+		/// number tag and a reference line without a value still give a well-formed document.
+		/// </summary>
+		[Fact]
+		public void Bon_als_XML_mit_Sonderzeichen_Gutscheinnummer_und_leerer_Referenz()
+		{
+			BonListe l = new BonListe();
+			l.Add(new Bon(Bon.BonArt.Normal, Bon.Zeile.Info, "Referenz:"));
+			l.Add(new Bon(1, 1, false, 280, MwstTyp.Normal, "Kaffee & Kuchen <gross>") { ZeileArt = Bon.Zeile.BonZeile, TPLU_RC = true, MWST = 2000, PL_BON = true });
+			l.Add(new Bon(5, 1, false, 1000, MwstTyp.Null, "Gutschein <12/10,00>") { ZeileArt = Bon.Zeile.Gutschein, TPLU_RC = true, PL_BON = true });
+			l.AddEndbon(1, -1, ZahlArt.BAR, "Bar");
+			l.ForEach(b => b.bonArt = Bon.BonArt.Normal);
+
+			System.Xml.Linq.XDocument xml = System.Xml.Linq.XDocument.Parse(BonDruckXML.GenerateBonXML(l, Globals.StammDaten.getStammDrucker(0)));
+
+			Assert.Contains("Kaffee & Kuchen <gross>", xml.Descendants("text").Select(t => t.Value));
+			Assert.Contains("<12/10,00>", xml.Descendants("wert").Select(w => w.Value));
+		}
+
 		[Fact]
 		public void Wort_laenger_als_zwei_Zeilen_wird_ohne_Ausnahme_umbrochen()
 		{
