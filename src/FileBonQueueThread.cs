@@ -163,7 +163,6 @@ namespace Kassa
                     catch (Exception e)
                     {
                         Globals.KassaLog.FatalFormat("Exception FileBonThread: {0}\n{1}", e.Message, e.StackTrace);
-                        BonQueue.TryDequeue(out List<Bon> item);
                     }
                 }
                 if (_RequestStop) return;

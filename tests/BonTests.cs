@@ -144,6 +144,30 @@ namespace Kassa.Tests
 			Assert.Equal(Bon.BonArt.Leer, offen.getByBereichNum(FileBon.BereichStatus.Replace, tisch, new List<Bon>()).Single().bonArt);
 		}
 
+		/// <summary>
+		/// The till's receipt queue (FileBon.BonThread): a batch whose processing fails (here at printing,
+		/// with no printer object) does not cost the batch queued behind it.
+		/// </summary>
+		[Fact]
+		public void Warteschlange_speichert_nach_einem_Fehler_den_naechsten_Beleg()
+		{
+			BonDruck druck = Globals.bonDruck;
+			Globals.bonDruck = null;
+			FileBonThread th = new FileBonThread(null, Globals.BonDaten);
+			try
+			{
+				th.Add(Barbeleg());
+				th.Add(Barbeleg());
+				AbrFilter f = new AbrFilter() { strMonate = new[] { Globals.BonDaten.getFileName() }, abrTyp = AbrTyp.BONLIST };
+				Assert.True(System.Threading.SpinWait.SpinUntil(() => FileBon.getBonlist(f).Count == 2, 5000));
+			}
+			finally
+			{
+				th.RequestStop();
+				Globals.bonDruck = druck;
+			}
+		}
+
 		[Fact]
 		public void getBonlist_liest_das_Journal_eines_Monats()
 		{
