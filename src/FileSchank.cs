@@ -120,6 +120,9 @@ namespace Kassa
             {
                 try
                 {
+                    // The credits are read from the file first, so a cleared (deleted) file
+                    // starts again at zero.
+                    ReadKaffeeCredit(strFileName);
                     // FileShare.None keeps other processes from opening the credit file while the
                     // buffer is written. An open failure lands in the catch below and the method
                     // returns the computed credit, or 0 if nothing was computed.

@@ -339,7 +339,9 @@ namespace Kassa
               if (!String.IsNullOrEmpty(monitorStr))
               {
                 Int32 nV;
-                if (Int32.TryParse(monitorStr, out nV))
+                bool bZahl = Int32.TryParse(monitorStr, out nV);
+                monitorStr = "";
+                if (bZahl)
                 {
                   if (nV < 0)
                     continue;
@@ -348,7 +350,6 @@ namespace Kassa
                   prevKelNr = nV;
                   HaveKelSchloss(nV);
                 }
-                monitorStr = "";
               }
             }
             Thread.Sleep(200);

@@ -165,11 +165,13 @@ namespace Kassa.Tests
 		/// last one repeats); without a poll it sends its answers at once, 1.5 s apart (longer than
 		/// the lock's read timeout). An ADDIMAT answer is STX, six data bytes, ETX and the XOR of
 		/// the data: its first answer here carries waiter 7 with a wrong checksum and must not log
-		/// anyone in.
+		/// anyone in. Without a poll the last key reported counts: the same key twice in a row is
+		/// reported once, and the next key stands alone.
 		/// </summary>
 		[Theory]
 		[InlineData(StammSchloss.Prot._0___, false, "", "42\r", "42")]
 		[InlineData(StammSchloss.Prot._0___, false, "", "7|\r", "7")]
+		[InlineData(StammSchloss.Prot._0___, false, "", "7\r|7\r|5\r", "5")]
 		[InlineData(StammSchloss.Prot.WMF, false, "\x1b", "W042", "42")]
 		[InlineData(StammSchloss.Prot.ADDIMAT, false, "9", "\x02\0\0\0\0\0\x07\x03\x06|\x02\0\0\0\0\0\x2a\x03\x2a", "42")]
 		[InlineData(StammSchloss.Prot.ADDIMAT, true, "1", "\x02\x01\xab\0\0\0\x0f\x03\xa5", "01AB0000000F")]
@@ -211,6 +213,8 @@ namespace Kassa.Tests
 							break;
 					}
 					Assert.NotNull(kel);
+					while (strAbfrage == "" && schluessel.TryTake(out HaveKelEventArgs weiter, 1000))
+						kel = weiter;
 					Assert.Equal(strErwartet, kel.bDallas ? BitConverter.ToString(new[] { kel.D0, kel.D1, kel.D2, kel.D3, kel.D4, kel.D5 }).Replace("-", "")
 						: prot == StammSchloss.Prot.POSIFLEX ? kel.nKel + " " + kel.strWert : kel.nKel.ToString());
 				}
@@ -341,6 +345,33 @@ namespace Kassa.Tests
 			queue.addLast(new Bon(5, 1, false, 320, MwstTyp.Normal, "Cola") { TCRED_RC = true, TSTOR_RC = true, Bediener = 2 });
 
 			Assert.Equal(new[] { "KK00502", "KS005002" }, File.ReadAllLines(queue.FileName));
+		}
+
+		/// <summary>
+		/// GICAR keeps its credits in a file (two bytes per article); clearing the dispenser deletes it,
+		/// and the next credit booked starts from zero.
+		/// </summary>
+		[Fact]
+		public void GICAR_Credit_beginnt_nach_dem_Loeschen_der_Schank_bei_null()
+		{
+			StammSchank schank = Globals.StammDaten.getStammSchank(0, true);
+			schank.Exist = schank.Credit = true;
+			schank.Protokoll = StammSchank.Prot.GICAR;
+			string strFile = FileSchank.KaffeeCreditFile(0);
+			Globals.SchankBons = new FileSchank[4];
+			Globals.SchankBons[0] = new FileSchank(strFile, schank);
+			try
+			{
+				Assert.Equal(2, FileSchank.AddKaffeeCredit(strFile, 3, 2));
+				Assert.True(FileSchank.SchankLoeschen(0, 0));
+				Assert.Equal(1, FileSchank.AddKaffeeCredit(strFile, 4, 1));
+				byte[] b = File.ReadAllBytes(strFile);
+				Assert.Equal(new[] { 0, 1 }, new[] { b[6] << 8 | b[7], b[8] << 8 | b[9] });
+			}
+			finally
+			{
+				Globals.SchankBons = null;
+			}
 		}
 
 		[Fact]
