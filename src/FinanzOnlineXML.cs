@@ -197,7 +197,7 @@ namespace Kassa {
 					"\t<ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</ts_erstellung>" + Environment.NewLine +
 					"\t<registrierung_se>" + Environment.NewLine +
 					"\t\t<satznr>1</satznr>" + Environment.NewLine +
-					"\t\t<kundeninfo>" + sig.Display + "</kundeninfo>" + Environment.NewLine +
+					"\t\t<kundeninfo>" + System.Security.SecurityElement.Escape(sig.Display) + "</kundeninfo>" + Environment.NewLine +
 					"\t\t<art_se>SIGNATURKARTE</art_se>" + Environment.NewLine +
 					"\t\t<vda_id>" + sig.strAnbieter + "</vda_id>" + Environment.NewLine +
 					"\t\t<zertifikatsseriennummer hex = \"true\">" + sig.strSerial + "</zertifikatsseriennummer>" + Environment.NewLine +
@@ -213,10 +213,10 @@ namespace Kassa {
 					"\t<ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</ts_erstellung>" + Environment.NewLine +
 					"\t<ausfall_se>" + Environment.NewLine +
 					"\t\t<satznr>1</satznr>" + Environment.NewLine +
-					"\t\t<kundeninfo>" + sig.Display + "</kundeninfo>" + Environment.NewLine +
+					"\t\t<kundeninfo>" + System.Security.SecurityElement.Escape(sig.Display) + "</kundeninfo>" + Environment.NewLine +
 					"\t\t<zertifikatsseriennummer hex = \"true\">" + sig.strSerial + "</zertifikatsseriennummer>" + Environment.NewLine +
 					"\t\t<ausfall>" + Environment.NewLine +
-					"\t\t\t<begruendung>" + GrundBeleg + "</begruendung>" + Environment.NewLine +
+					"\t\t\t<begruendung>" + System.Security.SecurityElement.Escape(GrundBeleg) + "</begruendung>" + Environment.NewLine +
 					"\t\t\t<beginn_ausfall>" + sig.Ausfall_begin(true, true).ToString("yyyy-MM-ddTHH:mm:ss") + "</beginn_ausfall>" + Environment.NewLine +
 					"\t\t</ausfall>" + Environment.NewLine +
 					"\t</ausfall_se>" + Environment.NewLine +
@@ -231,7 +231,7 @@ namespace Kassa {
 					"\t<ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</ts_erstellung>" + Environment.NewLine +
 					"\t<wiederinbetriebnahme_se>" + Environment.NewLine +
 					"\t\t<satznr>1</satznr>" + Environment.NewLine +
-					"\t\t<kundeninfo>" + sig.Display + "</kundeninfo>" + Environment.NewLine +
+					"\t\t<kundeninfo>" + System.Security.SecurityElement.Escape(sig.Display) + "</kundeninfo>" + Environment.NewLine +
 					"\t\t<zertifikatsseriennummer hex = \"true\">" + sig.strSerial + "</zertifikatsseriennummer>" + Environment.NewLine +
 					"\t\t<ende_ausfall>" + sig.Ausfall_ende(true).ToString("yyyy-MM-ddTHH:mm:ss") + "</ende_ausfall>" + Environment.NewLine +
 					"\t</wiederinbetriebnahme_se>" + Environment.NewLine +
@@ -246,10 +246,10 @@ namespace Kassa {
 					"\t<ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</ts_erstellung>" + Environment.NewLine +
 					"\t<ausfall_se>" + Environment.NewLine +
 					"\t\t<satznr>1</satznr>" + Environment.NewLine +
-					"\t\t<kundeninfo>" + sig.Display + "</kundeninfo>" + Environment.NewLine +
+					"\t\t<kundeninfo>" + System.Security.SecurityElement.Escape(sig.Display) + "</kundeninfo>" + Environment.NewLine +
 					"\t\t<zertifikatsseriennummer hex = \"true\">" + sig.strSerial + "</zertifikatsseriennummer>" + Environment.NewLine +
 					"\t\t<ausserbetriebnahme>" + Environment.NewLine +
-					"\t\t\t<begruendung>" + GrundBeleg + "</begruendung>" + Environment.NewLine +
+					"\t\t\t<begruendung>" + System.Security.SecurityElement.Escape(GrundBeleg) + "</begruendung>" + Environment.NewLine +
 					"\t\t</ausserbetriebnahme>" + Environment.NewLine +
 					"\t</ausfall_se>" + Environment.NewLine +
 					"</rkdb>" + Environment.NewLine;
@@ -266,8 +266,8 @@ namespace Kassa {
 					"\t<ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</ts_erstellung>" + Environment.NewLine +
 					"\t<registrierung_kasse>" + Environment.NewLine +
 					"\t\t<satznr>1</satznr>" + Environment.NewLine +
-					"\t\t<kundeninfo>" + KassaFO.KundenInfo + "</kundeninfo>" + Environment.NewLine +
-					"\t\t<kassenidentifikationsnummer>" + KassaFO.KassenID + "</kassenidentifikationsnummer>" + Environment.NewLine +
+					"\t\t<kundeninfo>" + System.Security.SecurityElement.Escape(KassaFO.KundenInfo) + "</kundeninfo>" + Environment.NewLine +
+					"\t\t<kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(KassaFO.KassenID) + "</kassenidentifikationsnummer>" + Environment.NewLine +
 					"\t\t<benutzerschluessel>" + helper.Base64Encode(Globals.AES_KEY) + "</benutzerschluessel>" + Environment.NewLine +
 					"\t</registrierung_kasse>" + Environment.NewLine +
 					"</rkdb>" + Environment.NewLine;
@@ -293,10 +293,10 @@ namespace Kassa {
 					"\t<ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</ts_erstellung>" + Environment.NewLine +
 					"\t<ausfall_kasse>" + Environment.NewLine +
 					"\t\t<satznr>1</satznr>" + Environment.NewLine +
-					"\t\t<kundeninfo>" + KassaFO.KundenInfo + "</kundeninfo>" + Environment.NewLine +
-					"\t\t<kassenidentifikationsnummer>" + KassaFO.KassenID + "</kassenidentifikationsnummer>" + Environment.NewLine +
+					"\t\t<kundeninfo>" + System.Security.SecurityElement.Escape(KassaFO.KundenInfo) + "</kundeninfo>" + Environment.NewLine +
+					"\t\t<kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(KassaFO.KassenID) + "</kassenidentifikationsnummer>" + Environment.NewLine +
 					"\t\t<ausfall>" + Environment.NewLine +
-					"\t\t\t<begruendung>" + GrundBeleg + "</begruendung>" + Environment.NewLine +
+					"\t\t\t<begruendung>" + System.Security.SecurityElement.Escape(GrundBeleg) + "</begruendung>" + Environment.NewLine +
 					"\t\t\t<beginn_ausfall>" + dBegin.ToString("yyyy-MM-ddTHH:mm:ss") + "</beginn_ausfall>" + Environment.NewLine +
 					"\t\t</ausfall>" + Environment.NewLine +
 					"\t</ausfall_kasse>" + Environment.NewLine +
@@ -319,8 +319,8 @@ namespace Kassa {
 					"\t<ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</ts_erstellung>" + Environment.NewLine +
 					"\t<wiederinbetriebnahme_kasse>" + Environment.NewLine +
 					"\t\t<satznr>1</satznr>" + Environment.NewLine +
-					"\t\t<kundeninfo>" + KassaFO.KundenInfo + "</kundeninfo>" + Environment.NewLine +
-					"\t\t<kassenidentifikationsnummer>" + KassaFO.KassenID + "</kassenidentifikationsnummer>" + Environment.NewLine +
+					"\t\t<kundeninfo>" + System.Security.SecurityElement.Escape(KassaFO.KundenInfo) + "</kundeninfo>" + Environment.NewLine +
+					"\t\t<kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(KassaFO.KassenID) + "</kassenidentifikationsnummer>" + Environment.NewLine +
 					"\t\t\t<ende_ausfall>" + dEnde.ToString("yyyy-MM-ddTHH:mm:ss") + "</ende_ausfall>" + Environment.NewLine +
 					"\t</wiederinbetriebnahme_kasse>" + Environment.NewLine +
 					"</rkdb>" + Environment.NewLine;
@@ -335,10 +335,10 @@ namespace Kassa {
 					"\t<ts_erstellung>" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "</ts_erstellung>" + Environment.NewLine +
 					"\t<ausfall_kasse>" + Environment.NewLine +
 					"\t\t<satznr>1</satznr>" + Environment.NewLine +
-					"\t\t<kundeninfo>" + KassaFO.KundenInfo + "</kundeninfo>" + Environment.NewLine +
-					"\t\t<kassenidentifikationsnummer>" + KassaFO.KassenID + "</kassenidentifikationsnummer>" + Environment.NewLine +
+					"\t\t<kundeninfo>" + System.Security.SecurityElement.Escape(KassaFO.KundenInfo) + "</kundeninfo>" + Environment.NewLine +
+					"\t\t<kassenidentifikationsnummer>" + System.Security.SecurityElement.Escape(KassaFO.KassenID) + "</kassenidentifikationsnummer>" + Environment.NewLine +
 					"\t\t<ausserbetriebnahme>" + Environment.NewLine +
-					"\t\t\t<begruendung>" + GrundBeleg + "</begruendung>" + Environment.NewLine +
+					"\t\t\t<begruendung>" + System.Security.SecurityElement.Escape(GrundBeleg) + "</begruendung>" + Environment.NewLine +
 					"\t\t</ausserbetriebnahme>" + Environment.NewLine +
 					"\t</ausfall_kasse>" + Environment.NewLine +
 					"</rkdb>" + Environment.NewLine;

@@ -154,6 +154,12 @@ namespace Kassa.Tests
 			Assert.Equal(xml, File.ReadAllText(Path.Combine(Globals.FinanzPath, strFile)));
 			Assert.Contains("<beleg>_R1-AT8_" + kassenID + "_" + l[0].BelegNummer + "_", xml);
 			Assert.Contains("<fastnr>123456789</fastnr>", xml);
+
+			// A till's failure notice with '&' and '<' in the customer info and the reason
+			fo.KundenInfo = "Müller & Söhne <Filiale>";
+			xml = new FinanzOnlineXML(FinanzOnline.ART.KAS_AUSFALL, null, fo).ErstelleXML(8, "Strom < 1 h & weg", kassenID, out strFile);
+			System.Xml.Linq.XDocument doc = System.Xml.Linq.XDocument.Parse(xml);
+			Assert.Equal(new[] { "Müller & Söhne <Filiale>", "Strom < 1 h & weg" }, new[] { "kundeninfo", "begruendung" }.Select(s => doc.Descendants(doc.Root.Name.Namespace + s).Single().Value));
 		}
 
 		static FinanzOnlineEventArgs Sende(FinanzOnlineThread th)
