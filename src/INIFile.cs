@@ -68,10 +68,10 @@ namespace Kassa
             bool match = false;
             foreach (string strLine in l)
             {
-                if (strLine.Contains("["))
+                if (strLine.StartsWith("["))
                 {
-                    // Any line containing "[" ends the current section, even a value line such as
-                    // "Text = [x]", so the keys after it in that section are not read.
+                    // A header line (one that starts with "[") ends the current section; a value
+                    // line such as "Text = [x]" does not.
                     match = false;
                     if (strLine.StartsWith(Section, StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -81,9 +81,8 @@ namespace Kassa
                 }
                 if (match)
                 {
-                    // Splitting on every "=" keeps only the part before the second one: "Pfad =
-                    // a=b" yields "a", not "a=b".
-                    string[] value = strLine.Split("=".ToCharArray());
+                    // Only the first "=" splits key and value: "Pfad = a=b" yields "a=b".
+                    string[] value = strLine.Split("=".ToCharArray(), 2);
                     if (value.Length >= 2)
                     {
                         if (match && val.ContainsKey(value[0].Trim()))
@@ -119,7 +118,7 @@ namespace Kassa
                     string strLine = String.Empty;
                     while ((strLine = streamReader.ReadLine()) != null)
                     {
-                        if (strLine.Contains("["))
+                        if (strLine.StartsWith("["))
                         {
                             write = false;
                             // The whole header must match, as in Read, so "Kasse" leaves a section

@@ -106,6 +106,15 @@ namespace Kassa.Tests
 			IniFile.Save(strIni, "KASSA1", new Dictionary<string, string> { { "BackupPath", "NEU" } });
 			Assert.Equal("B10", IniFile.Read(strIni, "KASSA10", new Dictionary<string, string> { { "BackupPath", "" } })["BackupPath"]);
 			Assert.Equal("NEU", IniFile.Read(strIni, "KASSA1", new Dictionary<string, string> { { "BackupPath", "" } })["BackupPath"]);
+
+			// Values with '=' and '[' come back whole, and the keys after them too; saving again
+			// leaves one line per key.
+			Dictionary<string, string> werte = new Dictionary<string, string> { { "PW", "[x]" }, { "BackupPath", "a=b" } };
+			IniFile.Save(strIni, "KASSA1", werte);
+			string strText = File.ReadAllText(strIni);
+			IniFile.Save(strIni, "KASSA1", werte);
+			Assert.Equal(strText, File.ReadAllText(strIni));
+			Assert.Equal(werte, IniFile.Read(strIni, "KASSA1", new Dictionary<string, string> { { "PW", "" }, { "BackupPath", "" } }));
 		}
 
 		[Fact]
