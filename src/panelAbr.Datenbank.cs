@@ -760,23 +760,23 @@ namespace Kassa
                         }
                     case "tag":
                         {
-                            int _tag = ((BonData.TagItem)Abr_cbPLUFilter.SelectedItem).iTag;
+                            int _tag = ((BonData.TagItem)comboTage.SelectedItem).iTag;
                             filterTag = _tag;
                             if (strFilter != "")
                             {
-                                strFilter = Regex.Replace(strFilter, @" and convert\(datenkassenbons.PLUNr, SIGNED INTEGER\) = \d+", "");
+                                strFilter = Regex.Replace(strFilter, @" and convert\(bondaten.Tag, SIGNED INTEGER\) = \d+", "");
                                 if (_tag > 0)
                                 {
                                     if (m_dba.currentTag == (int)eTag.one || m_dba.currentTag == (int)eTag.two || m_dba.currentTag == (int)eTag.monat)
-                                        strFilter += " and convert(datenkassenbons.PLUNr, SIGNED INTEGER) = " + _tag;
+                                        strFilter += " and convert(bondaten.Tag, SIGNED INTEGER) = " + _tag;
                                     else
-                                        Abr_cbPLUFilter.SelectedIndex = 0;
+                                        comboTage.SelectedIndex = 0;
                                 }
                             }
                             else
                             {
                                 if (_tag > 0)
-                                    strFilter = "convert(datenkassenbons.PLUNr, SIGNED INTEGER) = " + _tag;
+                                    strFilter = "convert(bondaten.Tag, SIGNED INTEGER) = " + _tag;
                             }
                             break;
 

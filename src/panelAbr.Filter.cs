@@ -412,7 +412,12 @@ namespace Kassa
             if (abrTyp == AbrTyp.DETAIL)
                 Abr_FillDetail(false);
             if (abrTyp == AbrTyp.LAGER)
-                Abr_FillDetail(true);
+            {
+                if (Globals.IsLager() == LagerArt.verbrauch)
+                    Abr_FillDetail(true);
+                else
+                    Abr_FillLager();
+            }
             if (abrTyp == AbrTyp.SPARTE)
                 Abr_FillSparte();
             if (abrTyp == AbrTyp.BONLIST)

@@ -427,6 +427,23 @@ namespace Kassa.Tests
 				Assert.Equal(new[] { "1:2", "2:2", "3:1", "4:1" }, Ctl<ListBox>(p, "Abr_lstAnzeige").Items.OfType<DetailItem>()
 					.Where(d => d.typ == DetailItem.Typ.Zeile).Select(d => d.PluNummer + ":" + d.Stk).ToArray());
 			});
+
+			// With the full stock (quantity mode) a change of the receipt type keeps the stock list.
+			Globals.nLager = 2;
+			try
+			{
+				Panel(p =>
+				{
+					Ctl<Button>(p, "Abr_butLager").PerformClick();
+					CheckBox haus = Ctl<CheckBox>(p, "Abr_rbTypHaus");
+					haus.Checked = !haus.Checked;
+					Assert.Equal(4, Ctl<ListBox>(p, "Abr_lstAnzeige").Items.OfType<LagerItem>().Count());
+				});
+			}
+			finally
+			{
+				Globals.nLager = 0;
+			}
 		}
 
 		[Fact]
