@@ -496,11 +496,12 @@ namespace Kassa
             }
 
             setRequestInProgress(false);
-            // The message is set to OK regardless of the terminal result; listBeleg is returned
-            // empty here, and receipts arrive through the receipt event instead.
-            strMeldung = "Tagabschluss OK";
+            // The worker filled SyncEvent: the terminal's result and text, and the cardholder
+            // receipt, whose lines go into listBeleg.
+            listBeleg.AddRange(makeStringList(SyncEvent.strBeleg, true));
+            strMeldung = SyncEvent.strText;
             bIsSync = false;
-            return true;
+            return SyncEvent.Result == ZvtResultCode.OK;
         }
 
         public override bool BalanceAsync()

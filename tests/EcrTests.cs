@@ -134,6 +134,45 @@ namespace Kassa.Tests
 			Assert.Equal(29, ecr.getTip);
 		}
 
+		/// <summary>
+		/// End of day on the ZVT terminal, waiting for it: the terminal's answer decides the result, and
+		/// the cardholder copy of its slip comes back as lines.
+		/// </summary>
+		[Fact]
+		public void Tagesabschluss_meldet_das_Ergebnis_des_Terminals()
+		{
+			StammECR stamm = Globals.StammDaten.getStammECR(0, true);
+			stamm.Exist = true;
+			stamm.ecrTyp = StammECR.ECRTyp.HOBEX_ZVT;
+			stamm.strIP = "127.0.0.1";
+			stamm.nPort = nPort;
+			IECR ecr = new ECR_HobexZVT(0, null, null, null, null);
+
+			Assert.True(ecr.BalanceSync(out string strMeldung, out List<string> listBeleg));
+			Assert.Equal("Tagabschluss OK", strMeldung);
+			Assert.Contains(listBeleg, s => s.Contains("Tagesabschluss"));
+
+			// A terminal that logs on but refuses the closing
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			new Thread(() =>
+			{
+				for (int i = 0; i < 2; i++)
+					using (TcpClient c = l.AcceptTcpClient())
+					{
+						bool bAbschluss = new StreamReader(c.GetStream()).ReadLine().Contains("BALANCE");
+						byte[] a = System.Text.Encoding.UTF8.GetBytes(bAbschluss ? "R\t91\tAbschluss nicht möglich\nE\n" : "R\t00\tAnmeldung OK\nE\n");
+						c.GetStream().Write(a, 0, a.Length);
+					}
+			}) { IsBackground = true }.Start();
+			stamm.nPort = ((IPEndPoint)l.LocalEndpoint).Port;
+
+			Assert.False(ecr.BalanceSync(out strMeldung, out listBeleg));
+			l.Stop();
+			Assert.Equal("Abschluss nicht möglich", strMeldung);
+			Assert.Empty(listBeleg);
+		}
+
 		[Fact]
 		public void Kartentaste_bucht_mit_TxId_und_laesst_den_Bon_bei_Ablehnung_offen()
 		{
